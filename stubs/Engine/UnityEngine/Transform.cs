@@ -1,0 +1,71 @@
+// Stand-in for UnityEngine.Transform: the parent/child tree of scene objects with local position and scale.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal readonly List<Transform> children = new List<Transform>();
+        Transform parentValue;
+
+        public Vector3 localPosition { get; set; }
+        public Vector3 localScale { get; set; } = Vector3.one;
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
+        public Vector3 localEulerAngles { get; set; }
+        public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
+
+        public Vector3 position
+        {
+            get { return parentValue == null ? localPosition : parentValue.position + localPosition; }
+            set { localPosition = parentValue == null ? value : value - parentValue.position; }
+        }
+
+        public Transform parent { get { return parentValue; } set { SetParent(value); } }
+        public int childCount { get { return children.Count; } }
+        public Transform root { get { return parentValue == null ? this : parentValue.root; } }
+
+        public void SetParent(Transform p) { SetParent(p, true); }
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (parentValue != null) parentValue.children.Remove(this);
+            else GameObject.roots.Remove(gameObject);
+            parentValue = p;
+            if (p != null) p.children.Add(this);
+            else if (!gameObject.destroyed) GameObject.roots.Add(gameObject);
+        }
+
+        public Transform GetChild(int index) { return children[index]; }
+
+        /// <summary>A child by name, or by a path of names separated by '/'.</summary>
+        public Transform Find(string path)
+        {
+            Transform t = this;
+            foreach (var part in path.Split('/'))
+            {
+                Transform next = null;
+                foreach (var c in t.children) if (c.gameObject.name == part) { next = c; break; }
+                if (next == null) return null;
+                t = next;
+            }
+            return t;
+        }
+        public Transform FindChild(string path) { return Find(path); }
+
+        public bool IsChildOf(Transform p)
+        {
+            for (var t = this; t != null; t = t.parentValue) if (t == p) return true;
+            return false;
+        }
+        public void SetAsLastSibling()
+        {
+            if (parentValue == null) return;
+            parentValue.children.Remove(this);
+            parentValue.children.Add(this);
+        }
+        public void Translate(Vector3 v) { localPosition += v; }
+
+        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+    }
+}
