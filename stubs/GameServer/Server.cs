@@ -1,0 +1,2 @@
+// Stand-in for the game's HTTP server.
+namespace GameServer { public class Server { } }
