@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's object model (Object, GameObject, Component, Behaviour, MonoBehaviour, Transform):
-// objects live in a scene list; Destroy makes an object compare equal to null, as Unity does.
+// objects live in a scene list; Destroy makes an object compare equal to null, as Unity does. Objects made while
+// a prefab is built (Resources) are assets: outside the scene, never updated; Instantiate clones them live.
 using System;
 using System.Collections.Generic;
 
@@ -31,15 +32,19 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t) { Destroy(obj); }
         public static void DestroyImmediate(Object obj) { Destroy(obj); }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            if (original is GameObject go) return (T)(Object)go.Clone(null);
-            return original;
-        }
+        public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, (Transform)null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             if (original is GameObject go) return (T)(Object)go.Clone(parent);
+            if (original is Component c) return (T)(Object)c.gameObject.Clone(parent).components[c.gameObject.components.IndexOf(c)];
             return original;
+        }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            var copy = Instantiate(original, (Transform)null);
+            var t = copy is GameObject go ? go.transform : copy is Component c ? c.transform : null;
+            if (t != null) { t.position = position; t.rotation = rotation; }
+            return copy;
         }
         public static Object Instantiate(Object original) { return Instantiate<Object>(original); }
     }
@@ -49,6 +54,9 @@ namespace UnityEngine
         internal static readonly List<GameObject> roots = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();
         bool activeSelfValue = true;
+        /// <summary>While set, new objects are assets (prefabs): outside the scene, their behaviours never run.</summary>
+        internal static bool buildingAsset;
+        internal readonly bool asset = buildingAsset;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name)
@@ -57,7 +65,7 @@ namespace UnityEngine
             var t = new Transform();
             t.gameObject = this;
             components.Add(t);
-            roots.Add(this);
+            if (!asset) roots.Add(this);
         }
 
         public Transform transform { get { return (Transform)components[0]; } }
@@ -65,7 +73,7 @@ namespace UnityEngine
         public bool activeSelf { get { return activeSelfValue; } }
         public bool activeInHierarchy
         {
-            get { return activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+            get { return !asset && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
         public string tag { get; set; }
         public int layer { get; set; }
@@ -84,11 +92,16 @@ namespace UnityEngine
         }
         public Component AddComponent(Type type)
         {
+            var c = AddRaw(type);
+            if (c is MonoBehaviour mb && !asset) PlayerLoop.Register(mb);
+            return c;
+        }
+        Component AddRaw(Type type)
+        {
             var c = (Component)Activator.CreateInstance(type);
             c.gameObject = this;
             c.name = name;
             components.Add(c);
-            if (c is MonoBehaviour mb) PlayerLoop.Register(mb);
             return c;
         }
         public T GetComponent<T>() where T : class
@@ -124,9 +137,25 @@ namespace UnityEngine
             foreach (var child in transform.children) child.gameObject.Collect(list);
         }
 
+        /// <summary>An active scene object by name, searching the whole tree.</summary>
         public static GameObject Find(string name)
         {
-            foreach (var go in roots) if (!go.destroyed && go.name == name) return go;
+            foreach (var go in roots.ToArray())
+            {
+                var f = go.FindActive(name);
+                if (f != null) return f;
+            }
+            return null;
+        }
+        GameObject FindActive(string n)
+        {
+            if (destroyed || !activeSelfValue) return null;
+            if (name == n) return this;
+            foreach (var child in transform.children)
+            {
+                var f = child.gameObject.FindActive(n);
+                if (f != null) return f;
+            }
             return null;
         }
 
@@ -151,25 +180,40 @@ namespace UnityEngine
             roots.Remove(this);
         }
 
+        /// <summary>A copy of this object and its children in the scene; its behaviours awake once all is copied.</summary>
         internal GameObject Clone(Transform parent)
         {
-            var go = new GameObject(name.EndsWith("(Clone)") ? name : name + "(Clone)");
+            bool was = buildingAsset;
+            buildingAsset = false;
+            var go = Copy(parent);
+            buildingAsset = was;
+            go.name = name.EndsWith("(Clone)") ? name : name + "(Clone)";
+            go.Awaken();
+            return go;
+        }
+        GameObject Copy(Transform parent)
+        {
+            var go = new GameObject(name);
             go.activeSelfValue = activeSelfValue;
             go.transform.localPosition = transform.localPosition;
             go.transform.localScale = transform.localScale;
+            go.transform.localRotation = transform.localRotation;
+            go.transform.localEulerAngles = transform.localEulerAngles;
+            if (parent != null) go.transform.SetParent(parent);
             foreach (var c in components)
             {
-                if (c is Transform) continue;
-                var copy = go.AddComponent(c.GetType());
+                if (c is Transform || c.destroyed) continue;
+                var copy = go.AddRaw(c.GetType());
+                if (c is Behaviour b) ((Behaviour)copy).enabled = b.enabled;
                 c.CopyTo(copy);
             }
-            foreach (var child in transform.children)
-            {
-                var cc = child.gameObject.Clone(go.transform);
-                cc.name = child.gameObject.name;
-            }
-            if (parent != null) go.transform.SetParent(parent);
+            foreach (var child in transform.children) child.gameObject.Copy(go.transform);
             return go;
+        }
+        void Awaken()
+        {
+            foreach (var c in components.ToArray()) if (c is MonoBehaviour mb) PlayerLoop.Register(mb);
+            foreach (var child in transform.children.ToArray()) child.gameObject.Awaken();
         }
     }
 

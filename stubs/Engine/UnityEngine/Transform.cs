@@ -33,7 +33,7 @@ namespace UnityEngine
             else GameObject.roots.Remove(gameObject);
             parentValue = p;
             if (p != null) p.children.Add(this);
-            else if (!gameObject.destroyed) GameObject.roots.Add(gameObject);
+            else if (!gameObject.destroyed && !gameObject.asset) GameObject.roots.Add(gameObject);
         }
 
         public Transform GetChild(int index) { return children[index]; }

@@ -1,0 +1,43 @@
+// Stand-in for UnityEngine.AudioSource, AudioClip and ParticleSystem: silent, invisible placeholders
+// that keep their settings and play state.
+namespace UnityEngine
+{
+    public class AudioClip : Object { }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1;
+        public bool loop, playOnAwake = true;
+        public bool isPlaying { get; private set; }
+
+        /// <summary>Plays the clip silently: playing until stopped or paused.</summary>
+        public void Play() { isPlaying = clip != null; }
+        public void Stop() { isPlaying = false; }
+        public void Pause() { isPlaying = false; }
+
+        protected internal override void CopyTo(Component copy)
+        {
+            var a = (AudioSource)copy;
+            a.clip = clip; a.volume = volume; a.loop = loop; a.playOnAwake = playOnAwake;
+        }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public float startSize = 1;
+        public float time { get; private set; }
+        public bool isPlaying { get; private set; } = true;
+
+        /// <summary>Moves the effect's time on by t seconds (from 0 if restart).</summary>
+        public void Simulate(float t, bool withChildren, bool restart) { time = (restart ? 0 : time) + t; }
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; time = 0; }
+
+        protected internal override void CopyTo(Component copy)
+        {
+            var p = (ParticleSystem)copy;
+            p.startSize = startSize; p.time = time; p.isPlaying = isPlaying;
+        }
+    }
+}
