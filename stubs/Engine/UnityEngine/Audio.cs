@@ -15,12 +15,6 @@ namespace UnityEngine
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
-
-        protected internal override void CopyTo(Component copy)
-        {
-            var a = (AudioSource)copy;
-            a.clip = clip; a.volume = volume; a.loop = loop; a.playOnAwake = playOnAwake;
-        }
     }
 
     public class ParticleSystem : Component
@@ -33,11 +27,5 @@ namespace UnityEngine
         public void Simulate(float t, bool withChildren, bool restart) { time = (restart ? 0 : time) + t; }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; time = 0; }
-
-        protected internal override void CopyTo(Component copy)
-        {
-            var p = (ParticleSystem)copy;
-            p.startSize = startSize; p.time = time; p.isPlaying = isPlaying;
-        }
     }
 }

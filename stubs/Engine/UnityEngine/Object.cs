@@ -3,6 +3,7 @@
 // a prefab is built (Resources) are assets: outside the scene, never updated; Instantiate clones them live.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -225,8 +226,13 @@ namespace UnityEngine
         public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
         public T GetComponentInChildren<T>() where T : class { return gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : class { return gameObject.GetComponentsInChildren<T>(); }
-        /// <summary>Copies the fields a prefab's clone keeps; placeholders override it where they hold state.</summary>
-        protected internal virtual void CopyTo(Component copy) { }
+        /// <summary>Copies what a clone keeps, as Unity does its serialized fields: the public fields other than
+        /// delegates. Placeholders override it where they hold more.</summary>
+        protected internal virtual void CopyTo(Component copy)
+        {
+            foreach (var f in GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                if (!f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(copy, f.GetValue(this));
+        }
     }
 
     public class Behaviour : Component

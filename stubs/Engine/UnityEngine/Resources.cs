@@ -11,8 +11,8 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Object> placeholders = new Dictionary<string, Object>();
 
-        /// <summary>Adds to a placeholder prefab (root, Resources path) what other stand-ins own, e.g. the
-        /// skeleton's SkeletonAnimation. It runs once per path, while the prefab is built as an asset.</summary>
+        /// <summary>Adds to a placeholder prefab (root, Resources path) what others own, e.g. the skeleton's
+        /// SkeletonAnimation; add with +=. It runs once per path, while the prefab is built as an asset.</summary>
         public static Action<GameObject, string> placeholderBuilder;
 
         public static Object Load(string path)
