@@ -11,11 +11,14 @@ namespace Host
     {
         public const float Frame = 1 / 30f;
         public GameServer.Server server;
+        /// <summary>Set when the game quits itself (Application.Quit).</summary>
+        public bool quit;
 
         /// <summary>A new scene: the game server, then "Main Camera" with the game's start class.</summary>
         public void Start()
         {
             PlayerLoop.Reset();
+            Application.quitting += OnQuit;
             server = new GameServer.Server();
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
             new GameObject("Main Camera").AddComponent<GameManager>();
@@ -26,6 +29,7 @@ namespace Host
         public string Run(string line)
         {
             line = line.Trim();
+            if (quit) return null;
             if (line.Length == 0) return "";
             int sp = line.IndexOf(' ');
             string cmd = sp < 0 ? line : line.Substring(0, sp), arg = sp < 0 ? "" : line.Substring(sp + 1).Trim();
@@ -106,8 +110,11 @@ namespace Host
             if (com != null) foreach (GObject child in com.GetChildren()) Dump(child, depth + 1, sb);
         }
 
+        void OnQuit() { quit = true; }
+
         public void Dispose()
         {
+            Application.quitting -= OnQuit;
             server?.Dispose();
             PlayerLoop.Reset();
         }

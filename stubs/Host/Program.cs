@@ -12,7 +12,7 @@ public static class Program
             while ((line = Console.ReadLine()) != null)
             {
                 string output = game.Run(line);
-                if (output == null) break;
+                if (output == null || game.quit) break;
                 if (output.Length > 0) Console.WriteLine(output);
             }
         }

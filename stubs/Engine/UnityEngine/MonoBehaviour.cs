@@ -145,7 +145,10 @@ namespace UnityEngine
             while (stack.Count > 0)
             {
                 var top = stack.Peek();
-                if (!top.MoveNext()) { stack.Pop(); continue; }
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception e) { PlayerLoop.Fail(e); stack.Clear(); break; }
+                if (!more) { stack.Pop(); continue; }
                 object y = top.Current;
                 waitUntil = 0;
                 switch (y)
@@ -187,6 +190,7 @@ namespace UnityEngine
             foreach (var go in GameObject.roots.ToArray()) go.DestroyAll();
             GameObject.roots.Clear();
             behaviours.Clear();
+            errors.Clear();
             fixedAccumulator = 0;
             Time.Reset();
         }
@@ -225,7 +229,18 @@ namespace UnityEngine
 
         static void Each(Action<MonoBehaviour> act)
         {
-            foreach (var mb in behaviours.ToArray()) if (mb.Live) act(mb);
+            foreach (var mb in behaviours.ToArray())
+                if (mb.Live)
+                    try { act(mb); } catch (Exception e) { Fail(e); }
+        }
+
+        /// <summary>What the game's scripts threw: Unity logs it and goes on with the next script.</summary>
+        public static readonly List<Exception> errors = new List<Exception>();
+        internal static void Fail(Exception e)
+        {
+            if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+            errors.Add(e);
+            Debug.LogError(e);
         }
     }
 
