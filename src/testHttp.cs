@@ -29,7 +29,7 @@ public class testHttp
     MonoComponent mono;
     private Queue<HttpGetStringQueueInfo> httpgetstringqueue = new Queue<HttpGetStringQueueInfo>();
 
-    string baseurl = "http://gateway.game.example/";
+    string baseurl = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://gateway.game.example/";
     string key = "<API_SIGN_KEY>";
 
 
