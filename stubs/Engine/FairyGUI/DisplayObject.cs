@@ -48,6 +48,7 @@ namespace FairyGUI
         public float width, height;
         public string drawn;
         public bool isEmpty { get { return drawn == null; } }
+        public void DrawEllipse(Color fillColor) { drawn = "ellipse"; }
         public void Clear() { drawn = null; }
     }
 

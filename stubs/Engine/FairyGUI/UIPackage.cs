@@ -45,7 +45,8 @@ namespace FairyGUI
         public static UIPackage AddPackage(string assetPath)
         {
             foreach (var p in packages) if (p.assetPath == assetPath) return p;
-            string text = Utils.LayoutSource.Load(assetPath);
+            var asset = Resources.Load<TextAsset>(assetPath);
+            string text = asset == null ? null : asset.text;
             if (text == null)
             {
                 Debug.LogError("FairyGUI: Cannot load ui package in '" + assetPath + "'");
@@ -256,20 +257,4 @@ namespace FairyGUI
     }
 }
 
-namespace FairyGUI.Utils
-{
-    /// <summary>Reads a package's layout text: Resources/PATH.txt under the project folder.</summary>
-    internal static class LayoutSource
-    {
-        internal static string Load(string path)
-        {
-            foreach (var start in new[] { Environment.CurrentDirectory, AppContext.BaseDirectory })
-                for (var dir = new System.IO.DirectoryInfo(start); dir != null; dir = dir.Parent)
-                {
-                    var file = System.IO.Path.Combine(dir.FullName, "Resources", path + ".txt");
-                    if (System.IO.File.Exists(file)) return System.IO.File.ReadAllText(file);
-                }
-            return null;
-        }
-    }
-}
+namespace FairyGUI.Utils { internal static class ToolSet { } }
