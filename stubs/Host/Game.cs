@@ -99,7 +99,7 @@ namespace Host
 
         static void Dump(GObject obj, int depth, StringBuilder sb)
         {
-            if (!obj.visible) return;
+            if (!obj.visible || !obj.onStage) return;
             sb.Append(' ', depth * 2).Append(obj.name).Append(" (").Append(obj.GetType().Name).Append(')');
             if (!(obj is GComponent) || obj is GButton || obj is GLabel)
                 if (!string.IsNullOrEmpty(obj.text)) sb.Append(" \"").Append(obj.text.Replace("\n", "\\n")).Append('"');
