@@ -1,4 +1,3 @@
-using GameCore;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using FairyGUI;
-using mygame;
 using System;
 using System.Collections.Generic;
 using DG.Tweening;

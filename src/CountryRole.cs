@@ -1,7 +1,6 @@
 using UnityEngine;
 using FairyGUI;
 using System;
-using GameDataEditor;
 
 
 public enum CountryRoleType{

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using FairyGUI;
-using GameDataEditor;
 using System;
 /// <summary>
 /// Preview of a special city battle: both teams, their power, and the rewards.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using FairyGUI;
-using GameDataEditor;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using FairyGUI;
-using GameDataEditor;
 /// <summary>
 /// Popup that shows a hero or item and runs up, down, left or right actions. Any choice closes and
 /// disposes it.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using FairyGUI;
-using GameDataEditor;
 using System;
 /// <summary>
 /// Lists up to three rewards for each of three box tiers, in cells reward1-3, reward4-6 and

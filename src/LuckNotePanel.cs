@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using FairyGUI;
-using GameDataEditor;
 /// <summary>
 /// Static note for the lucky draw with two buttons that both close it.
 /// </summary>

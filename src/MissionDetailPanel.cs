@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using FairyGUI;
-using GameDataEditor;
 using System;
 /// <summary>
 /// Lets the player staff a mission with up to four heroes before sending it.

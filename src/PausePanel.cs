@@ -1,4 +1,3 @@
-using GameCore;
 
 /// <summary>
 /// 暂停框体
