@@ -106,12 +106,12 @@ public class DicDetailPanel :GPanelBase {
         // Jumps to the last page (index 2, bond sets) and skips the talents page in between.
         outCom.ScrollToView(2, true, true);
     }
-    public void Refresh(HeroInfo _heroinfo)
+    public void Refresh(HeroInfo hero)
     {
         // Show runs first so that Init has filled every field used below when the panel is built
         // on demand.
         Show(true);
-        heroinfo = _heroinfo;
+        heroinfo = hero;
 
 
         // A sound of "0" means the hero has no voice line, so the previous clip is left unplayed.

@@ -58,7 +58,7 @@ public class NoticePanel : GPanelBase
         this.reward.Refresh(reward, 2);
     }
 
-    public void Refresh(string content, bool showno, Action yesact, bool defaultno = false, bool isMoney = false, Action noact = null)
+    public void Refresh(string content, bool showno = false, Action yesact = null, bool defaultno = false, bool isMoney = false, Action noact = null)
     {
 
         // The platform setting can force the cancel button to be preselected on payment prompts.

@@ -33,7 +33,7 @@ public class TeamPanel : GPanelBase {
 
     public override void Init(GComponent c) {
         base.Init(c);
-        btnlist.Clear();
+        this.btnlist.Clear();
         control = c.displayObject.gameObject.AddComponent<ControlUITVG>();
 
         GObject closebtn = c.GetChild("CloseBtn");
