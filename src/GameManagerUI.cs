@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// GameManager's members that work through the UI: notices, the hero lists of the choose screens and
+/// the start of the guides.
+/// </summary>
+public partial class GameManager {
+    partial void ShowNotice(string text)
+    {
+        UIManager.GetInstance().Notice(text);
+    }
+
+    /// <summary>Owned heroes to choose from for type, of country (All for any), in that list's order.</summary>
+    public List<HeroSave> GetMyHeroList(ChooseHeroType type, Country country)
+    {
+        List<HeroSave> list = savedata.herolist.FindAll(h => country == Country.All || h.GetInfo().country == country);
+        switch (type)
+        {
+            case ChooseHeroType.TEAM: list.Sort(new HeroComparerTeam()); break;
+            case ChooseHeroType.TEAMAlreadyHave: list.Sort(new HeroComparerTeamAlreadyHave()); break;
+            case ChooseHeroType.TRAIN: list.Sort(new HeroComparerTrain()); break;
+            case ChooseHeroType.MissionSend: list.Sort(new HeroComparerMissionSend(country)); break;
+        }
+        return list;
+    }
+
+    /// <summary>
+    /// Starts the guide that is due at the main menu; false when none is.
+    /// </summary>
+    public bool CheckGuide()
+    {
+        int[] g = savedata.account.guide;
+        if (g[0] < 2)
+            Guide01.GetInstance().Show(true);
+        else if (g[0] == 2)
+            Guide02.GetInstance().Show(true);
+        else if (g[0] == 3)
+            Guide03.GetInstance().Show(true);
+        else if (g[1] == 1)
+            GuideSpecial.GetInstance().Show(true);
+        else if (g[2] == 1 || g[2] == 2)
+            GuideTreasure.GetInstance().Show(true);
+        else
+            return false;
+        return true;
+    }
+}
