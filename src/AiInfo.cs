@@ -32,13 +32,19 @@ public class AiInfo {
     }
 
     /// <summary>
-    /// The team's fight power, counted as for the player's heroes.
+    /// The fight power of the team and the special heroes, counted as for the player's.
     /// </summary>
     public int GetFightPower() {
+        GameManager gm = GameManager.GetInstance();
         int power = 0;
         for (int i = 0; i < teamlist.Count; i++) {
             if (teamlist[i].id > 0) {
-                power += GameManager.GetInstance().GetHeroAttribute(new HeroSave(teamlist[i].id, teamlist[i].lv, teamlist[i].star)).fightpower;
+                power += gm.GetHeroAttribute(teamlist[i].id, teamlist[i].lv, teamlist[i].star, false, null, 0).fightpower;
+            }
+        }
+        for (int i = 0; i < specialherolist.Count; i++) {
+            if (specialherolist[i].star > 0) {
+                power += gm.GetHeroAttribute(gm.GetSpecialHeroID(specialherolist[i].star), specialherolist[i].lv, specialherolist[i].star, false, null, 0).fightpower;
             }
         }
         return power;
