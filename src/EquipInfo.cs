@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// A special weapon. Each band of ten levels has its upgrade material: meterialNum[band] of
-/// meterialID[band].
+/// A special weapon. Its upgrade material is meterialID[lv / 10] (one per band of ten levels, up
+/// to 50), the amount meterialNum[lv % 10] (one per level within the band).
 /// </summary>
 public class EquipInfo {
     public int id;
