@@ -1,7 +1,5 @@
-/// <summary>
-/// The game's enums. Values that the code uses as controller pages, array indices or ints are
-/// noted beside them.
-/// </summary>
+// The game's enums. Values that the code uses as controller pages, array indices or ints are
+// noted beside them.
 
 // Controller page "quality" is the value; heroes are Blue (3) to Orange (5).
 public enum Quality { White = 1, Green = 2, Blue = 3, Purple = 4, Orange = 5 }
