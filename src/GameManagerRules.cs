@@ -23,7 +23,6 @@ public partial class GameManager {
     // The main menu's unlock steps already shown.
     public bool[] loadingBoolList = new bool[8];
     public List<string> AnnounceList = new List<string>();
-    public GameType gameType = GameType.Normal;
     public bool skipguide;
     // Item purchases (shop, gift) are offered.
     public bool itempay = true;

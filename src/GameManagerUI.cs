@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// GameManager's members that work through the UI: notices, the hero lists of the choose screens and
-/// the start of the guides.
+/// GameManager's members that work through the UI and the game's other parts: notices, the hero lists
+/// of the choose screens, the start of the guides, the release type.
 /// </summary>
 public partial class GameManager {
+    public GameType gameType = GameType.Normal;
+
     partial void ShowNotice(string text)
     {
         UIManager.GetInstance().Notice(text);
