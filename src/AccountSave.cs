@@ -27,5 +27,5 @@ public class AccountSave
     public string logindate = string.Empty;
     public int MaxHistoryFightPower;
     public int freemopupcount;
-    public string action = "{\"pay\":0,\"nopayday\":0,\"drawLuck\":0,\"sendherotoday\":0,\"sendherocount\":0,\"sendherodate\":\"0\",\"canshow\":\"0\"}";
+    public string action = "{\"pay\":0,\"nopayday\":0,\"drawLuck\":0,\"sendherotoday\":0,\"sendherocount\":0,\"sendherodate\":\"0\",\"canshow\":\"1\"}";
 }

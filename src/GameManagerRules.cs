@@ -48,27 +48,24 @@ public partial class GameManager {
 
     #region money and rewards
     /// <summary>
-    /// Charges count of a currency (1 coin, 2 diamonds, 3 stamina) when the player has enough;
-    /// otherwise charges nothing and, if notice, tells the player.
+    /// Charges count of a currency (1 coin, 2 diamonds) when the player has enough; otherwise
+    /// charges nothing and, if notice, tells the player.
     /// </summary>
     public bool IsMoneyEnough(int type, int count, bool notice)
     {
         AccountSave a = savedata.account;
-        int have = type == 1 ? a.coin : type == 2 ? a.diamond : a.power;
-        if (have < count)
+        if ((type == 1 ? a.coin : a.diamond) < count)
         {
             if (notice)
             {
-                Notice(type == 1 ? "铜钱不足！" : type == 2 ? "元宝不足！" : "体力不足！");
+                Notice(type == 1 ? "铜钱不足！" : "元宝不足！");
             }
             return false;
         }
         if (type == 1)
             a.coin -= count;
-        else if (type == 2)
-            a.diamond -= count;
         else
-            a.power -= count;
+            a.diamond -= count;
         savedata.Save();
         return true;
     }
@@ -377,7 +374,8 @@ public partial class GameManager {
 
     #region unlocks and fixed equipment
     /// <summary>
-    /// What unlocks a feature, e.g. "通关第二章第6关": the building when isbuilding, else the model.
+    /// The level whose first clear unlocks a feature, e.g. "通关第二章第6关": the building when
+    /// isbuilding, else the model (special heroes).
     /// </summary>
     public string GetUnlockTips(UnlockModelType model, UnlockBuildingType building, bool isbuilding)
     {
@@ -389,8 +387,7 @@ public partial class GameManager {
                 case UnlockBuildingType.Treasure:
                 case UnlockBuildingType.Arena: index = 1; break;
                 case UnlockBuildingType.Daily: index = 3; break;
-                case UnlockBuildingType.Country:
-                case UnlockBuildingType.Save: index = 4; break;
+                case UnlockBuildingType.Country: index = 4; break;
             }
         }
         LevelInfo level = localdata.GetLevelInfo(UnlockLevel[index]);
