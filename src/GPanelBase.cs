@@ -1,0 +1,70 @@
+using System;
+using FairyGUI;
+using UnityEngine;
+
+/// <summary>
+/// Base of every panel: the panel's component and its transform, showing and hiding with the open and
+/// close actions, and its controllers by name.
+/// </summary>
+public class GPanelBase
+{
+    public GComponent gcom;
+    public Transform transform;
+    /// <summary>Run after each Show(true) and Show(false); panels that are rebuilt on every open dispose in closeAct.</summary>
+    public Action openAct;
+    public Action closeAct;
+    public int waitUpdateNum = 0;
+
+    public virtual void Init(GComponent c)
+    {
+        gcom = c;
+        transform = c.displayObject.gameObject.transform;
+    }
+
+    public virtual void Show(bool b)
+    {
+        gcom.visible = b;
+        if (b)
+        {
+            if (openAct != null) openAct();
+        }
+        else if (closeAct != null)
+        {
+            closeAct();
+        }
+    }
+
+    public virtual void Close()
+    {
+        Show(false);
+    }
+
+    /// <summary>Disposes the view; its transform then compares equal to null, which Show checks to rebuild.</summary>
+    public virtual void Dispose()
+    {
+        if (gcom != null)
+        {
+            gcom.Dispose();
+        }
+    }
+
+    public Controller GetController(string name)
+    {
+        return gcom.GetController(name);
+    }
+
+    public void SetControllerState(string name, int index)
+    {
+        gcom.GetController(name).selectedIndex = index;
+    }
+
+    public int GetControllerIndex(string name)
+    {
+        return gcom.GetController(name).selectedIndex;
+    }
+}
+
+public enum waitUpdateNumEnum
+{
+    ARENA_PANEL = 1,
+}
