@@ -51,7 +51,8 @@ public class ControlUITVG : MonoBehaviour
 
     /// <summary>
     /// Sets the table: count buttons of list, columns to a row, filled row by row (a button listed
-    /// several times spans several cells); the focus goes to column x of row y. rows is implied.
+    /// several times spans several cells); the focus goes to column x of row y, and its tvonchoose
+    /// runs when the control comes on top. rows is implied.
     /// </summary>
     public void refreshButtonsTable(List<TVBtnG> list, int count, int columns, int rows = 0, int x = 0, int y = 0)
     {
@@ -73,7 +74,7 @@ public class ControlUITVG : MonoBehaviour
             int first = buttons.FindIndex(b => b.CanChoose());
             if (first >= 0) startIndex = first;
         }
-        SetNow(this.count > 0 ? startIndex : -1);
+        SetNow(this.count > 0 ? startIndex : -1, false);
     }
 
     /// <summary>Only the Appoint links move the focus; the grid's own moves are off.</summary>
@@ -100,10 +101,10 @@ public class ControlUITVG : MonoBehaviour
         if (nowBtn != null) nowBtn.Choose(b);
     }
 
-    /// <summary>The first focus of the table, for a panel opened anew.</summary>
+    /// <summary>Back to the first focus of the table, for a panel opened anew.</summary>
     public void ResetChoose()
     {
-        if (count > 0) SetNow(startIndex);
+        if (count > 0) SetNow(startIndex, false);
     }
 
     /// <summary>After t seconds the focus moves to another control of this panel.</summary>
@@ -118,19 +119,14 @@ public class ControlUITVG : MonoBehaviour
         UIControlG.GetInstance().changeUIInPanel(to.gameObject);
     }
 
-    void SetNow(int i)
+    /// <summary>Moves the focus to cell i (none if out of the table); with act the buttons' tvonchoose and tvchoosefalse run.</summary>
+    void SetNow(int i, bool act = true)
     {
-        if (i < 0 || i >= count)
-        {
-            if (nowBtn != null) nowBtn.ChooseNow(false);
-            nowBtn = null;
-            nowIndex = -1;
-            return;
-        }
-        if (nowBtn != null) nowBtn.ChooseNow(false);
-        nowIndex = i;
-        nowBtn = buttons[i];
-        nowBtn.ChooseNow(true);
+        if (nowBtn != null) nowBtn.Choose(false, true, act);
+        bool inTable = i >= 0 && i < count;
+        nowIndex = inTable ? i : -1;
+        nowBtn = inTable ? buttons[i] : null;
+        if (nowBtn != null) nowBtn.Choose(true, true, act);
     }
 
     void Update()

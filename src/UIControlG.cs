@@ -25,22 +25,17 @@ public class UIControlG
         return _instance;
     }
 
-    /// <summary>Puts the control of a panel's GameObject on top; a panel opened anew starts at its first focus.</summary>
+    /// <summary>
+    /// Puts the control of a panel's GameObject on top and runs its focused button's tvonchoose; a
+    /// panel opened anew starts at its first focus unless isGetOldBut.
+    /// </summary>
     public void addUI(GameObject go)
     {
         ControlUITVG c = go.GetComponent<ControlUITVG>();
         if (c == null) return;
-        if (!controlList.Contains(c))
-        {
-            if (!c.isGetOldBut) c.ResetChoose();
-            controlList.Add(c);
-        }
-        else
-        {
-            controlList.Remove(c);
-            controlList.Add(c);
-        }
-        SetTop(c);
+        if (!controlList.Remove(c) && !c.isGetOldBut) c.ResetChoose();
+        controlList.Add(c);
+        SetTop(c, true);
     }
 
     /// <summary>Takes a panel's controls (its own, its sub-controls) off the stack; the focus goes back to the panel below, whose onPanelBack runs.</summary>
@@ -84,13 +79,14 @@ public class UIControlG
         addUI(go);
     }
 
-    static void SetTop(ControlUITVG c)
+    /// <summary>Moves the focus mark to c's focused button, running its tvonchoose with act or changtopuitv.</summary>
+    static void SetTop(ControlUITVG c, bool act = false)
     {
         ControlUITVG old = NowShowControlUITV;
         if (old != null && old != c && old.nowBtn != null) old.nowBtn.Choose(false);
         NowShowControlUITV = c;
         if (c == null || c.nowBtn == null) return;
-        if (c.changtopuitv) c.nowBtn.ChooseNow(true);
+        if (act || c.changtopuitv) c.nowBtn.ChooseNow(true);
         else c.nowBtn.Choose(true);
     }
 
