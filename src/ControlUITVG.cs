@@ -14,7 +14,6 @@ public class ControlUITVG : MonoBehaviour
 {
     /// <summary>Keys act when released instead of when pressed (remotes that need it).</summary>
     public static bool iscyber = false;
-    static int keyFrame = -1;
 
     public List<TVBtnG> buttons = new List<TVBtnG>();
     public TVBtnG nowBtn;
@@ -43,6 +42,8 @@ public class ControlUITVG : MonoBehaviour
     /// <summary>Run the focused button's tvonchoose each time this control comes on top.</summary>
     public bool changtopuitv = false;
     public bool StopReceivingTouch = false;
+    /// <summary>The frame this control came on top in; it takes no key in that frame, so one press acts once.</summary>
+    public int topFrame = -1;
     int count;
     int columns = 1;
     int nowIndex = -1;
@@ -132,7 +133,7 @@ public class ControlUITVG : MonoBehaviour
     void Update()
     {
         ControlUITVG top = UIControlG.IsOnGuideControl ? UIControlG.NowShowGuideControlUITV : UIControlG.NowShowControlUITV;
-        if (this != top || !UIControlG.CanResponseKeyControlUITV || StopReceivingTouch || keyFrame == Time.frameCount) return;
+        if (this != top || !UIControlG.CanResponseKeyControlUITV || StopReceivingTouch || topFrame == Time.frameCount) return;
         if (Key(KeyCode.UpArrow)) Press(KeyCode.UpArrow, upAction);
         else if (Key(KeyCode.DownArrow)) Press(KeyCode.DownArrow, downAction);
         else if (Key(KeyCode.LeftArrow)) Press(KeyCode.LeftArrow, leftAction);
@@ -148,7 +149,6 @@ public class ControlUITVG : MonoBehaviour
 
     void Press(KeyCode k, Action action)
     {
-        keyFrame = Time.frameCount;
         if (action != null) action();
         else simulationKey(k);
     }

@@ -85,7 +85,9 @@ public class UIControlG
         ControlUITVG old = NowShowControlUITV;
         if (old != null && old != c && old.nowBtn != null) old.nowBtn.Choose(false);
         NowShowControlUITV = c;
-        if (c == null || c.nowBtn == null) return;
+        if (c == null) return;
+        c.topFrame = Time.frameCount;
+        if (c.nowBtn == null) return;
         if (act || c.changtopuitv) c.nowBtn.ChooseNow(true);
         else c.nowBtn.Choose(true);
     }

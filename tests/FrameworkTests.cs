@@ -112,8 +112,8 @@ public class FrameworkTests
     public void ClosingAPanelGivesTheFocusBackToThePanelBelow()
     {
         Reset();
-        var (low, lowControl, lb) = Panel(2, 2);
         var (top, topControl, tb) = Panel(2, 2);
+        var (low, lowControl, lb) = Panel(2, 2);
         int back = 0;
         lowControl.onPanelBack = () => back++;
         UIControlG.GetInstance().addUI(low.displayObject.gameObject);
@@ -122,7 +122,12 @@ public class FrameworkTests
         // only the top control takes the key
         Key(KeyCode.Return);
         Assert.Equal(10, clicks);
-        UIControlG.GetInstance().closeUI(top.displayObject.gameObject);
+        // back closes the top panel; the same press does not reach the panel below
+        int lowBacks = 0;
+        lowControl.backAction = () => lowBacks++;
+        topControl.backAction = () => UIControlG.GetInstance().closeUI(top.displayObject.gameObject);
+        Key(KeyCode.Escape);
+        Assert.Equal(0, lowBacks);
         Assert.Same(lowControl, UIControlG.NowShowControlUITV);
         Assert.Equal(1, back);
         Assert.Same(topControl, lowControl.WhereToMeControlUITVG);
