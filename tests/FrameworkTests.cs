@@ -80,6 +80,14 @@ public class FrameworkTests
         Key(KeyCode.UpArrow);
         Assert.Equal(1, ups);
         Assert.Same(b[5], control.nowBtn);
+        // past the table's edge the focus goes to the side control; closing the panel drops both
+        var (sideCom, side, sb) = Panel(1, 1);
+        side.fromUI = control;
+        control.rightControl = side;
+        Key(KeyCode.RightArrow);
+        Assert.Same(side, UIControlG.NowShowControlUITV);
+        UIControlG.GetInstance().closeUI(com.displayObject.gameObject);
+        Assert.Empty(UIControlG.controlList);
     }
 
     [Fact]
