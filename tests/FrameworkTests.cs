@@ -113,6 +113,7 @@ public class FrameworkTests
         // no keys while they are turned off
         UIControlG.CanResponseKeyControlUITV = false;
         Key(KeyCode.Return);
+        UIControlG.CanResponseKeyControlUITV = true;
         Assert.Equal(30, clicks);
     }
 
