@@ -63,8 +63,3 @@ public class GPanelBase
         return gcom.GetController(name).selectedIndex;
     }
 }
-
-public enum waitUpdateNumEnum
-{
-    ARENA_PANEL = 1,
-}
