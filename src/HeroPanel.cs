@@ -43,7 +43,7 @@ public class HeroPanel : GPanelBase
     private int nowEquipId = 0;
     private HeroInfo heroinfo;
     private HeroSave herosave;
-    private Attribute oldAttribute;
+    private AttributeInfo oldAttribute;
     private int playsoundcount = 0;
     private AudioSource source;
 
@@ -458,7 +458,7 @@ public class HeroPanel : GPanelBase
     private void GotoEquipPanel()
     {
         MainMenu.GetInstance().backtype = BackMainType.Equip;
-        EquipPanel.GetInstance().Refresh(GameManager.GetInstance().GetEquipSaveByHero(this.heroinfo.id));
+        EquipPanel.GetInstance().Refresh(GameManager.savedata.GetEquipSaveByHero(this.heroinfo.id));
     }
     private void ChangeEquip()
     {
@@ -503,7 +503,7 @@ public class HeroPanel : GPanelBase
     {
         GameManager.savedata.UnWearEquipHeroPos(this.herosave.id);
         this.EquipChangedRefresh();
-        Attribute nowAttribute = GameManager.GetInstance().GetHeroAttribute(GameManager.savedata.GetHeroSave(this.herosave.id));
+        AttributeInfo nowAttribute = GameManager.GetInstance().GetHeroAttribute(GameManager.savedata.GetHeroSave(this.herosave.id));
         this.ShowAttributeChange(oldAttribute, nowAttribute);
     }
 
@@ -1141,7 +1141,7 @@ public class HeroPanel : GPanelBase
         return false;
     }
 
-    public void ShowAttributeChange(Attribute befor, Attribute after)
+    public void ShowAttributeChange(AttributeInfo befor, AttributeInfo after)
     {
         List<string> attr = new List<string>();
         List<float> change = new List<float>();
