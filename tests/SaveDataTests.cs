@@ -83,6 +83,14 @@ public class SaveDataTests : System.IDisposable
         Assert.Equal(before.att + gain, after.att);
         Assert.Equal(before.maxhp, after.maxhp);
         Assert.True(gm.GetFightPower() >= after.fightpower);
+
+        // A worn weapon adds attack; taken off, the hero is back to its own stats.
+        gm.ToGetReward(Rewards(new Reward(RewardType.Equip, 31, 1)), true);
+        sd.GetEquipSave(31).host = 402;
+        AttributeInfo armed = gm.GetHeroAttribute(402, own.lv, own.star, true, null, 0);
+        Assert.True(armed.att > after.att);
+        sd.UnWearEquipHeroPos(402);
+        Assert.Equal(after.att, gm.GetHeroAttribute(own).att);
     }
 
     [Fact]
