@@ -519,9 +519,9 @@ public class SaveData
         LevelSave save = GetOrAddLevelSave(id);
         save.star = Math.Max(save.star, star);
         save.challengeTimes++;
-        if (id == NewLevelID && star > 0 && GameManager.localdata.GetLevelInfo(id + 1) != null)
+        if (id == NewLevelID && star > 0)
         {
-            NewLevelID = id + 1;
+            NewLevelID = GameManager.localdata.GetNextLevel(id)[0];
         }
         Save();
     }
