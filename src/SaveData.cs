@@ -12,7 +12,7 @@ using UnityEngine;
 public class SaveData
 {
     private const string FileName = "savedata.json";
-    // Free mop-ups granted each day to a player who has not paid.
+    // Free mop-ups each day; only a player who has not paid uses them.
     private const int FreeMopUpPerDay = 3;
 
     public AccountSave account = new AccountSave();
@@ -49,6 +49,7 @@ public class SaveData
         if (!File.Exists(path))
         {
             SaveData data = new SaveData();
+            // The starting hero, at team position 1, which the first guide empties for the pub's hero.
             data.herolist.Add(new HeroSave(402, 1, 1));
             return data;
         }
