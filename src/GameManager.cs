@@ -5,7 +5,7 @@ using UnityEngine;
 /// <summary>
 /// The game's start class: the host adds it to the scene object "Main Camera". It holds the config
 /// tables (localdata), the player's save (savedata) and the rules computed on them; its members
-/// that work through the UI are in GameManagerUI.cs.
+/// that need parts of the game not compiling yet are in GameManagerUI.cs.
 /// </summary>
 public partial class GameManager : MonoBehaviour {
     private static GameManager _instance;
@@ -43,14 +43,6 @@ public partial class GameManager : MonoBehaviour {
         // The start sequence (TestLoginPanel, then StartPanel, then the story or the main menu) begins here.
     }
 
-    /// <summary>Tells the player something briefly (a notice over the screen).</summary>
-    public void Notice(string text)
-    {
-        ShowNotice(text);
-    }
-
-    partial void ShowNotice(string text);
-
     public void QuitGame()
     {
         Application.Quit();
@@ -68,7 +60,7 @@ public partial class GameManager : MonoBehaviour {
         {
             if (notice)
             {
-                Notice(type == 1 ? "铜钱不足！" : "元宝不足！");
+                UIManager.GetInstance().Notice(type == 1 ? "铜钱不足！" : "元宝不足！");
             }
             return false;
         }

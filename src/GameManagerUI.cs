@@ -1,16 +1,11 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// GameManager's members that work through the UI and the game's other parts: notices, the hero lists
-/// of the choose screens, the start of the guides, the release type.
+/// GameManager's members that need parts of the game not compiling yet: the hero lists of the choose
+/// screens (Comparers), the start of the guides and the release type (GameConfig).
 /// </summary>
 public partial class GameManager {
     public GameType gameType = GameType.Normal;
-
-    partial void ShowNotice(string text)
-    {
-        UIManager.GetInstance().Notice(text);
-    }
 
     /// <summary>Owned heroes to choose from for type, of country (All for any), in that list's order.</summary>
     public List<HeroSave> GetMyHeroList(ChooseHeroType type, Country country)

@@ -384,7 +384,7 @@ public class SaveData
         {
             if (notice)
             {
-                GameManager.GetInstance().Notice("材料不足！");
+                UIManager.GetInstance().Notice("材料不足！");
             }
             return false;
         }
