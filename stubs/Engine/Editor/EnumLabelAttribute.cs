@@ -1,0 +1,8 @@
+// Stand-in for the editor extension that labels an enum field in Unity's inspector; nothing at run time reads it.
+using System;
+
+public class EnumLabelAttribute : Attribute
+{
+    public readonly string label;
+    public EnumLabelAttribute(string label) { this.label = label; }
+}
