@@ -47,7 +47,7 @@ public class DailyLevelDetailPanel : GPanelBase
                 GObject btn = list.AddItemFromPool();
                 btn.name = "level" + info.id;
                 btn.text = info.name;
-                btn.onClick.Add(() => OnLevel(info));
+                btn.onClick.Set(() => OnLevel(info));
                 btns.Add(UIManager.GetInstance().AddTvBtnG(btn));
             }
             control.refreshButtonsTable(btns, btns.Count, btns.Count);
