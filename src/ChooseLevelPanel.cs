@@ -165,6 +165,7 @@ public class MapPage
     public void Init(GComponent c, int id)
     {
         gcom = c;
+        gcom.name = "map" + id;
         mapID = id;
         GList list = c.GetChild("levels").asList;
         foreach (LevelInfo info in GameManager.localdata.GetLevelInfoListByMap(id))

@@ -1,0 +1,188 @@
+using System;
+using Xunit;
+
+/// <summary>
+/// Jobs 4-8 through the host: campaign level, mop-up, daily levels, arena, team. They run once their
+/// screens (LevelDetailPanel, ArenaPanel, TeamPanel and what they open) are in the build; until then
+/// Ready is false and they return at once.
+/// </summary>
+[Collection("Engine")]
+public class CampaignTests
+{
+    static bool Ready(string panel) { return Type.GetType("MainMenu, Game") != null && Type.GetType(panel + ", Game") != null; }
+
+    const string Detail = "LevelDetailPanel/scaler/details/";
+
+    /// <summary>A player past the guides with chapters 1-2 won at three stars; edit changes the save.</summary>
+    static string Seed(Action<SaveData> edit = null)
+    {
+        var s = new SaveData();
+        s.herolist.Add(new HeroSave(402, 10, 1));
+        s.herolist.Add(new HeroSave(108, 10, 1));
+        s.account.guide = new int[] { 6, 2, 3, 1, 1, 1, 1, 1, 1, 1 };
+        s.account.nickname = "曹孟德";
+        s.NewLevelID = 11;
+        for (int i = 1; i <= 10; i++) s.levelsaves.Add(new LevelSave { id = i, star = 3 });
+        if (edit != null) edit(s);
+        return LitJson.JsonMapper.ToJson(s);
+    }
+
+    static Play Start(string save)
+    {
+        UIControlG.controlList.Clear();
+        UIControlG.NowShowControlUITV = null;
+        UIControlG.CanResponseKeyControlUITV = true;
+        UIControlG.IsOnGuideControl = false;
+        var p = new Play(save);
+        p.Do("type TestLoginPanel/input/title 335566", "click TestLoginPanel/SureBtn", "wait 1");
+        return p;
+    }
+
+    /// <summary>Opens level id of chapter map from the main menu, which opens at chapter 3 (NewLevelID 11).</summary>
+    static void OpenLevel(Play p, int map, int id)
+    {
+        p.Do("click MainMenu/BattleBtn", "wait 1");
+        for (int i = map; i < 3; i++) p.Do("click ChooseLevelPanel/PrevBtn");
+        p.Do("click ChooseLevelPanel/maplist/map" + map + "/levels/level" + id, "wait 1");
+    }
+
+    /// <summary>Shows the notice, then closes it.</summary>
+    static void Told(Play p, string text)
+    {
+        Assert.Contains(text, p.Show());
+        p.Do("click NoticePanel/notice/YesBtn", "wait 3");
+    }
+
+    [Fact]
+    public void CampaignLevelChecksTeamTriesAndStaminaThenStartsTheBattle()
+    {
+        if (!Ready("LevelDetailPanel")) return;
+        using (var p = Start(Seed(s => { s.account.teamlist = new System.Collections.Generic.List<int> { 0, 0, 0, 0, 0, 0 }; })))
+        {
+            OpenLevel(p, 3, 12);
+            Told(p, "请先通关上一关");
+            OpenLevel(p, 3, 11);
+            p.Do("click " + Detail + "BattleBtn");
+            Told(p, "至少上阵1个武将");
+        }
+        using (var p = Start(Seed(s => { s.levelsaves[0].challengeTimes = 3; s.account.power = 2; })))
+        {
+            OpenLevel(p, 1, 1);
+            Assert.Contains("[color=#FF0000]0[/color]/3", p.Show());
+            p.Do("click " + Detail + "BattleBtn");
+            Told(p, "本关今日挑战次数已用完");
+            p.Do("click LevelDetailPanel/CloseBtn", "click ChooseLevelPanel/maplist/map3/levels/level11", "wait 1", "click " + Detail + "BattleBtn");
+            Told(p, "包子不足");
+        }
+        using (var p = Start(Seed()))
+        {
+            OpenLevel(p, 3, 11);
+            p.Do("click " + Detail + "BattleBtn", "wait 1");
+            Assert.NotNull(p.game.Find("BattlePreviewPanel/enemy1"));
+            p.Do("click BattlePreviewPanel/FightBtn", "wait 1");
+            Assert.Null(p.game.Find("BattlePreviewPanel"));
+            Assert.Null(p.game.Find("LevelDetailPanel"));
+        }
+    }
+
+    [Fact]
+    public void MopUpNeedsPaymentOrAFreeOneThreeStarsTriesAndStamina()
+    {
+        if (!Ready("LevelDetailPanel")) return;
+        using (var p = Start(Seed()))
+        {
+            OpenLevel(p, 1, 5);
+            p.Do("click " + Detail + "MopUpBtn");
+            Told(p, "充值任意金额开启扫荡功能");
+            Assert.Equal(3, GameManager.savedata.GetLevelSave(5).star);
+            Assert.Equal(0, GameManager.savedata.GetLevelSave(5).challengeTimes);
+        }
+        using (var p = Start(Seed(s => { s.account.freemopupcount = 1; s.account.power = 15; s.levelsaves[9].star = 2; })))
+        {
+            OpenLevel(p, 2, 10);
+            p.Do("click " + Detail + "MopUpBtn");
+            Told(p, "未达成三星");
+            p.Do("click LevelDetailPanel/CloseBtn", "click ChooseLevelPanel/PrevBtn", "click ChooseLevelPanel/maplist/map1/levels/level5", "wait 1");
+            p.Do("click " + Detail + "MopUpBtn", "wait 1");
+            Assert.NotNull(p.game.Find("MopUpPanel/rewardList"));
+            Assert.Equal(0, GameManager.savedata.account.freemopupcount);
+            Assert.Equal(5, GameManager.savedata.account.power);
+            Assert.Equal(1, GameManager.savedata.GetLevelSave(5).challengeTimes);
+            p.Do("click MopUpPanel/SureBtn", "click " + Detail + "MopUpBtn");
+            Told(p, "充值任意金额开启扫荡功能");
+        }
+        using (var p = Start(Seed(s => { s.account.freemopupcount = 2; s.account.power = 5; })))
+        {
+            OpenLevel(p, 1, 5);
+            p.Do("click " + Detail + "MopUpBtn");
+            Told(p, "包子不足");
+            Assert.Equal(2, GameManager.savedata.account.freemopupcount);
+        }
+        using (var p = Start(Seed(s => { s.account.freemopupcount = 2; s.levelsaves[4].challengeTimes = 3; })))
+        {
+            OpenLevel(p, 1, 5);
+            p.Do("click " + Detail + "MopUpBtn");
+            Told(p, "今日关卡挑战次数用完");
+        }
+    }
+
+    [Fact]
+    public void DailyLevelsShareTheirChapterTries()
+    {
+        if (!Ready("LevelDetailPanel")) return;
+        using (var p = Start(Seed(s => { s.mapscenesaves.Add(new MapSceneSave { id = 101, challengeTimes = 1 }); })))
+        {
+            p.Do("click MainMenu/DailyBtn", "wait 1");
+            Assert.Equal("2/3", p.game.Find("ChooseDailyPanel/dailylist/daily101/times").text);
+            p.Do("click ChooseDailyPanel/dailylist/daily101", "wait 1", "click DailyLevelDetailPanel/levellist/level1002");
+            Told(p, "请先通关上一难度");
+            p.Do("click DailyLevelDetailPanel/levellist/level1001", "wait 1", "click " + Detail + "BattleBtn", "wait 1");
+            Assert.NotNull(p.game.Find("BattlePreviewPanel"));
+        }
+        using (var p = Start(Seed(s => { s.mapscenesaves.Add(new MapSceneSave { id = 101, challengeTimes = 3 }); })))
+        {
+            p.Do("click MainMenu/DailyBtn", "wait 1", "click ChooseDailyPanel/dailylist/daily101", "wait 1",
+                "click DailyLevelDetailPanel/levellist/level1001", "wait 1", "click " + Detail + "BattleBtn");
+            Told(p, "本关今日挑战次数已用完");
+        }
+    }
+
+    [Fact]
+    public void ArenaNeedsATeamFindsAnOpponentAndShowsRanksAndShop()
+    {
+        if (!Ready("ArenaPanel")) return;
+        using (var p = Start(Seed(s => { s.account.teamlist = new System.Collections.Generic.List<int> { 0, 0, 0, 0, 0, 0 }; })))
+        {
+            p.Do("click MainMenu/ArenaBtn", "wait 1", "click ArenaPanel/BattleBtn");
+            Told(p, "至少上阵1个武将");
+            p.Do("click ArenaPanel/RankBtn", "wait 1");
+            Assert.Contains("曹孟德", p.Show());
+            p.Do("click TopPanel/CloseBtn", "click ArenaPanel/RankShopBtn", "wait 1", "click RankShopPanel/goodslist/goods1");
+            Assert.Contains("元宝不足", p.Show());
+            Assert.Equal(60, GameManager.savedata.account.power);
+        }
+        using (var p = Start(Seed()))
+        {
+            p.Do("click MainMenu/ArenaBtn", "wait 1", "click ArenaPanel/BattleBtn", "wait 1");
+            Assert.NotNull(p.game.Find("ChooseEnemyPanel"));
+            p.Do("wait 6");
+            Assert.NotNull(p.game.Find("AIReadyPanel/enemy01"));
+        }
+    }
+
+    [Fact]
+    public void TeamSlotsLockAndHeroesOnAMissionStayOff()
+    {
+        if (!Ready("TeamPanel")) return;
+        var mission = new CountryMissionSave { id = 1, index = 1, state = 1 };
+        mission.heroIdList.Add(108);
+        using (var p = Start(Seed(s => { s.account.guide[1] = 0; s.countrymissionsaves.Add(mission); })))
+        {
+            p.Do("click MainMenu/btnList/TeamBtn", "wait 1", "click TeamPanel/slot1");
+            Told(p, "通关第");
+            p.Do("click TeamPanel/slot6", "wait 1", "click ChooseHeroPanel/herolist/hero108");
+            Told(p, "正在主公府派遣中");
+            Assert.Equal(0, GameManager.savedata.IsOnBattle(108));
+        }
+    }
+}
