@@ -67,7 +67,6 @@ public class BuildingLevelUpPanel : GPanelBase
         after = scaler.GetChild("after");
         buildingText = scaler.GetChild("buildingName");
 
-        closebtn.onClick.Add(onSure);
 
         List<TVBtnG> datas = new List<TVBtnG>();
 
