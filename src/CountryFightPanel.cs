@@ -228,7 +228,7 @@ public class CountryFightPanel : GPanelBase
 				city.tvIndex = MaxCityCount+i+1;
 
 				city.point = point;
-				city.centerpos = new Vector2 ((city.gcom.position.x + cityWidth / 2), (city.gcom.position.y + cityHeight / 2));
+				city.centerpos = new Vector2 ((city.gcom.position.x + specialcityWidth / 2), (city.gcom.position.y + specialcityHeight / 2));
 
 				city.visrect = getSpecialCityVisRect (city);
 				city.onchoose = () =>

@@ -743,7 +743,7 @@ public class CountryPanel : GPanelBase
                 {
                     InitCountryRole("soldier0" + UnityEngine.Random.Range(1, 6), new Vector3(210, 510, 0), new Vector3(100, 100, 100), 0, CountryRoleType.SOLDIERATTACK);
                     // Picks soldier06 to soldier10 for the opposing figure.
-                    InitCountryRole("soldier0" + UnityEngine.Random.Range(6, 11), new Vector3(120, 500, 0), new Vector3(100, 100, 100), 0, CountryRoleType.SOLDIERBAD);
+                    InitCountryRole("soldier" + UnityEngine.Random.Range(6, 11).ToString("00"), new Vector3(120, 500, 0), new Vector3(100, 100, 100), 0, CountryRoleType.SOLDIERBAD);
                     int index = UnityEngine.Random.Range(0, countryNotInMission.Count);
                     CountryRole role = InitCountryRole("hero0" + countryNotInMission[index], new Vector3(210, 485, 0), new Vector3(65, 65, 65), countryNotInMission[index], CountryRoleType.HEROATTACK);
                     role.skeleton.skeleton.flipX = true;

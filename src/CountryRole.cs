@@ -66,8 +66,8 @@ public class CountryRole {
 			// When the timer expires there is a 30% chance to pick a new point in -200..200; a
 			// point within 50 units of the current x is dropped, so the figure stays put.
 			if(counting>=targetcounting){
+				counting=0;
 				if(UnityEngine.Random.Range(0,100)<30){
-					counting=0;
 					Vector3 newpos=new Vector3(UnityEngine.Random.Range(-200,200),0,0);
 					if(Mathf.Abs(newpos.x-skeleton.transform.localPosition.x)>50){
 						targetpos=newpos;

@@ -332,7 +332,7 @@ public class MissionOverPanel : GPanelBase
         {
             countryexp.text = "经验+" + missioninfo.rewardExp;
         }else{
-            countryexp.text = "经验+" + missioninfo.rewardExp/10;
+            countryexp.text = "经验+" + missioninfo.failExp;
         }
         
         expbar.asProgress.value = (float)countrysave.exp / (float)countrysave.GetMineInfo().upExp * 100;
