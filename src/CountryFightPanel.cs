@@ -1086,7 +1086,7 @@ public class CountryFightPanel : GPanelBase
 		}
 		if (listall.Contains (lastSpecialIndex))
 			listall.Remove (lastSpecialIndex);
-		for (int i = 0; i < listall.Count; i++) {
+		for (int i = listall.Count - 1; i >= 0; i--) {
 			if (GameManager.savedata.GetSpecialTypeCount (listall [i]) >= 2&&listall.Contains(listall[i])) {
 				listall.Remove (listall [i]);
 			}

@@ -61,7 +61,7 @@ public class MissionPanel : GPanelBase
 
 
 
-        // The slots form one row with one column per slot.
+        // The slots form one column, one row per slot.
         control.refreshButtonsTable(icontvbtnList, icontvbtnList.Count, 1, icontvbtnList.Count);
 
         control.onPanelBack = () =>
