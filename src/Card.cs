@@ -1,55 +1,47 @@
+using System;
 using FairyGUI;
 
 /// <summary>
-/// The flip of a lucky-draw card: its back ("pai") or its face ("face") shows; a flip turns it over
-/// in two half turns and then calls back with the side now up (true for the face).
+/// LuckBox's flippable card: the back ("pai") and the face ("face") of the component. A flip
+/// squeezes the card to nothing, swaps the sides and opens it again.
 /// </summary>
-public class Card
-{
-    GComponent gcom;
-    GObject face;
-    GObject back;
-    bool opened;
+public class Card {
 
-    public void Init(GComponent c)
-    {
+    public bool isOpen;
+    GComponent gcom;
+    const float flipTime = 0.3f;
+
+    public void Init(GComponent c) {
         gcom = c;
-        face = c.GetChild("face");
-        back = c.GetChild("pai");
         SetOpen(false);
     }
 
-    /// <summary>Turns around its centre, as a card seen in perspective.</summary>
-    public void SetPerspective()
-    {
+    /// <summary>The card turns about its middle.</summary>
+    public void SetPerspective() {
         gcom.SetPivot(0.5f, 0.5f);
     }
 
-    public void SetOpen(bool open)
-    {
-        opened = open;
-        face.visible = open;
-        back.visible = !open;
+    public void SetOpen(bool open) {
+        isOpen = open;
+        gcom.GetChild("face").visible = open;
+        gcom.GetChild("pai").visible = !open;
         gcom.scaleX = 1;
     }
 
-    public void Turn()
-    {
-        DoOpen(!opened, null);
+    public void Turn() {
+        DoOpen(!isOpen, null);
     }
 
-    /// <summary>The card narrows to its edge, the other side comes up, and it widens again.</summary>
-    public void DoOpen(bool open, System.Action<bool> act)
-    {
-        GTween.To(1, 0, 0.15f).SetTarget(gcom).OnUpdate((GTweener t) => { gcom.scaleX = t.value.x; }).OnComplete(() =>
-        {
+    /// <summary>Flips to the side asked for, then calls act(open); a card already on that side calls it at once.</summary>
+    public void DoOpen(bool open, Action<bool> act) {
+        if (open == isOpen) {
+            if (act != null) act(open);
+            return;
+        }
+        GTween.To(1, 0, flipTime / 2).SetTarget(gcom).OnUpdate((GTweener t) => gcom.scaleX = t.value).OnComplete(delegate () {
             SetOpen(open);
-            GTween.To(0, 1, 0.15f).SetTarget(gcom).OnUpdate((GTweener t) => { gcom.scaleX = t.value.x; }).OnComplete(() =>
-            {
-                if (act != null)
-                {
-                    act(open);
-                }
+            GTween.To(0, 1, flipTime / 2).SetTarget(gcom).OnUpdate((GTweener t) => gcom.scaleX = t.value).OnComplete(delegate () {
+                if (act != null) act(open);
             });
         });
     }
