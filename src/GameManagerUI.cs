@@ -1,11 +1,21 @@
 using System.Collections.Generic;
+using FairyGUI;
 
 /// <summary>
 /// GameManager's members that need parts of the game not compiling yet: the hero lists of the choose
-/// screens (Comparers), the start of the guides and the release type (GameConfig).
+/// screens (Comparers), the start of the guides and the release type (GameConfig), and the start.
 /// </summary>
 public partial class GameManager {
     public GameType gameType = GameType.Normal;
+
+    // The start: the shared packages, the payment SDK, then the test gate in front of StartPanel.
+    void Start()
+    {
+        UIPackage.AddPackage("ui/Lib");
+        UIPackage.AddPackage("ui/start");
+        GSDKpay.GetInstance().Init();
+        TestLoginPanel.GetInstance().Show(true);
+    }
 
     /// <summary>Owned heroes to choose from for type, of country (All for any), in that list's order.</summary>
     public List<HeroSave> GetMyHeroList(ChooseHeroType type, Country country)

@@ -194,7 +194,7 @@ public class MainMenu : GPanelBase
 		this.taskbtn.onClick.Add(new EventCallback0(this.TaskBtn));
 		this.bagbtn.onClick.Add(new EventCallback0(this.BagBtn));
 		this.specialHerobtn.onClick.Add(new EventCallback0(this.SpecialHeroBtn));
-		if (GameManager.GetInstance().gameType != GameType.NormalPlay)
+		if (GameManager.GetInstance().gameType != GameType.Normal)
 		{
 			testBtn.onClick.Add(new EventCallback0(this.TestBtn));
 		}
@@ -222,7 +222,7 @@ public class MainMenu : GPanelBase
 		this.btns.Add(UIManager.GetInstance().AddTvBtnG(this.dailybtn));
 		this.btns.Add(UIManager.GetInstance().AddTvBtnG(this.dailybtn));
 		this.btns.Add(UIManager.GetInstance().AddTvBtnG(this.dailybtn));
-		if (GameManager.GetInstance().gameType != GameType.NormalPlay)
+		if (GameManager.GetInstance().gameType != GameType.Normal)
 		{
 			this.btns.Add(UIManager.GetInstance().AddTvBtnG(testBtn));
 			UIManager.GetInstance().AddTvBtnG(testBtn).noAniFlag = true;
@@ -725,8 +725,8 @@ public class MainMenu : GPanelBase
 		// Step 3 is the last step.
 		if (specialHeroSave.lv % 10 == 0 && specialHeroSave.lv / 10 + 1 > specialHeroSave.step)
 		{
-			int materialID = GameManager.localdata.specialherolist[0].GetMaterialID(specialHeroSave.step);
-			int materialNum = GameManager.localdata.specialherolist[0].GetMaterialNum(specialHeroSave.step);
+			int materialID = GameManager.localdata.specialherolist[specialHeroId - 1].GetMaterialID(specialHeroSave.step);
+			int materialNum = GameManager.localdata.specialherolist[specialHeroId - 1].GetMaterialNum(specialHeroSave.step);
 			MaterialInfo materialById = GameManager.localdata.GetMaterialById(materialID);
 			int ownedCount = 0;
 			if (GameManager.savedata.GetMaterialSave(materialID) != null)

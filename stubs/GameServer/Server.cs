@@ -35,8 +35,12 @@ namespace GameServer
             HttpListenerContext ctx;
             try { ctx = listener.EndGetContext(ar); } catch (Exception) { return; }
             listener.BeginGetContext(OnRequest, null);
+            var q = ctx.Request.QueryString;
+            if (ctx.Request.HasEntityBody)
+                using (var reader = new System.IO.StreamReader(ctx.Request.InputStream, Encoding.UTF8))
+                    q.Add(System.Web.HttpUtility.ParseQueryString(reader.ReadToEnd()));
             string body;
-            lock (tables) body = Answer(ctx.Request.Url.AbsolutePath.Trim('/'), ctx.Request.QueryString);
+            lock (tables) body = Answer(ctx.Request.Url.AbsolutePath.Trim('/'), q);
             byte[] bytes = Encoding.UTF8.GetBytes(body);
             ctx.Response.ContentType = "application/json";
             ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -70,6 +74,21 @@ namespace GameServer
                         string id = (nextAccountId++).ToString();
                         Table("account").Add(new Dictionary<string, string> { { "AccountName", name }, { "AccountID", id } });
                         return JsonSerializer.Serialize(new { status = 1, data = new { accountID = id } });
+                    }
+                case "save/create":
+                    {
+                        // A cloud save account for the game's account; ServerSaveData sends the save only for a paying player.
+                        var save = new Dictionary<string, string> { { "AccountID", q["AccountID"] ?? "" }, { "saveaccount", "S" + nextAccountId }, { "saveid", (nextAccountId++).ToString() }, { "data", "" } };
+                        Table("save").Add(save);
+                        return JsonSerializer.Serialize(new { status = 0, saveaccount = save["saveaccount"], saveid = int.Parse(save["saveid"]) });
+                    }
+                case "save/upload":
+                case "save/download":
+                    {
+                        var save = Table("save").Find(r => r["saveaccount"] == q["saveaccount"] && r["saveid"] == q["saveid"]);
+                        if (save == null || (path == "save/download" && save["data"] == "")) return JsonSerializer.Serialize(new { status = -1 });
+                        if (path == "save/upload") save["data"] = q["data"] ?? "";
+                        return JsonSerializer.Serialize(new { status = 0, data = save["data"] });
                     }
                 default:
                     return JsonSerializer.Serialize(new { status = -1 });
