@@ -228,7 +228,7 @@ public class CountryFightPanel : GPanelBase
 				city.tvIndex = MaxCityCount+i+1;
 
 				city.point = point;
-				city.centerpos = new Vector2 ((city.gcom.position.x + cityWidth / 2), (city.gcom.position.y + cityHeight / 2));
+				city.centerpos = new Vector2 ((city.gcom.position.x + specialcityWidth / 2), (city.gcom.position.y + specialcityHeight / 2));
 
 				city.visrect = getSpecialCityVisRect (city);
 				city.onchoose = () =>
@@ -1086,7 +1086,7 @@ public class CountryFightPanel : GPanelBase
 		}
 		if (listall.Contains (lastSpecialIndex))
 			listall.Remove (lastSpecialIndex);
-		for (int i = 0; i < listall.Count; i++) {
+		for (int i = listall.Count - 1; i >= 0; i--) {
 			if (GameManager.savedata.GetSpecialTypeCount (listall [i]) >= 2&&listall.Contains(listall[i])) {
 				listall.Remove (listall [i]);
 			}
