@@ -74,7 +74,7 @@ public class CampaignTests
             p.Do("click LevelDetailPanel/CloseBtn", "click ChooseLevelPanel/maplist/map3/levels/level11", "wait 1", "click " + Detail + "BattleBtn");
             Told(p, "包子不足");
         }
-        using (var p = Start(Seed()))
+        using (var p = Start(Seed(s => { s.herolist.ForEach(h => h.lv = 60); s.account.teamlist[1] = 108; })))
         {
             OpenLevel(p, 3, 11);
             p.Do("click " + Detail + "BattleBtn", "wait 1");
@@ -82,6 +82,9 @@ public class CampaignTests
             p.Do("click BattlePreviewPanel/FightBtn", "wait 1");
             Assert.Null(p.game.Find("BattlePreviewPanel"));
             Assert.Null(p.game.Find("LevelDetailPanel"));
+            p.Do("wait 90");
+            Assert.True(GameManager.savedata.GetLevelSave(11).star > 0);
+            Assert.Equal(12, GameManager.savedata.NewLevelID);
         }
     }
 
