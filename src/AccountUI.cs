@@ -10,7 +10,9 @@ public class AccountUI : GPanelBase {
         gcom.GetChild("coin").text = GameManager.savedata.account.coin.ToString();
         gcom.GetChild("diamond").text = GameManager.savedata.account.diamond.ToString();
         gcom.GetChild("power").text = GameManager.savedata.account.power.ToString();
-        Refresh(GameManager.GetInstance().GetTeamBest().icon, GameManager.savedata.account.nickname, GameManager.GetInstance().GetFightPower());
+        // An empty team (every hero taken off) has no best hero to show.
+        HeroInfo best = GameManager.GetInstance().GetTeamBest();
+        Refresh(best == null ? string.Empty : best.icon, GameManager.savedata.account.nickname, GameManager.GetInstance().GetFightPower());
     }
 
     public void Refresh(string icon, string name, int fightpower) {
