@@ -21,6 +21,7 @@ public class CampaignTests
         s.herolist.Add(new HeroSave(108, 10, 1));
         s.account.guide = new int[] { 6, 2, 3, 1, 1, 1, 1, 1, 1, 1 };
         s.account.nickname = "曹孟德";
+        s.account.logindate = DateTime.Now.ToString();
         s.NewLevelID = 11;
         for (int i = 1; i <= 10; i++) s.levelsaves.Add(new LevelSave { id = i, star = 3 });
         if (edit != null) edit(s);
@@ -71,8 +72,8 @@ public class CampaignTests
             Assert.Contains("[color=#FF0000]0[/color]/3", p.Show());
             p.Do("click " + Detail + "BattleBtn");
             Told(p, "本关今日挑战次数已用完");
-            p.Do("click LevelDetailPanel/CloseBtn", "click ChooseLevelPanel/maplist/map3/levels/level11", "wait 1", "click " + Detail + "BattleBtn");
-            Told(p, "包子不足");
+            p.Do("click LevelDetailPanel/CloseBtn", "click ChooseLevelPanel/NextBtn", "click ChooseLevelPanel/NextBtn", "click ChooseLevelPanel/maplist/map3/levels/level11", "wait 1", "click " + Detail + "BattleBtn");
+            Assert.NotNull(p.game.Find("PowerQuickGetPanel/scaler/shopBtn"));
         }
         using (var p = Start(Seed(s => { s.herolist.ForEach(h => h.lv = 60); s.account.teamlist[1] = 108; })))
         {
@@ -118,7 +119,7 @@ public class CampaignTests
         {
             OpenLevel(p, 1, 5);
             p.Do("click " + Detail + "MopUpBtn");
-            Told(p, "包子不足");
+            Assert.NotNull(p.game.Find("PowerQuickGetPanel/scaler/shopBtn"));
             Assert.Equal(2, GameManager.savedata.account.freemopupcount);
         }
         using (var p = Start(Seed(s => { s.account.freemopupcount = 2; s.levelsaves[4].challengeTimes = 3; })))
@@ -183,7 +184,8 @@ public class CampaignTests
         {
             p.Do("click MainMenu/btnList/TeamBtn", "wait 1", "click TeamPanel/slot1");
             Told(p, "通关第");
-            p.Do("click TeamPanel/slot6", "wait 1", "click ChooseHeroPanel/herolist/hero108");
+            // the picker lists 402 (on the team) then 108 (on a mission)
+            p.Do("click TeamPanel/slot6", "wait 1", "key RightArrow", "key Return");
             Told(p, "正在主公府派遣中");
             Assert.Equal(0, GameManager.savedata.IsOnBattle(108));
         }
