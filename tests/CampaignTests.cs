@@ -189,5 +189,19 @@ public class CampaignTests
             Told(p, "正在主公府派遣中");
             Assert.Equal(0, GameManager.savedata.IsOnBattle(108));
         }
+        using (var p = Start(Seed(s => { s.herolist[0].lv = 30; s.herolist.RemoveAt(1); s.herolist.Add(new HeroSave(604, 20, 1)); })))
+        {
+            p.Do("click MainMenu/btnList/TeamBtn", "wait 1", "click TeamPanel/slot6", "wait 1");
+            for (int i = 0; i < 3 && p.game.Find("ChooseHeroPanel/teamdetail/name").text != "吕布"; i++) p.Do("key RightArrow");
+            p.Do("key Return", "wait 0.1");
+            Assert.Equal(604, GameManager.savedata.account.teamlist[1]);
+            Assert.NotNull(p.game.Find("PowerChangePanel"));
+            // 604 at level 20 may rise 5 levels (not past the team's best, 30) for half the training price
+            Assert.Equal("Lv25", p.game.Find("StrongPanel/newlv").text);
+            Assert.Equal("20", p.game.Find("StrongPanel/price").text);
+            p.Do("click StrongPanel/SureBtn");
+            Assert.Contains("元宝不足", p.Show());
+            Assert.Equal(20, GameManager.savedata.GetHeroSave(604).lv);
+        }
     }
 }
