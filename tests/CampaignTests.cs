@@ -165,12 +165,27 @@ public class CampaignTests
             Assert.Contains("元宝不足", p.Show());
             Assert.Equal(60, GameManager.savedata.account.power);
         }
-        using (var p = Start(Seed()))
+        using (var p = Start(Seed(s => { s.account.rank = 2; })))
         {
-            p.Do("click MainMenu/ArenaBtn", "wait 1", "click ArenaPanel/BattleBtn", "wait 1");
+            p.Do("click MainMenu/ArenaBtn", "wait 1");
+            // reaching rank 2 grants its box at once
+            Assert.NotNull(p.game.Find("BoxPanel/BoxBtn"));
+            Assert.Equal(20, GameManager.savedata.account.diamond);
+            Assert.Equal(2, GameManager.savedata.account.highestRank);
+            p.Do("click BoxPanel/BoxBtn", "wait 3");
+            Assert.Equal(1, p.game.Find("BoxPanel").asCom.GetController("c2").selectedIndex);
+        }
+        using (var p = Start(Seed(s => { s.herolist.ForEach(h => h.lv = 60); s.account.teamlist[1] = 108; })))
+        {
+            p.Do("click MainMenu/ArenaBtn", "wait 1", "click ArenaPanel/DescriptionBtn");
+            Assert.NotNull(p.game.Find("RankNotePanel/scaler/des/level7"));
+            p.Do("click RankNotePanel/CloseBtn", "click ArenaPanel/BattleBtn", "wait 1");
             Assert.NotNull(p.game.Find("ChooseEnemyPanel"));
             p.Do("wait 6");
             Assert.NotNull(p.game.Find("AIReadyPanel/enemy01"));
+            p.Do("wait 100");
+            Assert.Equal(1, GameManager.savedata.account.rankstar);
+            Assert.NotNull(p.game.Find("AIWinPanel"));
         }
     }
 
