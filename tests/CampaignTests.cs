@@ -7,8 +7,20 @@ using Xunit;
 /// Ready is false and they return at once.
 /// </summary>
 [Collection("Engine")]
-public class CampaignTests
+public class CampaignTests : IDisposable
 {
+    /// <summary>Forgets the screens' singletons (as a new process would), so no screen, guide or back-type of one game opens in the next.</summary>
+    static void Forget()
+    {
+        foreach (var t in typeof(GPanelBase).Assembly.GetTypes())
+        {
+            var f = t.GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            if (f != null && typeof(GPanelBase).IsAssignableFrom(t)) f.SetValue(null, null);
+        }
+    }
+
+    public void Dispose() { Forget(); }
+
     static bool Ready(string panel) { return Type.GetType("MainMenu, Game") != null && Type.GetType(panel + ", Game") != null; }
 
     const string Detail = "LevelDetailPanel/scaler/details/";
@@ -30,6 +42,7 @@ public class CampaignTests
 
     static Play Start(string save)
     {
+        Forget();
         UIControlG.controlList.Clear();
         UIControlG.NowShowControlUITV = null;
         UIControlG.CanResponseKeyControlUITV = true;
