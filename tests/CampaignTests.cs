@@ -96,9 +96,14 @@ public class CampaignTests : IDisposable
             p.Do("click BattlePreviewPanel/FightBtn", "wait 1");
             Assert.Null(p.game.Find("BattlePreviewPanel"));
             Assert.Null(p.game.Find("LevelDetailPanel"));
+            // speed-up stays locked without a payment
+            p.Do("click BattlePanel/SpeedBtn");
+            Assert.Contains("充值任意金额开启加速功能", p.Show());
             p.Do("wait 90");
             Assert.True(GameManager.savedata.GetLevelSave(11).star > 0);
             Assert.Equal(12, GameManager.savedata.NewLevelID);
+            p.Do("click BattleWinPanel/NextBtn", "wait 5");
+            Assert.Equal(0, p.game.Find("ChooseLevelPanel/maplist/map3/levels/level12").asCom.GetController("lock").selectedIndex);
         }
     }
 
