@@ -152,14 +152,17 @@ public class CampaignTests : IDisposable
     public void DailyLevelsShareTheirChapterTries()
     {
         if (!Ready("LevelDetailPanel")) return;
-        using (var p = Start(Seed(s => { s.mapscenesaves.Add(new MapSceneSave { id = 101, challengeTimes = 1 }); })))
+        using (var p = Start(Seed(s => { s.mapscenesaves.Add(new MapSceneSave { id = 101, challengeTimes = 1 }); s.herolist.ForEach(h => h.lv = 60); s.account.teamlist[1] = 108; })))
         {
             p.Do("click MainMenu/DailyBtn", "wait 1");
             Assert.Equal("2/3", p.game.Find("ChooseDailyPanel/dailylist/daily101/times").text);
             p.Do("click ChooseDailyPanel/dailylist/daily101", "wait 1", "click DailyLevelDetailPanel/levellist/level1002");
             Told(p, "请先通关上一难度");
-            p.Do("click DailyLevelDetailPanel/levellist/level1001", "wait 1", "click " + Detail + "BattleBtn", "wait 1");
-            Assert.NotNull(p.game.Find("BattlePreviewPanel"));
+            p.Do("click DailyLevelDetailPanel/levellist/level1001", "wait 1", "click " + Detail + "BattleBtn", "wait 1", "click BattlePreviewPanel/FightBtn", "wait 90");
+            Assert.Equal(2, GameManager.savedata.GetMapSceneSave(101).challengeTimes);
+            Assert.True(GameManager.savedata.GetLevelSave(1001).star > 0);
+            p.Do("click BattleWinPanel/NextBtn", "wait 5");
+            Assert.Equal("1/3", p.game.Find("DailyLevelDetailPanel/challengeTimes").text);
         }
         using (var p = Start(Seed(s => { s.mapscenesaves.Add(new MapSceneSave { id = 101, challengeTimes = 3 }); })))
         {
