@@ -121,9 +121,13 @@ public class ChooseLevelPanel : GPanelBase
         {
             UIManager.GetInstance().Notice("宝箱已领取！");
         }
-        else if (state == 0)
+        else if (mapPageList[pageindex].stars < needStar[box - 1])
         {
             UIManager.GetInstance().Notice("集齐" + needStar[box - 1] + "颗星可领取！");
+        }
+        else if (state == 0)
+        {
+            UIManager.GetInstance().Notice("请先领取上一个宝箱！");
         }
         else
         {

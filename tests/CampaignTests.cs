@@ -108,6 +108,23 @@ public class CampaignTests : IDisposable
     }
 
     [Fact]
+    public void ChapterBoxesOpenInTurnAtTheirStars()
+    {
+        if (!Ready("LevelDetailPanel")) return;
+        using (var p = Start(Seed(s => { for (int i = 7; i < 10; i++) s.levelsaves[i].star = 0; })))
+        {
+            p.Do("click MainMenu/BattleBtn", "wait 1", "click ChooseLevelPanel/PrevBtn", "click ChooseLevelPanel/box3");
+            Assert.Contains("集齐9颗星可领取", p.Show());
+            p.Do("wait 3", "click ChooseLevelPanel/box2");
+            Assert.Contains("请先领取上一个宝箱", p.Show());
+            int coin = GameManager.savedata.account.coin;
+            p.Do("wait 3", "click ChooseLevelPanel/box1", "click BoxPanel/BoxBtn", "wait 3");
+            Assert.Equal(coin + 400, GameManager.savedata.account.coin);
+            Assert.Equal(2, GameManager.savedata.GetMapSceneSave(2).crewardstat.BoxRewardStat);
+        }
+    }
+
+    [Fact]
     public void MopUpNeedsPaymentOrAFreeOneThreeStarsTriesAndStamina()
     {
         if (!Ready("LevelDetailPanel")) return;
