@@ -270,9 +270,8 @@ public class BagPanel : GPanelBase
         // backID indexes equipItemList, which is filled only while the equip tab is built, so the
         // equip list must already be populated here.
         equipItemList[backID].onClick();
-        // Levels 1 to 10 map to material slot 0, 11 to 20 to slot 1, and so on; e.g. lv 23 gives
-        // (23-1)/10 = 2.
-        QuickGetPanel.GetInstance().Refresh(GameManager.localdata.GetMaterialById(equipItemList[backID].equipsave.GetInfo().meterialID[(equipItemList[backID].equipsave.lv - 1) / 10]));
+        // The material of the next level, as EquipPanel and HeroPanel pick it: lv 23 gives slot 2.
+        QuickGetPanel.GetInstance().Refresh(GameManager.localdata.GetMaterialById(equipItemList[backID].equipsave.GetInfo().meterialID[equipItemList[backID].equipsave.lv / 10]));
         QuickGetPanel.GetInstance().OpenByBackType();
     }
     /// <summary>
@@ -298,7 +297,7 @@ public class BagPanel : GPanelBase
     /// </summary>
     void ClearPieceRedPoint()
     {
-        if (PagIndex != 4)
+        if (PagIndex != 5)
         {
             List<EquipPieceSave> tempList = new List<EquipPieceSave>();
             for (int i = 0; i < GameManager.savedata.equippiecesaves.Count; i++)
@@ -314,7 +313,7 @@ public class BagPanel : GPanelBase
             }
            
         }
-        if (PagIndex != 3)
+        if (PagIndex != 4)
         {
             List<HeroPieceSave> tempList = new List<HeroPieceSave>();
             for (int i = 0; i < GameManager.savedata.heropiecesaves.Count; i++)

@@ -553,7 +553,7 @@ public class HeroPanel : GPanelBase
         this.SetControllerState("c4", 1);
         // When coming back from equipment, the equip tab is set straight to its raised offset
         // without tweening, and focus goes directly into the equip list.
-        outObjList[0].position = new Vector3(outObjList[0].position.x, -10f, outObjList[0].position.z);
+        outObjList[0].position = new Vector3(outObjList[0].position.x, -15f, outObjList[0].position.z);
         this.outcontrol.showChooseBtn(false);
         this.outlist[0].asCom.GetChild("control").asCom.GetController("c1").selectedIndex = 1;
         UIControlG.GetInstance().changeTopUI(this.equipcontrol.gameObject);

@@ -260,6 +260,8 @@ public class PubPanel : GPanelBase
                     hinfo = GameManager.savedata.PubHeroByQuality(Quality.Purple, SoldierType.All);
                 }
             }
+            // One of the two qualities may be all collected: the other one is drawn.
+            hinfo = hinfo ?? GameManager.savedata.PubHeroByQuality(Quality.Orange, SoldierType.All) ?? GameManager.savedata.PubHeroByQuality(Quality.Purple, SoldierType.All);
             #region 把随机出来的除外 各取碎片保底
             int herocode = hinfo.id;
             // Removes the rolled hero from the shard pools so shards never duplicate it; the index
