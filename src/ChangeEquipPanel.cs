@@ -44,7 +44,7 @@ public class ChangeEquipPanel : GPanelBase
         {
             EquipItem item = new EquipItem();
             item.Index = i + 1;
-            item.Init(list.AddChild(UIPackage.CreateObject("Lib", "EquipItem")).asCom);
+            item.Init(list.AddChild(UIPackage.CreateObject("main", "EquipItem")).asCom);
             item.Refresh(equiplist[i]);
             item.onclick = () => Wear(item.equipsave);
             equipitemlist.Add(item);
