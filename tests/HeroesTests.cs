@@ -1,0 +1,185 @@
+using System;
+using Xunit;
+
+/// <summary>
+/// Jobs 9-15 through the host: heroes, bag, pub, treasure, training, special heroes, encyclopedia.
+/// They run once the main menu and these panels are in the build; until then Ready is false.
+/// </summary>
+[Collection("Engine")]
+public class HeroesTests
+{
+    static readonly bool Ready = Type.GetType("MainMenu, Game") != null && Type.GetType("HeroPanel, Game") != null;
+
+    /// <summary>A player past the guides with heroes 402 and 108 and the given money.</summary>
+    static SaveData Save(int coin, int diamond)
+    {
+        var s = new SaveData();
+        s.herolist.Add(new HeroSave(402, 1, 1));
+        s.herolist.Add(new HeroSave(108, 1, 1));
+        s.account.teamlist[0] = 402;
+        s.account.guide[0] = 6;
+        s.account.guide[1] = 2;
+        s.account.guide[2] = 3;
+        s.account.nickname = "曹孟德";
+        s.account.coin = coin;
+        s.account.diamond = diamond;
+        return s;
+    }
+
+    static Play Start(SaveData s, params string[] commands)
+    {
+        UIControlG.controlList.Clear();
+        UIControlG.NowShowControlUITV = null;
+        UIControlG.CanResponseKeyControlUITV = true;
+        UIControlG.IsOnGuideControl = false;
+        var p = new Play(LitJson.JsonMapper.ToJson(s));
+        p.Do("type TestLoginPanel/input/title 335566", "click TestLoginPanel/SureBtn", "wait 1");
+        p.Do(commands);
+        p.Do("wait 1");
+        return p;
+    }
+
+    static SaveData Saved { get { return GameManager.savedata; } }
+
+    [Fact]
+    public void HeroesFixedEquipmentChecksAndNoWeaponToWear()
+    {
+        if (!Ready) return;
+        var s = Save(0, 0);
+        s.herolist[0].fixedequiplvlist[0] = 50;
+        using (var p = Start(s, "click MainMenu/btnList/HeroBtn"))
+        {
+            Assert.Contains("HeroPanel", p.Show());
+            p.Do("click HeroPanel/out/equip/fixedequiplist/f1", "wait 0.5", "click FixedEquipPanel/button");
+            Assert.Contains("已升至满级", p.Show());
+            p.Do("click NoticePanel/notice/YesBtn");
+            Saved.GetHeroSave(402).fixedequiplvlist[0] = 10;
+            p.Do("click FixedEquipPanel/button");
+            Assert.Contains("材料不足", p.Show());
+            Saved.GetHeroSave(402).fixedequiplvlist[0] = 1;
+            p.Do("wait 3", "click FixedEquipPanel/button");
+            Assert.Contains("铜钱不足", p.Show());
+            Assert.Equal(1, Saved.GetHeroSave(402).fixedequiplvlist[0]);
+            p.Do("wait 3", "click FixedEquipPanel/CloseBtn", "click HeroPanel/out/equip/equip");
+            Assert.Contains("没有可穿戴的神兵", p.Show());
+        }
+    }
+
+    [Fact]
+    public void HeroesWearAWeaponAndLevelIt()
+    {
+        if (!Ready) return;
+        var s = Save(0, 0);
+        s.equiplist.Add(new EquipSave { id = 31 });
+        s.materialsaves.Add(new MaterialSave { id = 1, count = 1 });
+        using (var p = Start(s, "click MainMenu/btnList/HeroBtn", "click HeroPanel/out/equip/equip", "wait 0.5",
+            "click ChangeEquipPanel/itemList/EquipItem"))
+        {
+            Assert.Equal(402, Saved.GetEquipSave(31).host);
+            p.Do("click HeroPanel/out/equip/equip", "click DirChoosePanel/Right", "click EquipPanel/upBtn");
+            Assert.Equal(2, Saved.GetEquipSave(31).lv);
+            p.Do("click EquipPanel/upBtn");
+            Assert.Contains("材料不足", p.Show());
+            Saved.GetEquipSave(31).lv = 50;
+            p.Do("wait 3", "click EquipPanel/upBtn");
+            Assert.Contains("已达最高等级", p.Show());
+        }
+    }
+
+    [Fact]
+    public void BagOpensAChest()
+    {
+        if (!Ready) return;
+        var s = Save(0, 0);
+        s.chestsaves.Add(new ChestSave { id = 1, count = 2 });
+        using (var p = Start(s, "click MainMenu/btnList/BagBtn", "click BagPanel/scaler/chestBtn",
+            "click BagPanel/scaler/itemList/EquipItem", "click BagDetailPanel/useBtn", "wait 1"))
+        {
+            Assert.Equal(1, Saved.chestsaves[0].count);
+            Assert.True(Saved.account.coin >= 100);
+        }
+    }
+
+    [Fact]
+    public void PubChecksMoneyAndCollectedHeroes()
+    {
+        if (!Ready) return;
+        var s = Save(0, 100);
+        foreach (HeroInfo h in new LocalData().herolist)
+        {
+            if (h.quality == Quality.Blue && s.GetHeroSave(h.id) == null) s.herolist.Add(new HeroSave(h.id, 1, 1));
+        }
+        using (var p = Start(s, "click MainMenu/PubBtn", "click PubPanel/coinBtn"))
+        {
+            Assert.Contains("已集齐所有蓝将", p.Show());
+            p.Do("click NoticePanel/notice/YesBtn", "click PubPanel/diamondBigBtn");
+            Assert.Contains("元宝不足", p.Show());
+            p.Do("wait 3", "click PubPanel/diamondBtn", "wait 0.5");
+            Assert.Equal(0, Saved.account.diamond);
+            Assert.Contains("ShowPubPanel", p.Show());
+        }
+    }
+
+    [Fact]
+    public void TreasureDrawsAWeapon()
+    {
+        if (!Ready) return;
+        using (var p = Start(Save(0, 100), "click MainMenu/TreasureBtn", "click TreasurePanel/diamondBtn", "wait 0.5"))
+        {
+            Assert.Single(Saved.equiplist);
+            Assert.Equal(0, Saved.account.diamond);
+            p.Do("click ShowPubPanel/okBtn", "click TreasurePanel/diamondBtn");
+            Assert.Contains("元宝不足", p.Show());
+        }
+    }
+
+    [Fact]
+    public void TrainingChecksHeroesAndDiamonds()
+    {
+        if (!Ready) return;
+        var s = Save(0, 0);
+        foreach (HeroSave h in s.herolist) h.lv = 100;
+        s.trainsaves.Add(new TrainSave { id = 1, traintime = "0" });
+        using (var p = Start(s, "click MainMenu/btnList/TrainBtn", "click TrainPanel/1/n14"))
+        {
+            Assert.Contains("没有其他武将可以训练", p.Show());
+        }
+        s.herolist[0].lv = 1;
+        s.trainsaves[0].heroid = 402;
+        s.trainsaves[0].targetlv = 20;
+        s.trainsaves[0].traintime = DateTime.Now.ToString();
+        using (var p = Start(s, "click MainMenu/btnList/TrainBtn", "click TrainPanel/1/n14", "click TrainDetailPanel/QuickBtn"))
+        {
+            Assert.Contains("元宝不足", p.Show());
+            Assert.Equal(1, Saved.GetHeroSave(402).lv);
+        }
+    }
+
+    [Fact]
+    public void SpecialHeroUnlockLevelAndStep()
+    {
+        if (!Ready) return;
+        var s = Save(1000, 200);
+        s.materialsaves.Add(new MaterialSave { id = 1, count = 5 });
+        using (var p = Start(s, "click MainMenu/btnList/SpecialHeroBtn", "click SpecialHeroPanel/special1"))
+        {
+            Assert.Equal(1, Saved.GetSpecialHeroSave(1).lv);
+            Assert.Equal(0, Saved.account.diamond);
+            p.Do("click SpecialHeroPanel/special1");
+            Assert.Equal(2, Saved.GetSpecialHeroSave(1).lv);
+            Saved.GetSpecialHeroSave(1).lv = 10;
+            p.Do("click SpecialHeroPanel/special1", "click SpecialHeroStepPanel/stepBtn");
+            Assert.Equal(2, Saved.GetSpecialHeroSave(1).step);
+        }
+    }
+
+    [Fact]
+    public void EncyclopediaShowsAHero()
+    {
+        if (!Ready) return;
+        using (var p = Start(Save(0, 0), "click MainMenu/btnList/DicBtn", "click DicPanel/dicContent/HeroList/HeroList/heroCard", "wait 0.5"))
+        {
+            Assert.Contains("DicDetailPanel", p.Show());
+        }
+    }
+}
