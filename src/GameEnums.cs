@@ -27,8 +27,8 @@ public enum TeamType { SELF, ENEMY }
 
 public enum DamageType { NORMAL, RECOVER }
 
-// Controller page "c1" of the battle state label is the value.
-public enum BattleStateType { }
+// Controller page "c1" of the battle state label is the value: a hero's skill is ready, a hero falls.
+public enum BattleStateType { SKILLREADY = 0, DEFEATED = 1 }
 
 public enum BackMainType
 {
