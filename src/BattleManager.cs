@@ -31,6 +31,8 @@ public partial class BattleManager : MonoBehaviour
     public int star;
     public List<Reward> rewardlist = new List<Reward>();
     public List<RewardProcess> prolist = new List<RewardProcess>();
+    // A won country fight's rewards (country experience first), set by the fight's caller before it starts.
+    public List<Reward> countryrewards = new List<Reward>();
     private bool running;
     private GameObject field;
 

@@ -141,7 +141,7 @@ public class BattlePanel : GPanelBase
         // "black".
         gcom.GetChild("timeover").sortingOrder = 497;
 
-        if(GameManager.GetInstance().gameType == GameType.SINGLE)
+        if(GameManager.GetInstance().gameType == GameType.All)
         {
             self.GetController("c1").selectedIndex = 2;
             enemy.GetController("c1").selectedIndex = 2;

@@ -59,7 +59,7 @@ public class PausePanel : GPanelBase
         // Quitting is saved as a loss before the result screen is chosen, and GiveUp runs last,
         // after that screen has opened.
         BattleManager.GetInstance().battleprogress = BattleProgress.LOSE;
-        if (BattleManager.GetInstance().battletype == BattleType.PLAYER ||
+        if (BattleManager.GetInstance().battletype == BattleType.NORMAL ||
             BattleManager.GetInstance().battletype == BattleType.Daily ||
             BattleManager.GetInstance().battletype == BattleType.AICOUNTRY ||
             BattleManager.GetInstance().battletype == BattleType.AICOUNTRYBACK ||
@@ -106,7 +106,7 @@ public class PausePanel : GPanelBase
             // A time scale of 0 pauses game time; it stays paused until Continue or Back.
             UnityEngine.Time.timeScale = 0;
             AudioManager.GetInstance().PauseBGM();
-            if (BattleManager.GetInstance().battletype == BattleType.PLAYER
+            if (BattleManager.GetInstance().battletype == BattleType.NORMAL
                 || BattleManager.GetInstance().battletype == BattleType.Daily)
             {
                 SetControllerState("c1", 0);
