@@ -49,7 +49,7 @@ public class BagDetailPanel : GPanelBase
         reward = r;
         Show(true);
         gcom.GetChild("title").text = r.GetName();
-        gcom.GetChild("icon").icon = ShowPubPanel.GetIcon(r);
+        gcom.GetChild("icon").icon = "ui://Lib/" + RewardItem.GetIcon(r);
         SetControllerState("quality", (int)r.GetQuality());
         int page = r.type == RewardType.Chest ? 0 : r.type == RewardType.Material ? 2 : 1;
         SetControllerState("c1", page);

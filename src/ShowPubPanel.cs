@@ -41,7 +41,7 @@ public class ShowPubPanel : GPanelBase
             Reward r = processlist[i].rewarddata;
             GComponent obj = list.AddChild(UIPackage.CreateObject("Lib", "RewardPreview")).asCom;
             obj.GetController("quality").selectedIndex = (int)r.GetQuality();
-            obj.icon = GetIcon(r);
+            obj.icon = "ui://Lib/" + RewardItem.GetIcon(r);
             // In the pub a hero already owned turns into pieces, which the title says.
             if (type == ShowRewardType.Pub && r.type == RewardType.Hero && processlist[i].herosave == null)
             {
@@ -53,22 +53,6 @@ public class ShowPubPanel : GPanelBase
             }
         }
         UIManager.GetInstance().RefreshAccount();
-    }
-
-    public static string GetIcon(Reward r)
-    {
-        switch (r.type)
-        {
-            case RewardType.Hero:
-            case RewardType.HeroPiece: return "ui://Lib/" + GameManager.localdata.GetHeroInfo(r.id).icon;
-            case RewardType.Equip:
-            case RewardType.EquipPiece: return "ui://Lib/" + GameManager.localdata.GetEquipInfo(r.id).icon;
-            case RewardType.Material: return "ui://Lib/" + GameManager.localdata.GetMaterialById(r.id).icon;
-            case RewardType.Chest: return "ui://Lib/" + GameManager.localdata.GetChestById(r.id).icon;
-            case RewardType.Coin: return "ui://Lib/UI_zjm_tqb";
-            case RewardType.Diamond: return "ui://Lib/UI_zjm_ybb";
-        }
-        return "ui://Lib/UI_zjm_bzb";
     }
 
     public override void Show(bool b)
