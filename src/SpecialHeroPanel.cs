@@ -92,13 +92,11 @@ public class SpecialHeroPanel : GPanelBase
         base.Show(b);
         if (b)
         {
-            MainMenu.GetInstance().backtype = BackMainType.SpecialHero;
             MainMenu.GetInstance().gcom.visible = false;
             UIControlG.GetInstance().addUI(transform.gameObject);
         }
         else
         {
-            MainMenu.GetInstance().backtype = BackMainType.ROOT;
             MainMenu.GetInstance().gcom.visible = true;
             UIControlG.GetInstance().closeUI(transform.gameObject);
             Dispose();

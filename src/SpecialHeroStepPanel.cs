@@ -28,12 +28,19 @@ public class SpecialHeroStepPanel : GPanelBase
         control.backBtn = UIManager.GetInstance().AddTvBtnG(cb);
         GObject material = c.GetChild("material");
         GObject stepBtn = c.GetChild("stepBtn");
-        material.onClick.Add(() => QuickGetPanel.GetInstance().Refresh(GameManager.localdata.GetMaterialById(Info().GetMaterialID(save.step))));
+        material.onClick.Add(GetMaterial);
         stepBtn.onClick.Add(StepUp);
         List<TVBtnG> btns = new List<TVBtnG>();
         btns.Add(UIManager.GetInstance().AddTvBtnG(material));
         btns.Add(UIManager.GetInstance().AddTvBtnG(stepBtn));
         control.refreshButtonsTable(btns, btns.Count, btns.Count, 1, 1, 0);
+    }
+
+    /// <summary>To the stages that drop the material; after such a battle the menu comes back here.</summary>
+    void GetMaterial()
+    {
+        MainMenu.GetInstance().backtype = BackMainType.SpecialHero;
+        QuickGetPanel.GetInstance().Refresh(GameManager.localdata.GetMaterialById(Info().GetMaterialID(save.step)));
     }
 
     SpecialHeroInfo Info()

@@ -32,6 +32,13 @@ public class HeroesTests
         UIControlG.NowShowControlUITV = null;
         UIControlG.CanResponseKeyControlUITV = true;
         UIControlG.IsOnGuideControl = false;
+        // Panels are singletons that outlive a game: those keeping item lists are cleared as closing does.
+        foreach (string name in new[] { "HeroPanel", "ChangeEquipPanel" })
+            ((GPanelBase)Type.GetType(name + ", Game").GetMethod("GetInstance").Invoke(null, null)).Dispose();
+        // Where the main menu goes back to (backtype) starts at ROOT.
+        Type menu = Type.GetType("MainMenu, Game");
+        var backtype = menu.GetField("backtype");
+        backtype.SetValue(menu.GetMethod("GetInstance").Invoke(null, null), Enum.ToObject(backtype.FieldType, 0));
         var p = new Play(LitJson.JsonMapper.ToJson(s));
         p.Do("type TestLoginPanel/input/title 335566", "click TestLoginPanel/SureBtn", "wait 1");
         p.Do(commands);
@@ -57,7 +64,7 @@ public class HeroesTests
             p.Do("click FixedEquipPanel/button");
             Assert.Contains("材料不足", p.Show());
             Saved.GetHeroSave(402).fixedequiplvlist[0] = 1;
-            p.Do("wait 3", "click FixedEquipPanel/button");
+            p.Do("click QuickGetPanel/CloseBtn", "wait 3", "click FixedEquipPanel/button");
             Assert.Contains("铜钱不足", p.Show());
             Assert.Equal(1, Saved.GetHeroSave(402).fixedequiplvlist[0]);
             p.Do("wait 3", "click FixedEquipPanel/CloseBtn", "click HeroPanel/out/equip/equip");
@@ -134,22 +141,26 @@ public class HeroesTests
     }
 
     [Fact]
-    public void TrainingChecksHeroesAndDiamonds()
+    public void TrainingChecksHeroesLevelAndDiamonds()
     {
         if (!Ready) return;
         var s = Save(0, 0);
-        foreach (HeroSave h in s.herolist) h.lv = 100;
-        s.trainsaves.Add(new TrainSave { id = 1, traintime = "0" });
-        using (var p = Start(s, "click MainMenu/btnList/TrainBtn", "click TrainPanel/1/n14"))
+        s.herolist[0].lv = 100;
+        s.trainsaves.Add(new TrainSave { id = 1 });
+        s.trainsaves.Add(new TrainSave { id = 2, heroid = 108, targetlv = 20, traintime = DateTime.Now.ToString() });
+        using (var p = Start(s, "click MainMenu/btnList/TrainBtn", "click TrainPanel/1/n14", "click ChooseHeroPanel/herolist/herochoose"))
         {
-            Assert.Contains("没有其他武将可以训练", p.Show());
+            Assert.Contains("武将已经满级", p.Show());
         }
         s.herolist[0].lv = 1;
         s.trainsaves[0].heroid = 402;
         s.trainsaves[0].targetlv = 20;
         s.trainsaves[0].traintime = DateTime.Now.ToString();
-        using (var p = Start(s, "click MainMenu/btnList/TrainBtn", "click TrainPanel/1/n14", "click TrainDetailPanel/QuickBtn"))
+        s.trainsaves.Add(new TrainSave { id = 3 });
+        using (var p = Start(s, "click MainMenu/btnList/TrainBtn", "click TrainPanel/3/n14"))
         {
+            Assert.Contains("没有其他武将可以训练", p.Show());
+            p.Do("click NoticePanel/notice/NoBtn", "click TrainPanel/1/n14", "click TrainDetailPanel/QuickBtn");
             Assert.Contains("元宝不足", p.Show());
             Assert.Equal(1, Saved.GetHeroSave(402).lv);
         }
