@@ -75,11 +75,11 @@ public partial class BattleManager : MonoBehaviour
     }
 
     /// <summary>A country special event fight.</summary>
-    public void StartBattle(AiInfo info, int id)
+    public void StartBattle(CountrySpecialFightInfo info, int id)
     {
-        aiinfo = info;
+        aiinfo = info.GetAiInfo();
         aiid = id;
-        Begin(BattleType.AICOUNTRYSPECIAL, null, info.teamlist, info.specialherolist);
+        Begin(BattleType.AICOUNTRYSPECIAL, null, aiinfo.teamlist, aiinfo.specialherolist);
     }
 
     /// <summary>A fight against a rival base; back: revenge for a raid on the player's base.</summary>

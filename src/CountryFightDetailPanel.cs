@@ -72,7 +72,7 @@ public class CountryFightDetailPanel : GPanelBase
         CountryFightPanel.GetInstance().Show(false);
         CountryPanel.GetInstance().Show(false);
         MainMenu.GetInstance().backtype = BackMainType.AiCountryWin;
-        BattleManager.GetInstance().StartBattle(city.fightsave.GetAiInfo(), city.fightsave.id);
+        BattleManager.GetInstance().StartBattle(city.fightsave.GetAiInfo(), city.fightsave.id, false);
     }
 
     public void Open(City _city)

@@ -41,6 +41,15 @@ public class CountryMissionSave
         heroIdList[pos - 1] = heroid;
     }
 
+    /// <summary>Takes the hero out of picked place pos (1-based).</summary>
+    public void SetHeroOff(int pos)
+    {
+        if (pos <= heroIdList.Count)
+        {
+            heroIdList[pos - 1] = 0;
+        }
+    }
+
     public int GetHeroListPower()
     {
         int power = 0;

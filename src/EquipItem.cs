@@ -19,10 +19,10 @@ public class EquipItem : GPanelBase {
         base.Init(c);
         tvbtnG = UIManager.GetInstance().AddTvBtnG(c);
         tvbtnG.tvonchoose = delegate { if (onchoose != null) onchoose(); };
-        c.onClick.Set(OnClick);
+        c.onClick.Set(onClick);
     }
 
-    public void OnClick() {
+    public void onClick() {
         if (onclick != null) onclick();
     }
 
