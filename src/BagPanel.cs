@@ -269,7 +269,7 @@ public class BagPanel : GPanelBase
         gcom.GetTransition("openImme").Play();
         // backID indexes equipItemList, which is filled only while the equip tab is built, so the
         // equip list must already be populated here.
-        equipItemList[backID].OnClick();
+        equipItemList[backID].onClick();
         // The material of the next level, as EquipPanel and HeroPanel pick it: lv 23 gives slot 2.
         QuickGetPanel.GetInstance().Refresh(GameManager.localdata.GetMaterialById(equipItemList[backID].equipsave.GetInfo().meterialID[equipItemList[backID].equipsave.lv / 10]));
         QuickGetPanel.GetInstance().OpenByBackType();
