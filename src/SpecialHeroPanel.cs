@@ -92,12 +92,10 @@ public class SpecialHeroPanel : GPanelBase
         base.Show(b);
         if (b)
         {
-            MainMenu.GetInstance().gcom.visible = false;
             UIControlG.GetInstance().addUI(transform.gameObject);
         }
         else
         {
-            MainMenu.GetInstance().gcom.visible = true;
             UIControlG.GetInstance().closeUI(transform.gameObject);
             Dispose();
         }
