@@ -10,6 +10,8 @@ public class SkeletonAnimation : MonoBehaviour
     public Spine.AnimationState state;
     public float timeScale = 1;
     public string initialSkinName;
+    /// <summary>The animation the skeleton starts looping with, as set in a prefab.</summary>
+    public string AnimationName;
     /// <summary>Runs on real time, ignoring Time.timeScale.</summary>
     public bool dontusetimescale;
 
@@ -25,6 +27,8 @@ public class SkeletonAnimation : MonoBehaviour
     /// <summary>Rebuilds the skeleton in its setup pose; the tracks play on.</summary>
     public void Reset() { skeleton = new Skeleton { data = skeleton.data }; }
 
+    void Awake() { if (!string.IsNullOrEmpty(AnimationName) && state.GetCurrent(0) == null) state.SetAnimation(0, AnimationName, true); }
+
     void Update() { Update(dontusetimescale ? Time.unscaledDeltaTime : Time.deltaTime); }
 
     public void Update(float deltaTime) { state.Update(deltaTime * timeScale); }
@@ -36,6 +40,7 @@ public class SkeletonAnimation : MonoBehaviour
         c.skeleton.flipX = skeleton.flipX;
         c.timeScale = timeScale;
         c.initialSkinName = initialSkinName;
+        c.AnimationName = AnimationName;
         c.dontusetimescale = dontusetimescale;
     }
 }
