@@ -15,7 +15,7 @@ public enum ChestType { Gold, Power, Hero, HeroPiece, Equip, EquipPiece, Materia
 public enum SoldierType { All = 0, ALL = 0, SWORD = 1, SPEAR = 2, HORSE = 3, BOW = 4, MAGIC = 5 }
 
 // DicPanel's tabs 1-4 are cast to Country; controller page "country" is the value.
-public enum Country { All = 0, Wei = 1, Shu = 2, Wu = 3, Qun = 4 }
+public enum Country { All = 0, Shu = 1, Wei = 2, Wu = 3, Qun = 4 }
 
 public enum HeroSex { All = 0, Male = 1, Female = 2 }
 
