@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// minutes.
 /// </summary>
 public class CountryMissionInfo {
-    static string[] camps = { "", "魏国", "蜀国", "吴国", "群雄" };
+    static string[] camps = { "", "蜀国", "魏国", "吴国", "群雄" };
     static string[] sexes = { "", "男性", "女性" };
     static string[] qualities = { "", "白色", "绿色", "蓝色", "紫色", "橙色" };
     static string[] soldiers = { "", "刀兵", "枪兵", "骑兵", "弓兵", "谋士" };
