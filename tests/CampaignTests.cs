@@ -2,27 +2,11 @@ using System;
 using Xunit;
 
 /// <summary>
-/// Jobs 4-8 through the host: campaign level, mop-up, daily levels, arena, team. They run once their
-/// screens (LevelDetailPanel, ArenaPanel, TeamPanel and what they open) are in the build; until then
-/// Ready is false and they return at once.
+/// Jobs 4-8 through the host: campaign level, mop-up, daily levels, arena, team.
 /// </summary>
 [Collection("Engine")]
-public class CampaignTests : IDisposable
+public class CampaignTests
 {
-    /// <summary>Forgets the screens' singletons (as a new process would), so no screen, guide or back-type of one game opens in the next.</summary>
-    static void Forget()
-    {
-        foreach (var t in typeof(GPanelBase).Assembly.GetTypes())
-        {
-            var f = t.GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            if (f != null && typeof(GPanelBase).IsAssignableFrom(t)) f.SetValue(null, null);
-        }
-    }
-
-    public void Dispose() { Forget(); }
-
-    static bool Ready(string panel) { return Type.GetType("MainMenu, Game") != null && Type.GetType(panel + ", Game") != null; }
-
     const string Detail = "LevelDetailPanel/scaler/details/";
 
     /// <summary>A player past the guides with chapters 1-2 won at three stars; edit changes the save.</summary>
@@ -42,13 +26,8 @@ public class CampaignTests : IDisposable
 
     static Play Start(string save)
     {
-        Forget();
-        UIControlG.controlList.Clear();
-        UIControlG.NowShowControlUITV = null;
-        UIControlG.CanResponseKeyControlUITV = true;
-        UIControlG.IsOnGuideControl = false;
         var p = new Play(save);
-        p.Do("type TestLoginPanel/input/title 335566", "click TestLoginPanel/SureBtn", "wait 1");
+        p.Login();
         return p;
     }
 
@@ -70,7 +49,6 @@ public class CampaignTests : IDisposable
     [Fact]
     public void CampaignLevelChecksTeamTriesAndStaminaThenStartsTheBattle()
     {
-        if (!Ready("LevelDetailPanel")) return;
         using (var p = Start(Seed(s => { s.account.teamlist = new System.Collections.Generic.List<int> { 0, 0, 0, 0, 0, 0 }; })))
         {
             OpenLevel(p, 3, 12);
@@ -110,7 +88,6 @@ public class CampaignTests : IDisposable
     [Fact]
     public void ChapterBoxesOpenInTurnAtTheirStars()
     {
-        if (!Ready("LevelDetailPanel")) return;
         using (var p = Start(Seed(s => { for (int i = 7; i < 10; i++) s.levelsaves[i].star = 0; })))
         {
             p.Do("click MainMenu/BattleBtn", "wait 1", "click ChooseLevelPanel/PrevBtn", "click ChooseLevelPanel/box3");
@@ -127,7 +104,6 @@ public class CampaignTests : IDisposable
     [Fact]
     public void MopUpNeedsPaymentOrAFreeOneThreeStarsTriesAndStamina()
     {
-        if (!Ready("LevelDetailPanel")) return;
         using (var p = Start(Seed()))
         {
             OpenLevel(p, 1, 5);
@@ -168,7 +144,6 @@ public class CampaignTests : IDisposable
     [Fact]
     public void DailyLevelsShareTheirChapterTries()
     {
-        if (!Ready("LevelDetailPanel")) return;
         using (var p = Start(Seed(s => { s.mapscenesaves.Add(new MapSceneSave { id = 101, challengeTimes = 1 }); s.herolist.ForEach(h => h.lv = 60); s.account.teamlist[1] = 108; })))
         {
             p.Do("click MainMenu/DailyBtn", "wait 1");
@@ -192,7 +167,6 @@ public class CampaignTests : IDisposable
     [Fact]
     public void ArenaNeedsATeamFindsAnOpponentAndShowsRanksAndShop()
     {
-        if (!Ready("ArenaPanel")) return;
         using (var p = Start(Seed(s => { s.account.teamlist = new System.Collections.Generic.List<int> { 0, 0, 0, 0, 0, 0 }; })))
         {
             p.Do("click MainMenu/ArenaBtn", "wait 1", "click ArenaPanel/BattleBtn");
@@ -230,7 +204,6 @@ public class CampaignTests : IDisposable
     [Fact]
     public void TeamSlotsLockAndHeroesOnAMissionStayOff()
     {
-        if (!Ready("TeamPanel")) return;
         var mission = new CountryMissionSave { id = 1, index = 1, state = 1 };
         mission.heroIdList.Add(108);
         using (var p = Start(Seed(s => { s.account.guide[1] = 0; s.countrymissionsaves.Add(mission); })))

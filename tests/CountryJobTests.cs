@@ -1,12 +1,9 @@
 using Xunit;
 
-// Job tests 16-22 through the host. They wait on the start sequence, MainMenu, NoticePanel and the Lib
-// widgets (RewardItem, HeroIcon) that the country screens need; the skip goes when those land.
+// Job tests 16-22 through the host.
 [Collection("Engine")]
 public class CountryJobTests
 {
-    const string Wait = "needs MainMenu, NoticePanel, RewardItem and HeroIcon on main";
-
     static string Seed(int countryGuide)
     {
         SaveData save = new SaveData();
@@ -15,7 +12,7 @@ public class CountryJobTests
         return LitJson.JsonMapper.ToJson(save);
     }
 
-    [Fact(Skip = Wait)]
+    [Fact]
     public void BaseMinesHaveNothingToCollect()
     {
         using (var play = new Play(Seed(3)))
@@ -27,7 +24,7 @@ public class CountryJobTests
         }
     }
 
-    [Fact(Skip = Wait)]
+    [Fact]
     public void MissionWithoutHeroesIsRefused()
     {
         using (var play = new Play(Seed(3)))
@@ -38,7 +35,7 @@ public class CountryJobTests
         }
     }
 
-    [Fact(Skip = Wait)]
+    [Fact]
     public void FightWithAnEmptyTeamIsRefused()
     {
         using (var play = new Play(Seed(3)))

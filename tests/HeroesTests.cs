@@ -3,12 +3,10 @@ using Xunit;
 
 /// <summary>
 /// Jobs 9-15 through the host: heroes, bag, pub, treasure, training, special heroes, encyclopedia.
-/// They run once the main menu and these panels are in the build; until then Ready is false.
 /// </summary>
 [Collection("Engine")]
 public class HeroesTests
 {
-    static readonly bool Ready = Type.GetType("MainMenu, Game") != null && Type.GetType("HeroPanel, Game") != null;
 
     /// <summary>A player past the guides with heroes 402 and 108 and the given money.</summary>
     static SaveData Save(int coin, int diamond)
@@ -28,19 +26,8 @@ public class HeroesTests
 
     static Play Start(SaveData s, params string[] commands)
     {
-        UIControlG.controlList.Clear();
-        UIControlG.NowShowControlUITV = null;
-        UIControlG.CanResponseKeyControlUITV = true;
-        UIControlG.IsOnGuideControl = false;
-        // Panels are singletons that outlive a game: those keeping item lists are cleared as closing does.
-        foreach (string name in new[] { "HeroPanel", "ChangeEquipPanel" })
-            ((GPanelBase)Type.GetType(name + ", Game").GetMethod("GetInstance").Invoke(null, null)).Dispose();
-        // Where the main menu goes back to (backtype) starts at ROOT.
-        Type menu = Type.GetType("MainMenu, Game");
-        var backtype = menu.GetField("backtype");
-        backtype.SetValue(menu.GetMethod("GetInstance").Invoke(null, null), Enum.ToObject(backtype.FieldType, 0));
         var p = new Play(LitJson.JsonMapper.ToJson(s));
-        p.Do("type TestLoginPanel/input/title 335566", "click TestLoginPanel/SureBtn", "wait 1");
+        p.Login();
         p.Do(commands);
         p.Do("wait 1");
         return p;
@@ -51,7 +38,6 @@ public class HeroesTests
     [Fact]
     public void HeroesFixedEquipmentChecksAndNoWeaponToWear()
     {
-        if (!Ready) return;
         var s = Save(0, 0);
         s.herolist[0].fixedequiplvlist[0] = 50;
         using (var p = Start(s, "click MainMenu/btnList/HeroBtn"))
@@ -75,7 +61,6 @@ public class HeroesTests
     [Fact]
     public void HeroesWearAWeaponAndLevelIt()
     {
-        if (!Ready) return;
         var s = Save(0, 0);
         s.equiplist.Add(new EquipSave { id = 31 });
         s.materialsaves.Add(new MaterialSave { id = 1, count = 1 });
@@ -96,7 +81,6 @@ public class HeroesTests
     [Fact]
     public void BagOpensAChest()
     {
-        if (!Ready) return;
         var s = Save(0, 0);
         s.chestsaves.Add(new ChestSave { id = 1, count = 2 });
         using (var p = Start(s, "click MainMenu/btnList/BagBtn", "click BagPanel/scaler/chestBtn",
@@ -110,7 +94,6 @@ public class HeroesTests
     [Fact]
     public void PubChecksMoneyAndCollectedHeroes()
     {
-        if (!Ready) return;
         var s = Save(0, 100);
         foreach (HeroInfo h in new LocalData().herolist)
         {
@@ -130,7 +113,6 @@ public class HeroesTests
     [Fact]
     public void TreasureDrawsAWeapon()
     {
-        if (!Ready) return;
         using (var p = Start(Save(0, 100), "click MainMenu/TreasureBtn", "click TreasurePanel/diamondBtn", "wait 0.5"))
         {
             Assert.Single(Saved.equiplist);
@@ -143,7 +125,6 @@ public class HeroesTests
     [Fact]
     public void TrainingChecksHeroesLevelAndDiamonds()
     {
-        if (!Ready) return;
         var s = Save(0, 0);
         s.herolist[0].lv = 100;
         s.trainsaves.Add(new TrainSave { id = 1 });
@@ -169,7 +150,6 @@ public class HeroesTests
     [Fact]
     public void SpecialHeroUnlockLevelAndStep()
     {
-        if (!Ready) return;
         var s = Save(1000, 200);
         s.materialsaves.Add(new MaterialSave { id = 1, count = 5 });
         using (var p = Start(s, "click MainMenu/btnList/SpecialHeroBtn", "click SpecialHeroPanel/special1"))
@@ -187,7 +167,6 @@ public class HeroesTests
     [Fact]
     public void EncyclopediaShowsAHero()
     {
-        if (!Ready) return;
         using (var p = Start(Save(0, 0), "click MainMenu/btnList/DicBtn", "click DicPanel/dicContent/HeroList/HeroList/heroCard", "wait 0.5"))
         {
             Assert.Contains("DicDetailPanel", p.Show());

@@ -12,10 +12,35 @@ public sealed class Play : System.IDisposable
 
     public Play(string saveJson = null)
     {
+        NewProcess();
         Directory.CreateDirectory(dir);
         Application.persistentDataPath = dir;
         if (saveJson != null) File.WriteAllText(Path.Combine(dir, "savedata.json"), saveJson);
         game.Start();
+    }
+
+    /// <summary>
+    /// Forgets what a game left in static state (the screens' singletons, the control stack), as a new
+    /// process of the host would start without it.
+    /// </summary>
+    static void NewProcess()
+    {
+        foreach (var t in typeof(GPanelBase).Assembly.GetTypes())
+        {
+            var f = t.GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            if (f != null && typeof(GPanelBase).IsAssignableFrom(t)) f.SetValue(null, null);
+        }
+        UIControlG.controlList.Clear();
+        UIControlG.NowShowControlUITV = null;
+        UIControlG.NowShowGuideControlUITV = null;
+        UIControlG.CanResponseKeyControlUITV = true;
+        UIControlG.IsOnGuideControl = false;
+    }
+
+    /// <summary>Passes the test gate with its code, as the player does.</summary>
+    public void Login()
+    {
+        Do("type TestLoginPanel/input/title 335566", "click TestLoginPanel/SureBtn", "wait 1");
     }
 
     /// <summary>Runs host commands, one a line; returns what the last one printed.</summary>

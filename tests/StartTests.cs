@@ -4,13 +4,11 @@ using Xunit;
 
 /// <summary>
 /// Jobs 1-3, 23-25 through the host: the gate, the start sequence, naming, the main menu, purchases,
-/// the cloud save's lock and quitting. They run once the start path (MainMenu and what it opens) is in
-/// the build; until then Ready is false and they return at once.
+/// the cloud save's lock and quitting.
 /// </summary>
 [Collection("Engine")]
 public class StartTests
 {
-    static readonly bool Ready = Type.GetType("MainMenu, Game") != null;
 
     /// <summary>A returning player past the first guides (stage 6), named unless name is given.</summary>
     static string Returning(string name = "曹孟德", int guide = 6)
@@ -24,19 +22,14 @@ public class StartTests
 
     static Play Start(string save)
     {
-        UIControlG.controlList.Clear();
-        UIControlG.NowShowControlUITV = null;
-        UIControlG.CanResponseKeyControlUITV = true;
-        UIControlG.IsOnGuideControl = false;
         var p = new Play(save);
-        p.Do("type TestLoginPanel/input/title 335566", "click TestLoginPanel/SureBtn", "wait 1");
+        p.Login();
         return p;
     }
 
     [Fact]
     public void GateThenStoryForANewPlayerAndMainMenuForAReturningOne()
     {
-        if (!Ready) return;
         using (var p = new Play())
         {
             p.Do("click TestLoginPanel/SureBtn", "type TestLoginPanel/input/title 123456", "click TestLoginPanel/SureBtn",
@@ -57,7 +50,6 @@ public class StartTests
     [Fact]
     public void NamingChecksEmptyAndForbiddenNamesAndSavesTheName()
     {
-        if (!Ready) return;
         using (var p = Start(Returning("")))
         {
             Assert.NotEqual("", p.game.Find("NamePanel/input/title").text);
@@ -76,7 +68,6 @@ public class StartTests
     [Fact]
     public void MainMenuOpensScreensAndLockedButtonsTell()
     {
-        if (!Ready) return;
         using (var p = Start(Returning()))
         {
             p.Do("click MainMenu/ArenaBtn");
@@ -91,7 +82,6 @@ public class StartTests
     [Fact]
     public void PurchasesEndUnpaidAndGrantNothing()
     {
-        if (!Ready) return;
         using (var p = Start(Returning()))
         {
             p.Do("click MainMenu/btnList/ShopBtn", "click ShopPanel/list/ShopItem");
@@ -107,7 +97,6 @@ public class StartTests
     [Fact]
     public void SettingIsLockedBeforeAPayment()
     {
-        if (!Ready) return;
         using (var p = Start(Returning()))
         {
             p.Do("click MainMenu/SettingBtn");
@@ -120,7 +109,6 @@ public class StartTests
     [Fact]
     public void QuitAsksFirst()
     {
-        if (!Ready) return;
         using (var p = Start(Returning()))
         {
             p.Do("click MainMenu/CloseBtn");
