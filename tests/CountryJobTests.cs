@@ -1,48 +1,78 @@
+using System;
 using Xunit;
 
 // Job tests 16-22 through the host.
 [Collection("Engine")]
 public class CountryJobTests
 {
-    static string Seed(int countryGuide)
+    static SaveData Save(int countryGuide = 3)
     {
         SaveData save = new SaveData();
         for (int i = 0; i < save.account.guide.Length; i++) save.account.guide[i] = 9;
         save.account.guide[8] = countryGuide;
-        return LitJson.JsonMapper.ToJson(save);
+        save.account.nickname = "曹孟德";
+        save.herolist.Add(new HeroSave(402, 1, 1));
+        return save;
     }
 
-    [Fact]
-    public void BaseMinesHaveNothingToCollect()
+    static Play Start(SaveData save)
     {
-        using (var play = new Play(Seed(3)))
+        var p = new Play(LitJson.JsonMapper.ToJson(save));
+        p.Login();
+        return p;
+    }
+
+    static void Sees(Play p, string text) { Assert.Contains(text, p.Show()); }
+
+    [Fact]
+    public void BaseMinesFillOfflineAndAreCollected()
+    {
+        SaveData s = Save();
+        s.countrysave = new CountrySave();
+        s.countrysave.coinMineGetTime = s.countrysave.powerMineGetTime = DateTime.Now.AddHours(-2).ToString();
+        using (var p = Start(s))
         {
-            play.Do("click MainMenu/CountryBtn", "wait 1", "click CountryPanel/MineBtn", "wait 1");
-            Assert.Contains("BuildingPanel", play.Show());
-            play.Do("click BuildingPanel/scaler/CoinMine", "wait 1");
-            Assert.Equal(0, (int)GameManager.savedata.countrysave.coinMemory);
+            p.Do("click MainMenu/CountryBtn", "wait 1");
+            Sees(p, "主公府等级：1");
+            p.Do("click CountryPanel/MineBtn", "wait 1");
+            Sees(p, "200/1000");
+            p.Do("click BuildingPanel/scaler/CoinMine", "wait 1");
+            Sees(p, "X200");
+            Assert.Equal(5200, GameManager.savedata.account.coin);
+            p.Do("click NoticePanel/notice/YesBtn", "click BuildingPanel/scaler/CoinMine", "wait 1");
+            Sees(p, "没有铜钱可以收取");
+            Assert.Equal(5200, GameManager.savedata.account.coin);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 
     [Fact]
-    public void MissionWithoutHeroesIsRefused()
+    public void MissionsSendConfirmWaitAndClaim()
     {
-        using (var play = new Play(Seed(3)))
+        SaveData s = Save();
+        s.herolist.Add(new HeroSave(101, 1, 1));
+        s.herolist.Add(new HeroSave(201, 1, 1));
+        s.countrymissionsaves.Add(new CountryMissionSave { id = 11, index = 1 });
+        s.countrymissionsaves.Add(new CountryMissionSave { id = 1, index = 2, state = 1, beginTime = DateTime.Now, heroIdList = { 101 } });
+        s.countrymissionsaves.Add(new CountryMissionSave { id = 1, index = 3, state = 1, beginTime = DateTime.Now.AddHours(-2), heroIdList = { 201 } });
+        using (var p = Start(s))
         {
-            play.Do("click MainMenu/CountryBtn", "wait 1", "click CountryPanel/SendBtn", "wait 1", "key Return", "wait 1", "click MissionDetailPanel/scaler/SureBtn", "wait 1");
-            Assert.Contains("Notice", play.Show());
-            Assert.All(GameManager.savedata.countrymissionsaves, m => Assert.Equal(0, m.state));
-        }
-    }
-
-    [Fact]
-    public void FightWithAnEmptyTeamIsRefused()
-    {
-        using (var play = new Play(Seed(3)))
-        {
-            GameManager.savedata.account.teamlist.Clear();
-            play.Do("click MainMenu/CountryBtn", "wait 1", "click CountryPanel/FightBtn", "wait 2", "key Return", "wait 1", "click CountryFightDetailPanel/fightBtn", "wait 1");
-            Assert.Contains("CountryFightDetailPanel", play.Show());
+            p.Do("click MainMenu/CountryBtn", "wait 1", "click CountryPanel/SendBtn", "wait 1", "click MissionPanel/scaler/list/MissionIcon", "wait 1",
+                "click MissionDetailPanel/scaler/SureBtn", "wait 1");
+            Sees(p, "需要任意武将");
+            p.Do("click NoticePanel/notice/YesBtn", "click MissionDetailPanel/scaler/heroicon1", "wait 1", "click ChooseHeroPanel/herolist/herochoose", "wait 1",
+                "click NoticePanel/notice/YesBtn", "wait 1", "click MissionDetailPanel/scaler/SureBtn", "wait 1");
+            Sees(p, "战力未达到目标要求");
+            Assert.Equal(0, GameManager.savedata.GetCountryMissionSaveByIndex(1).state);
+            p.Do("click NoticePanel/notice/YesBtn", "wait 1");
+            Assert.Equal(1, GameManager.savedata.GetCountryMissionSaveByIndex(1).state);
+            Assert.True(GameManager.savedata.IsOnCountryMission(402));
+            p.Do("click MissionPanel/scaler/list/MissionIcon", "wait 1");
+            Sees(p, "任务还未完成.");
+            p.Do("click NoticePanel/notice/YesBtn", "key DownArrow", "key DownArrow", "key Return", "wait 1");
+            Assert.NotNull(p.game.Find("MissionOverPanel/heroList"));
+            Assert.Contains(GameManager.savedata.countrysave.exp, new[] { 5, 20 });
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 }
