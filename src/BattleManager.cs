@@ -31,7 +31,7 @@ public partial class BattleManager : MonoBehaviour
     public int star;
     public List<Reward> rewardlist = new List<Reward>();
     public List<RewardProcess> prolist = new List<RewardProcess>();
-    // A won country fight's rewards (country experience first), set by the fight's caller before it starts.
+    // A won country fight's rewards (country experience first), set when it ends (CountryWin).
     public List<Reward> countryrewards = new List<Reward>();
     private bool running;
     private GameObject field;
@@ -282,7 +282,55 @@ public partial class BattleManager : MonoBehaviour
             }
             prolist = GameManager.GetInstance().ToGetReward(rewardlist, true);
         }
+        else if (win && battletype != BattleType.PLAYER)
+        {
+            CountryWin();
+        }
         OnEnd(win);
+    }
+
+    /// <summary>
+    /// A won country fight: a special event grants its rewards; a rival base gives up its stores
+    /// and is plundered; a raid's loot is taken back and the raid is avenged. countryrewards holds
+    /// the country experience first (ten per level of the base fought), then coin and food.
+    /// </summary>
+    private void CountryWin()
+    {
+        SaveData sd = GameManager.savedata;
+        if (battletype == BattleType.AICOUNTRYSPECIAL)
+        {
+            CountrySpecialFightSave s = sd.countryspecialfightsaves.Find(x => x.id == aiid);
+            s.bad = 1;
+            sd.SaveCountrySpecialFightSave(s);
+            rewardlist = new List<Reward>(s.GetInfo().rewardList);
+            prolist = GameManager.GetInstance().ToGetReward(rewardlist, true);
+            return;
+        }
+        int coin, power, lv;
+        if (battletype == BattleType.AICOUNTRY)
+        {
+            CountryFightSave f = sd.countryfightsaves.Find(x => x.id == aiid);
+            coin = (int)f.coin;
+            power = (int)f.power;
+            lv = f.lv;
+            f.coin -= coin;
+            f.power -= power;
+            f.bad = 1;
+            sd.SaveCountryFightSave(f);
+        }
+        else
+        {
+            CountryFightRecordSave r = sd.countryfightrecordsaves.Find(x => x.id == aiid);
+            coin = r.robbedCoin;
+            power = r.robbedPower;
+            lv = sd.countrysave.lv;
+            r.recordType = 2;
+            sd.Save();
+        }
+        List<Reward> loot = new List<Reward> { new Reward(RewardType.Coin, 0, coin), new Reward(RewardType.Power, 0, power) };
+        GameManager.GetInstance().ToGetReward(loot, true);
+        countryrewards = new List<Reward> { new Reward(RewardType.Exp, 0, lv * 10) };
+        countryrewards.AddRange(loot);
     }
 
     /// <summary>Skipping the tutorial battle wins it at once.</summary>

@@ -75,4 +75,40 @@ public class CountryJobTests
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
+
+    [Fact]
+    public void FightsPlunderBasesAndEventsAndRefreshDaily()
+    {
+        SaveData s = Save();
+        s.herolist.Clear();
+        int[] ids = { 402, 108, 203, 204, 303, 102 };
+        for (int i = 0; i < 6; i++) { s.herolist.Add(new HeroSave(ids[i], 60, 5)); s.account.teamlist[i] = ids[i]; }
+        for (int i = 1; i <= 3; i++) s.countryspecialfightsaves.Add(new CountrySpecialFightSave { id = i, specialid = 1, specialcityPositionID = i });
+        using (var p = Start(s))
+        {
+            var team = new System.Collections.Generic.List<int>(GameManager.savedata.account.teamlist);
+            GameManager.savedata.account.teamlist = new System.Collections.Generic.List<int> { 0, 0, 0, 0, 0, 0 };
+            p.Do("click MainMenu/CountryBtn", "wait 1", "click CountryPanel/FightBtn", "wait 2", "click CountryFightPanel/Map/city1", "wait 1", "click CountryFightDetailPanel/fightBtn", "wait 1");
+            Sees(p, "至少上阵1个武将才能");
+            GameManager.savedata.account.teamlist = team;
+            string rival = GameManager.savedata.GetCountryFightSaveByCity(1).GetAiInfo().name;
+            p.Do("click NoticePanel/notice/YesBtn", "click CountryFightDetailPanel/fightBtn", "wait 90");
+            Sees(p, "成功掠夺" + rival + "的主公府！");
+            Assert.Equal(1, GameManager.savedata.GetCountryFightSaveByCity(1).bad);
+            Assert.True(GameManager.savedata.account.coin > 5000);
+            p.Do("click BattleWinCountryPanel/SureBtn", "wait 3", "click NoticePanel/notice/YesBtn", "click CountryFightPanel/Map/city1", "click CountryFightPanel/Map/city1", "wait 1");
+            Sees(p, rival + "的主公府\\n已被您掠夺");
+            p.Do("click NoticePanel/notice/YesBtn", "click CountryFightPanel/Map/specialcity1", "click CountryFightPanel/Map/specialcity1", "wait 1",
+                "wait 1");
+            Sees(p, "劫掠商队");
+            p.Do("click CountryFightDetailPanel/fightBtn", "wait 90");
+            Assert.NotNull(p.game.Find("BattleWinNoStarPanel"));
+            Assert.Equal(1, GameManager.savedata.countryspecialfightsaves.Find(x => x.specialcityPositionID == 1).bad);
+            GameManager.savedata.account.logindate = DateTime.Now.AddDays(-1).ToString();
+            p.Do("click BattleWinNoStarPanel/NextBtn", "wait 3");
+            Sees(p, "争夺已刷新！");
+            Assert.DoesNotContain(GameManager.savedata.countryfightsaves, f => f.bad == 1);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
+        }
+    }
 }

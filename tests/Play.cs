@@ -35,6 +35,7 @@ public sealed class Play : System.IDisposable
         UIControlG.NowShowGuideControlUITV = null;
         UIControlG.CanResponseKeyControlUITV = true;
         UIControlG.IsOnGuideControl = false;
+        CountryPanel.isFirstOpen = true;
     }
 
     /// <summary>Passes the test gate with its code, as the player does.</summary>
