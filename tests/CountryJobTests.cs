@@ -111,4 +111,34 @@ public class CountryJobTests
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
+
+    [Fact]
+    public void RaidsByRivalLordsAreAvenged()
+    {
+        SaveData s = Save();
+        s.herolist.Clear();
+        int[] ids = { 402, 108, 203, 204, 303, 102 };
+        for (int i = 0; i < 6; i++) { s.herolist.Add(new HeroSave(ids[i], 60, 5)); s.account.teamlist[i] = ids[i]; }
+        string now = DateTime.Now.ToString();
+        s.countrysave = new CountrySave { dataInitTime = DateTime.Now.AddDays(-3), coinMemory = 800, powerMemory = 40, coinMineGetTime = now, powerMineGetTime = now };
+        s.countryfightrecordsaves.Add(new CountryFightRecordSave { id = 1, aiid = 2, recordType = 1, robbedCoin = 300, robbedPower = 10, fightTime = DateTime.Now.AddMinutes(1) });
+        using (var p = Start(s))
+        {
+            p.Do("click MainMenu/CountryBtn", "wait 1");
+            Sees(p, "掠夺了您的主公府，抢走铜钱");
+            Assert.True(GameManager.savedata.countrysave.coinMemory < 800);
+            Assert.True(GameManager.savedata.countryfightrecordsaves.Count > 1);
+            var raid = GameManager.savedata.countryfightrecordsaves.Find(r => r.id == 1);
+            p.Do("click CountryNoticePanel/SureBtn", "wait 1", "click CountryPanel/HistoryBtn", "wait 1");
+            Sees(p, raid.GetAiInfo().name);
+            int coin = GameManager.savedata.account.coin;
+            p.Do("click CountryHistoryPanel/scaler/list/FightRecordItem", "wait 90");
+            Sees(p, "成功取得被" + raid.GetAiInfo().name + "掠夺的资源！");
+            Assert.Equal(2, raid.recordType);
+            Assert.Equal(coin + raid.robbedCoin, GameManager.savedata.account.coin);
+            p.Do("click BattleWinCountryPanel/SureBtn", "wait 3");
+            Assert.NotNull(p.game.Find("CountryHistoryPanel"));
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
+        }
+    }
 }
