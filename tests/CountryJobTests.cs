@@ -141,4 +141,54 @@ public class CountryJobTests
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
+
+    static SaveData DailySave(int activity)
+    {
+        SaveData s = Save();
+        s.account.logindate = DateTime.Now.ToString();
+        s.dailytasksaves.Add(new DailyTaskSave { id = 3 });
+        s.dailytasksaves.Add(new DailyTaskSave { id = 8 });
+        s.dailytaskprogress.activecount = activity;
+        return s;
+    }
+
+    [Fact]
+    public void DailyTasksProgressFromPlayAndAreClaimedOnce()
+    {
+        SaveData s = DailySave(25);
+        for (int i = 1; i <= 3; i++) s.countrymissionsaves.Add(new CountryMissionSave { id = 1, index = i });
+        using (var p = Start(s))
+        {
+            p.Do("click MainMenu/CountryBtn", "wait 1", "click CountryPanel/SendBtn", "wait 1", "click MissionPanel/scaler/list/MissionIcon", "wait 1",
+                "click MissionDetailPanel/scaler/heroicon1", "wait 1", "click ChooseHeroPanel/herolist/herochoose", "wait 1", "click NoticePanel/notice/YesBtn", "wait 1",
+                "click MissionDetailPanel/scaler/SureBtn", "wait 1", "click MissionPanel/CloseBtn", "wait 1", "click CountryPanel/CloseBtn", "wait 1", "click MainMenu/btnList/TaskBtn", "wait 1");
+            Sees(p, "派遣任务1次");
+            Sees(p, "\"1/1\"");
+            p.Do("click DailyTaskPanel/ActivBtn1");
+            Sees(p, "活跃度达到30开启");
+            int coin = GameManager.savedata.account.coin;
+            p.Do("click NoticePanel/notice/YesBtn", "key RightArrow", "key Return", "wait 1");
+            Assert.Equal(coin + 200, GameManager.savedata.account.coin);
+            Assert.Equal(35, GameManager.savedata.dailytaskprogress.activecount);
+            p.Do("wait 5", "key Return", "wait 1");
+            Assert.Equal(coin + 200, GameManager.savedata.account.coin);
+            Assert.Equal(35, GameManager.savedata.dailytaskprogress.activecount);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
+        }
+    }
+
+    [Fact]
+    public void LuckyDrawFlipsCardsUntilABadOne()
+    {
+        using (var p = Start(DailySave(30)))
+        {
+            p.Do("click MainMenu/btnList/TaskBtn", "wait 1", "click DailyTaskPanel/ActivBtn1", "wait 1", "click LuckDrawPanel/BeginBtn", "wait 2");
+            for (int i = 1; i <= 6 && GameManager.savedata.dailytaskprogress.drawboxstat1 != 2; i++) p.Do("click LuckDrawPanel/box" + i, "wait 2");
+            Assert.Equal(2, GameManager.savedata.dailytaskprogress.drawboxstat1);
+            Assert.NotEqual("", p.game.Find("LuckDrawPanel/TipsText").text);
+            p.Do("click LuckDrawPanel/SureBtn", "wait 1", "click DailyTaskPanel/ActivBtn1");
+            Sees(p, "奖励已领取");
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
+        }
+    }
 }

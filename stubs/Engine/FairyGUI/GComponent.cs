@@ -162,8 +162,8 @@ namespace FairyGUI
             }
         }
 
-        /// <summary>Clicks the button from code.</summary>
-        public void FireClick(bool downEffect) { onClick.Call(); }
+        /// <summary>Plays the pressed look only (no art here); the click itself is not fired, as in FairyGUI.</summary>
+        public void FireClick(bool downEffect) { }
     }
 
     public class GLabel : GComponent
