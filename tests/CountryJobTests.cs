@@ -191,4 +191,29 @@ public class CountryJobTests
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
+
+    [Fact]
+    public void CountryGuideStartsAtItsStageLeadsItsStepsAndSavesItsEnd()
+    {
+        using (var p = Start(Save(0)))
+        {
+            p.Do("click MainMenu/CountryBtn", "wait 2");
+            Assert.NotNull(p.game.Find("guideCountry"));
+            for (int i = 0; i < 40 && GameManager.savedata.account.guide[8] < 2; i++) p.Do("key Return", "wait 1");
+            for (int i = 0; i < 40 && GameManager.savedata.account.guide[8] < 3; i++)
+            {
+                foreach (var m in GameManager.savedata.countrymissionsaves) if (m.state == 1) m.beginTime = m.beginTime.AddHours(-1);
+                p.Do("key Return", "wait 1");
+            }
+            Assert.Equal(3, GameManager.savedata.account.guide[8]);
+            Assert.False(UIControlG.IsOnGuideControl);
+            // A new day (the main menu checks each minute) resets the daily state.
+            GameManager.savedata.dailytaskprogress.activecount = 50;
+            GameManager.savedata.account.logindate = DateTime.Now.AddDays(-1).ToString();
+            p.Do("click MissionOverPanel/CloseBtn", "wait 3", "click MissionPanel/CloseBtn", "wait 1", "click CountryPanel/CloseBtn", "wait 61");
+            Assert.NotNull(p.game.Find("MainMenu/CountryBtn"));
+            Assert.Equal(0, GameManager.savedata.dailytaskprogress.activecount);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
+        }
+    }
 }
