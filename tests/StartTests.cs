@@ -39,11 +39,20 @@ public class StartTests
             Assert.Null(p.game.Find("TestLoginPanel"));
             Assert.NotNull(p.game.Find("Main/book"));
             Assert.Null(p.game.Find("MainMenu"));
+            p.Do("wait 4");
+            Assert.Contains("东汉末年", p.game.Find("Main/text0").text);
+            for (int i = 0; i < 2; i++) p.Do("click Main/ContinueBtn", "wait 8");
+            Assert.Contains("三国乱世", p.game.Find("Main/text3").text);
+            p.Do("click Main/ContinueBtn", "wait 3");
+            Assert.Null(p.game.Find("Main"));
+            Assert.NotNull(p.game.Find("BattlePanel/skill"));
+            Assert.Empty(PlayerLoop.errors);
         }
         using (var p = Start(Returning()))
         {
             Assert.NotNull(p.game.Find("MainMenu/BattleBtn"));
             Assert.Contains("\"5000\"", p.Show());
+            Assert.Empty(PlayerLoop.errors);
         }
     }
 
@@ -62,6 +71,7 @@ public class StartTests
             p.Do("click NamePanel/SureBtn");
             Assert.Equal(name, GameManager.savedata.account.nickname);
             Assert.Null(p.game.Find("NamePanel"));
+            Assert.Empty(PlayerLoop.errors);
         }
     }
 
@@ -74,8 +84,46 @@ public class StartTests
             Assert.Contains("通关第", p.Show());
             p.Do("click NoticePanel/notice/YesBtn", "click MainMenu/TreasureBtn");
             Assert.Contains("后开启", p.Show());
-            p.Do("click NoticePanel/notice/YesBtn", "click MainMenu/btnList/ShopBtn");
-            Assert.NotNull(p.game.Find("ShopPanel/list"));
+            Assert.Empty(PlayerLoop.errors);
+        }
+        // Every guide done, a chest in the bag, today's flash sale running and an announcement.
+        var s = new SaveData();
+        s.herolist.Add(new HeroSave(402, 1, 1));
+        for (int i = 0; i < s.account.guide.Length; i++) s.account.guide[i] = 9;
+        s.account.nickname = "曹孟德";
+        s.chestsaves.Add(new ChestSave { id = 1, count = 1 });
+        s.account.action = "{\"pay\":0,\"nopayday\":0,\"drawLuck\":0,\"sendherotoday\":1,\"sendherocount\":604,\"sendherodate\":\""
+            + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\",\"canshow\":\"0\"}";
+        string save = LitJson.JsonMapper.ToJson(s);
+        using (var p = new Play(save))
+        {
+            p.game.server.announcements.Add("新服开启，欢迎主公！");
+            p.Login();
+            // The server answers in real time while game time runs ahead.
+            for (int i = 0; i < 100 && GameManager.GetInstance().AnnounceList.Count == 0; i++) System.Threading.Thread.Sleep(20);
+            p.Do("wait 4");
+            Assert.Equal("新服开启，欢迎主公！", p.game.Find("MainMenu/announce/n4/title").text);
+            string menu = p.Show();
+            Assert.Contains("[announce=1]", menu);
+            Assert.Contains("[c2=1]", menu);
+            Assert.Contains("00:29:", p.game.Find("MainMenu/FlashSaleBtn/timeLeft").text);
+            Assert.Contains("背包\" [redpoint=1]", menu);
+            Assert.Empty(PlayerLoop.errors);
+        }
+        var screens = new[] { "SettingBtn 充值任意金额", "CountryBtn CountryPanel", "DailyBtn ChooseDailyPanel", "ArenaBtn ArenaPanel",
+            "TreasureBtn TreasurePanel", "PubBtn PubPanel", "BattleBtn ChooseLevelPanel", "FlashSaleBtn 吕布", "btnList/GiftBtn GiftPanel",
+            "btnList/MysteryBtn MysteryPanel", "btnList/SpecialHeroBtn SpecialHeroPanel", "btnList/BagBtn BagPanel", "btnList/HeroBtn HeroPanel",
+            "btnList/TeamBtn TeamPanel", "btnList/TrainBtn TrainPanel", "btnList/TaskBtn DailyTaskPanel", "btnList/DicBtn DicPanel",
+            "btnList/ShopBtn ShopPanel", "CloseBtn 是否退出游戏" };
+        foreach (string b in screens)
+        {
+            string[] bs = b.Split(' ');
+            using (var p = Start(save))
+            {
+                p.Do("click MainMenu/" + bs[0], "wait 1");
+                Assert.Contains(bs[1], p.Show());
+                Assert.Empty(PlayerLoop.errors);
+            }
         }
     }
 
@@ -91,6 +139,7 @@ public class StartTests
             Assert.Equal(0, GameManager.savedata.account.diamond);
             Assert.Equal("0", GameManager.savedata.GetAction("pay"));
             Assert.Equal(0, GameManager.savedata.account.saveUnlock);
+            Assert.Empty(PlayerLoop.errors);
         }
     }
 
@@ -103,6 +152,7 @@ public class StartTests
             Assert.Contains("充值任意金额开启存档功能", p.Show());
             Assert.Null(p.game.Find("SettingPanel"));
             Assert.Equal("0", GameManager.savedata.account.saveaccount);
+            Assert.Empty(PlayerLoop.errors);
         }
     }
 
@@ -116,6 +166,7 @@ public class StartTests
             Assert.False(p.game.quit);
             p.Do("click NoticePanel/notice/YesBtn");
             Assert.True(p.game.quit);
+            Assert.Empty(PlayerLoop.errors);
         }
     }
 }
