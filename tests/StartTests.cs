@@ -20,6 +20,19 @@ public class StartTests
         return LitJson.JsonMapper.ToJson(s);
     }
 
+    /// <summary>Every guide done, a chest in the bag and today's flash sale (hero 604) running.</summary>
+    static string AllOpen()
+    {
+        var s = new SaveData();
+        s.herolist.Add(new HeroSave(402, 1, 1));
+        for (int i = 0; i < s.account.guide.Length; i++) s.account.guide[i] = 9;
+        s.account.nickname = "曹孟德";
+        s.chestsaves.Add(new ChestSave { id = 1, count = 1 });
+        s.account.action = "{\"pay\":0,\"nopayday\":0,\"drawLuck\":0,\"sendherotoday\":1,\"sendherocount\":604,\"sendherodate\":\""
+            + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\",\"canshow\":\"0\"}";
+        return LitJson.JsonMapper.ToJson(s);
+    }
+
     static Play Start(string save)
     {
         var p = new Play(save);
@@ -86,15 +99,7 @@ public class StartTests
             Assert.Contains("后开启", p.Show());
             Assert.Empty(PlayerLoop.errors);
         }
-        // Every guide done, a chest in the bag, today's flash sale running and an announcement.
-        var s = new SaveData();
-        s.herolist.Add(new HeroSave(402, 1, 1));
-        for (int i = 0; i < s.account.guide.Length; i++) s.account.guide[i] = 9;
-        s.account.nickname = "曹孟德";
-        s.chestsaves.Add(new ChestSave { id = 1, count = 1 });
-        s.account.action = "{\"pay\":0,\"nopayday\":0,\"drawLuck\":0,\"sendherotoday\":1,\"sendherocount\":604,\"sendherodate\":\""
-            + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\",\"canshow\":\"0\"}";
-        string save = LitJson.JsonMapper.ToJson(s);
+        string save = AllOpen();
         using (var p = new Play(save))
         {
             p.game.server.announcements.Add("新服开启，欢迎主公！");
@@ -139,6 +144,16 @@ public class StartTests
             Assert.Equal(0, GameManager.savedata.account.diamond);
             Assert.Equal("0", GameManager.savedata.GetAction("pay"));
             Assert.Equal(0, GameManager.savedata.account.saveUnlock);
+            Assert.Empty(PlayerLoop.errors);
+        }
+        using (var p = Start(AllOpen()))
+        {
+            p.Do("click MainMenu/btnList/GiftBtn", "click GiftPanel/BuyBtn", "wait 0.5");
+            Assert.Contains("支付未成功", p.Show());
+            p.Do("click NoticePanel/notice/YesBtn", "click GiftPanel/CloseBtn", "click MainMenu/FlashSaleBtn", "click SendHeroPanel/BuyBtn", "wait 0.5");
+            Assert.Contains("支付未成功", p.Show());
+            Assert.Null(GameManager.savedata.GetHeroSave(604));
+            Assert.Equal(0, GameManager.savedata.account.diamond);
             Assert.Empty(PlayerLoop.errors);
         }
     }
