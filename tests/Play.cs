@@ -20,7 +20,8 @@ public sealed class Play : System.IDisposable
     }
 
     /// <summary>
-    /// Forgets what a game left in static state (the singletons, the control stack), as a new
+    /// Forgets what a game left in static state (the screens' singletons, testHttp with its server address,
+    /// the control stack), as a new
     /// process of the host would start without it.
     /// </summary>
     static void NewProcess()
@@ -28,9 +29,7 @@ public sealed class Play : System.IDisposable
         foreach (var t in typeof(GPanelBase).Assembly.GetTypes())
         {
             var f = t.GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            // Plain singletons are made again on demand (the server client then reads the new server's
-            // address); the payment caller's is made by its static initializer.
-            if (f != null && !typeof(UnityEngine.Object).IsAssignableFrom(t)) f.SetValue(null, t == typeof(GSDKpay) ? new GSDKpay() : null);
+            if (f != null && (typeof(GPanelBase).IsAssignableFrom(t) || t == typeof(testHttp))) f.SetValue(null, null);
         }
         UIControlG.controlList.Clear();
         UIControlG.NowShowControlUITV = null;
