@@ -55,6 +55,7 @@ public class HeroesTests
             Assert.Equal(1, Saved.GetHeroSave(402).fixedequiplvlist[0]);
             p.Do("wait 3", "click FixedEquipPanel/CloseBtn", "click HeroPanel/out/equip/equip");
             Assert.Contains("没有可穿戴的神兵", p.Show());
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 
@@ -75,6 +76,7 @@ public class HeroesTests
             Saved.GetEquipSave(31).lv = 50;
             p.Do("wait 3", "click EquipPanel/upBtn");
             Assert.Contains("已达最高等级", p.Show());
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 
@@ -88,6 +90,7 @@ public class HeroesTests
         {
             Assert.Equal(1, Saved.chestsaves[0].count);
             Assert.True(Saved.account.coin >= 100);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 
@@ -107,6 +110,7 @@ public class HeroesTests
             p.Do("wait 3", "click PubPanel/diamondBtn", "wait 0.5");
             Assert.Equal(0, Saved.account.diamond);
             Assert.Contains("ShowPubPanel", p.Show());
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 
@@ -119,6 +123,7 @@ public class HeroesTests
             Assert.Equal(0, Saved.account.diamond);
             p.Do("click ShowPubPanel/okBtn", "click TreasurePanel/diamondBtn");
             Assert.Contains("元宝不足", p.Show());
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 
@@ -144,6 +149,7 @@ public class HeroesTests
             p.Do("click NoticePanel/notice/NoBtn", "click TrainPanel/1/n14", "click TrainDetailPanel/QuickBtn");
             Assert.Contains("元宝不足", p.Show());
             Assert.Equal(1, Saved.GetHeroSave(402).lv);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 
@@ -161,6 +167,7 @@ public class HeroesTests
             Saved.GetSpecialHeroSave(1).lv = 10;
             p.Do("click SpecialHeroPanel/special1", "click SpecialHeroStepPanel/stepBtn");
             Assert.Equal(2, Saved.GetSpecialHeroSave(1).step);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 
@@ -170,6 +177,7 @@ public class HeroesTests
         using (var p = Start(Save(0, 0), "click MainMenu/btnList/DicBtn", "click DicPanel/dicContent/HeroList/HeroList/heroCard", "wait 0.5"))
         {
             Assert.Contains("DicDetailPanel", p.Show());
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 }
