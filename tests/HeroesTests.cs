@@ -36,10 +36,11 @@ public class HeroesTests
     static SaveData Saved { get { return GameManager.savedata; } }
 
     [Fact]
-    public void HeroesFixedEquipmentChecksAndNoWeaponToWear()
+    public void HeroesFixedEquipmentChecksAndSpecialWeapon()
     {
         var s = Save(0, 0);
         s.herolist[0].fixedequiplvlist[0] = 50;
+        s.materialsaves.Add(new MaterialSave { id = 1, count = 1 });
         using (var p = Start(s, "click MainMenu/btnList/HeroBtn"))
         {
             Assert.Contains("HeroPanel", p.Show());
@@ -55,25 +56,23 @@ public class HeroesTests
             Assert.Equal(1, Saved.GetHeroSave(402).fixedequiplvlist[0]);
             p.Do("wait 3", "click FixedEquipPanel/CloseBtn", "click HeroPanel/out/equip/equip");
             Assert.Contains("没有可穿戴的神兵", p.Show());
-            Assert.Empty(UnityEngine.PlayerLoop.errors);
-        }
-    }
-
-    [Fact]
-    public void HeroesWearAWeaponAndLevelIt()
-    {
-        var s = Save(0, 0);
-        s.equiplist.Add(new EquipSave { id = 31 });
-        s.materialsaves.Add(new MaterialSave { id = 1, count = 1 });
-        using (var p = Start(s, "click MainMenu/btnList/HeroBtn", "click HeroPanel/out/equip/equip", "wait 0.5",
-            "click ChangeEquipPanel/itemList/EquipItem"))
-        {
-            Assert.Equal(402, Saved.GetEquipSave(31).host);
+            p.Do("click NoticePanel/notice/NoBtn");
+            Saved.equiplist.Add(new EquipSave { id = 31 });
+            Saved.equiplist.Add(new EquipSave { id = 32 });
+            p.Do("click HeroPanel/out/equip/equip", "wait 0.5", "click ChangeEquipPanel/itemList/EquipItem");
+            Assert.Equal(402, Saved.GetEquipSaveByHero(402).host);
+            int worn = Saved.GetEquipSaveByHero(402).id;
+            p.Do("click HeroPanel/out/equip/equip", "click DirChoosePanel/Up", "wait 0.5", "click ChangeEquipPanel/itemList/EquipItem");
+            Assert.NotEqual(worn, Saved.GetEquipSaveByHero(402).id);
+            p.Do("click HeroPanel/out/equip/equip", "click DirChoosePanel/Down");
+            Assert.Null(Saved.GetEquipSaveByHero(402));
+            p.Do("click HeroPanel/out/equip/equip", "wait 0.5", "click ChangeEquipPanel/itemList/EquipItem");
+            EquipSave e = Saved.GetEquipSaveByHero(402);
             p.Do("click HeroPanel/out/equip/equip", "click DirChoosePanel/Right", "click EquipPanel/upBtn");
-            Assert.Equal(2, Saved.GetEquipSave(31).lv);
+            Assert.Equal(2, e.lv);
             p.Do("click EquipPanel/upBtn");
             Assert.Contains("材料不足", p.Show());
-            Saved.GetEquipSave(31).lv = 50;
+            e.lv = 50;
             p.Do("wait 3", "click EquipPanel/upBtn");
             Assert.Contains("已达最高等级", p.Show());
             Assert.Empty(UnityEngine.PlayerLoop.errors);
@@ -81,15 +80,22 @@ public class HeroesTests
     }
 
     [Fact]
-    public void BagOpensAChest()
+    public void BagOpensAChestAndComposesPieces()
     {
         var s = Save(0, 0);
         s.chestsaves.Add(new ChestSave { id = 1, count = 2 });
+        s.heropiecesaves.Add(new HeroPieceSave { id = 604, count = 100 });
         using (var p = Start(s, "click MainMenu/btnList/BagBtn", "click BagPanel/scaler/chestBtn",
             "click BagPanel/scaler/itemList/EquipItem", "click BagDetailPanel/useBtn", "wait 1"))
         {
             Assert.Equal(1, Saved.chestsaves[0].count);
             Assert.True(Saved.account.coin >= 100);
+            p.Do("click ShowReward/sureBtn", "click ShowChestPanel/sureBtn", "click BagPanel/scaler/heroPieceBtn",
+                "click BagPanel/scaler/itemList/EquipItem", "click BagDetailPanel/useBtn", "wait 1");
+            Assert.NotNull(Saved.GetHeroSave(604));
+            Assert.Contains("\"20/80\"", p.Show());
+            p.Do("click ShowReward/sureBtn", "click BagPanel/scaler/itemList/EquipItem", "click BagDetailPanel/useBtn");
+            Assert.Contains("已拥有", p.Show());
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
