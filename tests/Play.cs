@@ -20,16 +20,15 @@ public sealed class Play : System.IDisposable
     }
 
     /// <summary>
-    /// Forgets what a game left in static state (the screens' singletons, testHttp with its server address,
-    /// the control stack), as a new
-    /// process of the host would start without it.
+    /// Forgets what a game left in static state (the screens' singletons, testHttp and ServerSaveData
+    /// with their server address, the control stack), as a new process of the host would start without it.
     /// </summary>
     static void NewProcess()
     {
         foreach (var t in typeof(GPanelBase).Assembly.GetTypes())
         {
             var f = t.GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            if (f != null && (typeof(GPanelBase).IsAssignableFrom(t) || t == typeof(testHttp))) f.SetValue(null, null);
+            if (f != null && (typeof(GPanelBase).IsAssignableFrom(t) || t == typeof(testHttp) || t == typeof(ServerSaveData))) f.SetValue(null, null);
         }
         UIControlG.controlList.Clear();
         UIControlG.NowShowControlUITV = null;
