@@ -57,6 +57,11 @@ public partial class BattleManager : MonoBehaviour
             self.Add(new HeroIDLV { id = guideteam[i], lv = 10, star = 3 });
         }
         Begin(BattleType.GUIDE, self, currentlevel.teamlist, null);
+        // The heroes come in one hit short of their skill, so the skill guide comes before the end.
+        foreach (Hero h in herolist)
+        {
+            if (h.teamtype == TeamType.SELF) h.attribute.sp = BattleAttribute.MaxSp - 10;
+        }
     }
 
     /// <summary>A campaign or daily level.</summary>

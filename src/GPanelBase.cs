@@ -10,7 +10,7 @@ public class GPanelBase
 {
     public GComponent gcom;
     public Transform transform;
-    /// <summary>Run after each Show(true) and Show(false); panels that are rebuilt on every open dispose in closeAct.</summary>
+    /// <summary>Run once the panel has opened (the next frame, after the rest of Show) and after each Show(false); panels that are rebuilt on every open dispose in closeAct.</summary>
     public Action openAct;
     public Action closeAct;
     public int waitUpdateNum = 0;
@@ -26,12 +26,17 @@ public class GPanelBase
         gcom.visible = b;
         if (b)
         {
-            if (openAct != null) openAct();
+            if (openAct != null) GTween.DelayedCall(0).SetIgnoreEngineTimeScale(true).OnComplete(Opened);
         }
         else if (closeAct != null)
         {
             closeAct();
         }
+    }
+
+    void Opened()
+    {
+        if (openAct != null && transform != null && gcom.visible) openAct();
     }
 
     public virtual void Close()

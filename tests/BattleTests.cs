@@ -14,29 +14,76 @@ public class BattleTests
         return LitJson.JsonMapper.ToJson(s);
     }
 
-    [Fact]
-    public void CampaignLevelIsFoughtToAWinWithStarsAndRewards()
+    /// <summary>Level 1 from the main menu: its detail, the preview, then the fight.</summary>
+    static void Fight(Play p)
     {
-        using (Play p = new Play(Save(30)))
+        p.Do("click MainMenu/BattleBtn", "wait 1", "click ChooseLevelPanel/maplist/map1/levels/level1", "wait 1",
+            "click LevelDetailPanel/scaler/details/BattleBtn", "wait 1", "click BattlePreviewPanel/FightBtn", "wait 1.5");
+    }
+
+    /// <summary>Waits until the first skill button shows its skill ready.</summary>
+    static void WaitSkill(Play p)
+    {
+        for (int i = 0; i < 100 && p.game.Find("BattlePanel/skill/s1").asCom.GetController("c1").selectedIndex != 0; i++) p.Do("wait 0.1");
+    }
+
+    [Fact]
+    public void LevelBattleThroughTheScreenSkillsPauseGiveUpAndWinWithStars()
+    {
+        SaveData s = new SaveData();
+        s.account.guide = new int[] { 6, 2, 3, 1, 1, 1, 1, 1, 1, 1 };
+        s.account.nickname = "曹孟德";
+        s.herolist.Add(new HeroSave(402, 3, 1));
+        using (Play p = new Play(LitJson.JsonMapper.ToJson(s)))
         {
-            int coin = GameManager.savedata.account.coin;
+            p.Login();
             BattleManager bm = BattleManager.GetInstance();
-            bm.StartBattle(GameManager.localdata.GetLevelInfo(1));
-            Assert.Equal(BattleType.NORMAL, bm.battletype);
-            Assert.Equal(BattleProgress.READY, bm.battleprogress);
-            Assert.Equal(4, bm.selflist.Count);
-            Assert.Equal(3, bm.enemylist.Count);
-            p.Do("wait 1.5");
-            Assert.Equal(BattleProgress.FIGHTING, bm.battleprogress);
-            p.Do("wait 90");
+            int coin = GameManager.savedata.account.coin;
+            Fight(p);
+            Assert.Contains("貂蝉", p.game.Find("BattlePanel/skill/s1/heroName").text);
+            // The skill by key: the remote's focus starts on the first skill button.
+            WaitSkill(p);
+            Hero h = bm.GetHeroByID(402);
+            Assert.Equal(BattleAttribute.MaxSp, h.attribute.sp);
+            p.Do("key Return");
+            Assert.Equal(0, h.attribute.sp);
+            Assert.NotNull(p.game.Find("BattlePanel/useskill"));
+            // Pause stops the clock until Continue.
+            p.Do("wait 0.5", "click BattlePanel/CloseBtn");
+            float t = bm.battletime;
+            p.Do("wait 2");
+            Assert.NotNull(p.game.Find("PausePanel/ContinueBtn"));
+            Assert.Equal(t, bm.battletime);
+            p.Do("click PausePanel/ContinueBtn", "wait 1");
+            Assert.Null(p.game.Find("PausePanel"));
+            Assert.True(bm.battletime > t);
+            // The win screen: its stars, the rewards, then the damage of each hero.
+            p.Do("wait 15");
             Assert.Equal(BattleProgress.WIN, bm.battleprogress);
             Assert.InRange(bm.star, 1, 3);
-            Assert.Equal(coin + 50, GameManager.savedata.account.coin);
+            Assert.Equal(bm.star, p.game.Find("BattleWinPanel").asCom.GetController("star").selectedIndex);
+            Assert.Contains("x50", p.Show());
             Assert.Equal(coin + 50, SaveData.Load().account.coin);
-            Assert.True(bm.GetDpsHeroList()[0].attribute.dps > 0);
-            Assert.Equal(3, bm.herolist.FindAll(h => h.teamtype == TeamType.ENEMY && h.IsDead()).Count);
-            bm.EndBattle();
-            Assert.Empty(bm.herolist);
+            Assert.Equal(bm.star, GameManager.savedata.GetLevelSave(1).star);
+            p.Do("click BattleWinPanel/DetailBtn", "wait 0.5");
+            Assert.Contains("貂蝉", p.game.Find("BattleDetailPanel/self/d1/title").text);
+            Assert.Contains("]" + h.attribute.dps + "[", p.game.Find("BattleDetailPanel/self/d1/damage").text);
+            p.Do("key Escape", "click BattleWinPanel/NextBtn", "wait 2");
+            Assert.Null(p.game.Find("BattlePanel"));
+            Assert.NotNull(p.game.Find("ChooseLevelPanel/maplist/map1/levels/level2"));
+            // The skill by click, then giving up from the pause screen (the back key) leaves for the menu.
+            p.Do("click ChooseLevelPanel/CloseBtn", "wait 1");
+            Fight(p);
+            WaitSkill(p);
+            p.Do("click BattlePanel/skill/s1");
+            Assert.Equal(0, bm.GetHeroByID(402).attribute.sp);
+            p.Do("wait 0.5", "key Escape");
+            Assert.NotNull(p.game.Find("PausePanel/BackBtn"));
+            p.Do("click PausePanel/BackBtn", "wait 2");
+            Assert.Null(p.game.Find("BattlePanel"));
+            Assert.NotNull(p.game.Find("MainMenu/BattleBtn"));
+            Assert.Equal(1, GameManager.savedata.GetLevelSave(1).challengeTimes);
+            Assert.Empty(PlayerLoop.errors);
         }
     }
 
