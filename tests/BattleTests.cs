@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The battle engine: a campaign level fought to its result, and the rules of damage, death, progress and stars.</summary>
+/// <summary>The battle screen through the host (a level, the tutorial) and the battle engine's rules of damage, death, progress and stars.</summary>
 [Collection("Engine")]
 public class BattleTests
 {
@@ -83,6 +83,33 @@ public class BattleTests
             Assert.Null(p.game.Find("BattlePanel"));
             Assert.NotNull(p.game.Find("MainMenu/BattleBtn"));
             Assert.Equal(1, GameManager.savedata.GetLevelSave(1).challengeTimes);
+            Assert.Empty(PlayerLoop.errors);
+        }
+    }
+
+    [Fact]
+    public void TutorialBattleAfterTheStoryWaitsForTheSkillGuideThenLeadsToTheNextGuide()
+    {
+        using (Play p = new Play())
+        {
+            p.Login();
+            for (int i = 0; i < 10 && p.game.Find("BattlePanel") == null; i++) p.Do("key Return", "wait 8");
+            BattleManager bm = BattleManager.GetInstance();
+            Assert.Equal(BattleType.GUIDE, bm.battletype);
+            for (int i = 0; i < 100 && p.game.Find("guide01/page1") == null; i++) p.Do("wait 0.1");
+            // The battle stands still on the ready skill until the player uses it.
+            float t = bm.battletime;
+            p.Do("wait 3");
+            Assert.Equal(t, bm.battletime);
+            Assert.Contains("释放技能", p.game.Find("guide01/page1/title").text);
+            p.Do("key Return", "wait 8");
+            Assert.Equal(BattleProgress.WIN, bm.battleprogress);
+            Assert.Equal(3, p.game.Find("BattleWinPanel").asCom.GetController("star").selectedIndex);
+            Assert.NotNull(p.game.Find("guide01/page2/ContinueBtn"));
+            p.Do("key Return", "wait 3");
+            Assert.Null(p.game.Find("BattlePanel"));
+            Assert.NotNull(p.game.Find("guide02"));
+            Assert.Equal(2, SaveData.Load().account.guide[0]);
             Assert.Empty(PlayerLoop.errors);
         }
     }
