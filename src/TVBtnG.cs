@@ -35,10 +35,11 @@ public class TVBtnG : MonoBehaviour
     /// <summary>Effects shown while the button has the focus (UIManager.AddBtnChooseFx).</summary>
     public List<GObject> chooseFx = new List<GObject>();
 
-    /// <summary>Whether the focus may land here: choosable and shown.</summary>
+    /// <summary>Whether the focus may land here. A hidden button keeps its place (panels clear canchoose
+    /// to skip one; BoxPanel focuses its hidden box button to close).</summary>
     public bool CanChoose()
     {
-        return canchoose && gameObject.activeInHierarchy;
+        return canchoose;
     }
 
     /// <summary>Shows or hides the focus on this button; with act runs tvonchoose or tvchoosefalse.</summary>

@@ -56,6 +56,7 @@ public class CampaignTests
             OpenLevel(p, 3, 11);
             p.Do("click " + Detail + "BattleBtn");
             Told(p, "至少上阵1个武将");
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
         using (var p = Start(Seed(s => { s.levelsaves[0].challengeTimes = 3; s.account.power = 2; })))
         {
@@ -65,6 +66,7 @@ public class CampaignTests
             Told(p, "本关今日挑战次数已用完");
             p.Do("click LevelDetailPanel/CloseBtn", "click ChooseLevelPanel/NextBtn", "click ChooseLevelPanel/NextBtn", "click ChooseLevelPanel/maplist/map3/levels/level11", "wait 1", "click " + Detail + "BattleBtn");
             Assert.NotNull(p.game.Find("PowerQuickGetPanel/scaler/shopBtn"));
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
         using (var p = Start(Seed(s => { s.herolist.ForEach(h => h.lv = 60); s.account.teamlist[1] = 108; })))
         {
@@ -82,6 +84,7 @@ public class CampaignTests
             Assert.Equal(12, GameManager.savedata.NewLevelID);
             p.Do("click BattleWinPanel/NextBtn", "wait 5");
             Assert.Equal(0, p.game.Find("ChooseLevelPanel/maplist/map3/levels/level12").asCom.GetController("lock").selectedIndex);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 
@@ -98,6 +101,7 @@ public class CampaignTests
             p.Do("wait 3", "click ChooseLevelPanel/box1", "click BoxPanel/BoxBtn", "wait 3");
             Assert.Equal(coin + 400, GameManager.savedata.account.coin);
             Assert.Equal(2, GameManager.savedata.GetMapSceneSave(2).crewardstat.BoxRewardStat);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 
@@ -111,6 +115,7 @@ public class CampaignTests
             Told(p, "充值任意金额开启扫荡功能");
             Assert.Equal(3, GameManager.savedata.GetLevelSave(5).star);
             Assert.Equal(0, GameManager.savedata.GetLevelSave(5).challengeTimes);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
         using (var p = Start(Seed(s => { s.account.freemopupcount = 1; s.account.power = 15; s.levelsaves[9].star = 2; })))
         {
@@ -125,6 +130,7 @@ public class CampaignTests
             Assert.Equal(1, GameManager.savedata.GetLevelSave(5).challengeTimes);
             p.Do("click MopUpPanel/SureBtn", "click " + Detail + "MopUpBtn");
             Told(p, "充值任意金额开启扫荡功能");
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
         using (var p = Start(Seed(s => { s.account.freemopupcount = 2; s.account.power = 5; })))
         {
@@ -132,12 +138,14 @@ public class CampaignTests
             p.Do("click " + Detail + "MopUpBtn");
             Assert.NotNull(p.game.Find("PowerQuickGetPanel/scaler/shopBtn"));
             Assert.Equal(2, GameManager.savedata.account.freemopupcount);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
         using (var p = Start(Seed(s => { s.account.freemopupcount = 2; s.levelsaves[4].challengeTimes = 3; })))
         {
             OpenLevel(p, 1, 5);
             p.Do("click " + Detail + "MopUpBtn");
             Told(p, "今日关卡挑战次数用完");
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 
@@ -155,12 +163,14 @@ public class CampaignTests
             Assert.True(GameManager.savedata.GetLevelSave(1001).star > 0);
             p.Do("click BattleWinPanel/NextBtn", "wait 5");
             Assert.Equal("1/3", p.game.Find("DailyLevelDetailPanel/challengeTimes").text);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
         using (var p = Start(Seed(s => { s.mapscenesaves.Add(new MapSceneSave { id = 101, challengeTimes = 3 }); })))
         {
             p.Do("click MainMenu/DailyBtn", "wait 1", "click ChooseDailyPanel/dailylist/daily101", "wait 1",
                 "click DailyLevelDetailPanel/levellist/level1001", "wait 1", "click " + Detail + "BattleBtn");
             Told(p, "本关今日挑战次数已用完");
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 
@@ -176,6 +186,7 @@ public class CampaignTests
             p.Do("click TopPanel/CloseBtn", "click ArenaPanel/RankShopBtn", "wait 1", "click RankShopPanel/goodslist/goods1");
             Assert.Contains("元宝不足", p.Show());
             Assert.Equal(60, GameManager.savedata.account.power);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
         using (var p = Start(Seed(s => { s.account.rank = 2; })))
         {
@@ -186,6 +197,11 @@ public class CampaignTests
             Assert.Equal(2, GameManager.savedata.account.highestRank);
             p.Do("click BoxPanel/BoxBtn", "wait 3");
             Assert.Equal(1, p.game.Find("BoxPanel").asCom.GetController("c2").selectedIndex);
+            // OK on the focused (hidden) box button closes the box
+            p.Do("key Return", "wait 1");
+            Assert.Null(p.game.Find("BoxPanel"));
+            Assert.NotNull(p.game.Find("ArenaPanel/BattleBtn"));
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
         using (var p = Start(Seed(s => { s.herolist.ForEach(h => h.lv = 60); s.account.teamlist[1] = 108; })))
         {
@@ -198,6 +214,7 @@ public class CampaignTests
             p.Do("wait 100");
             Assert.Equal(1, GameManager.savedata.account.rankstar);
             Assert.NotNull(p.game.Find("AIWinPanel"));
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 
@@ -214,6 +231,7 @@ public class CampaignTests
             p.Do("click TeamPanel/slot6", "wait 1", "key RightArrow", "key Return");
             Told(p, "正在主公府派遣中");
             Assert.Equal(0, GameManager.savedata.IsOnBattle(108));
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
         using (var p = Start(Seed(s => { s.herolist[0].lv = 30; s.herolist.RemoveAt(1); s.herolist.Add(new HeroSave(604, 20, 1)); })))
         {
@@ -228,6 +246,7 @@ public class CampaignTests
             p.Do("click StrongPanel/SureBtn");
             Assert.Contains("元宝不足", p.Show());
             Assert.Equal(20, GameManager.savedata.GetHeroSave(604).lv);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
 }
