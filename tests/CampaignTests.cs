@@ -86,6 +86,15 @@ public class CampaignTests
             Assert.Equal(0, p.game.Find("ChooseLevelPanel/maplist/map3/levels/level12").asCom.GetController("lock").selectedIndex);
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
+        // a loss (the day's two flash-sale offers already made) leads back to the level, the next one still locked
+        using (var p = Start(Seed(s => { s.herolist.ForEach(h => h.lv = 1); s.account.action = s.account.action.Replace("\"sendherotoday\":0", "\"sendherotoday\":2"); })))
+        {
+            OpenLevel(p, 3, 11);
+            p.Do("click " + Detail + "BattleBtn", "wait 1", "click BattlePreviewPanel/FightBtn", "wait 95", "click BattleLosePanel/BackBtn", "wait 3");
+            Assert.Equal(11, GameManager.savedata.NewLevelID);
+            Assert.Equal(1, p.game.Find("ChooseLevelPanel/maplist/map3/levels/level12").asCom.GetController("lock").selectedIndex);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
+        }
     }
 
     [Fact]

@@ -20,7 +20,7 @@ public sealed class Play : System.IDisposable
     }
 
     /// <summary>
-    /// Forgets what a game left in static state (the screens' singletons, the control stack), as a new
+    /// Forgets what a game left in static state (the screens' singletons, testHttp with the last game's server address, the control stack), as a new
     /// process of the host would start without it.
     /// </summary>
     static void NewProcess()
@@ -28,7 +28,7 @@ public sealed class Play : System.IDisposable
         foreach (var t in typeof(GPanelBase).Assembly.GetTypes())
         {
             var f = t.GetField("_instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-            if (f != null && typeof(GPanelBase).IsAssignableFrom(t)) f.SetValue(null, null);
+            if (f != null && (typeof(GPanelBase).IsAssignableFrom(t) || t == typeof(testHttp))) f.SetValue(null, null);
         }
         UIControlG.controlList.Clear();
         UIControlG.NowShowControlUITV = null;
