@@ -411,7 +411,7 @@ public class LevelDetailPanel : GPanelBase
             {
                 rewardirtems[i].gcom.visible = false;
                 // A hidden slot sends its left neighbour's right link back to index 0, and a
-                // single slot's Down link goes to MopUp at index 5.
+                // single slot's Down link goes to Battle, the 5th button.
                 if (i - 1 >= 0)
                 {
                     rewardirtems[i - 1].transform.GetComponent<TVBtnG>().AppointRightBtn = 0;
