@@ -20,7 +20,8 @@ public sealed class Play : System.IDisposable
     }
 
     /// <summary>
-    /// Forgets what a game left in static state (the screens' singletons, testHttp with the last game's server address, the control stack), as a new
+    /// Forgets what a game left in static state (the screens' singletons, testHttp with its server address,
+    /// the control stack), as a new
     /// process of the host would start without it.
     /// </summary>
     static void NewProcess()
