@@ -223,6 +223,18 @@ public class CampaignTests
             p.Do("wait 100");
             Assert.Equal(1, GameManager.savedata.account.rankstar);
             Assert.NotNull(p.game.Find("AIWinPanel"));
+            p.Do("click AIWinPanel/BackBtn", "wait 3");
+            Assert.NotNull(p.game.Find("BestHeroPanel/title"));
+            p.Do("click BestHeroPanel/BackBtn", "wait 3");
+            Assert.NotNull(p.game.Find("ArenaPanel/BattleBtn"));
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
+        }
+        // a loss at no stars drops a rank
+        using (var p = Start(Seed(s => { s.herolist.ForEach(h => h.lv = 1); s.account.rank = s.account.highestRank = 5; })))
+        {
+            p.Do("click MainMenu/ArenaBtn", "wait 1", "click ArenaPanel/BattleBtn", "wait 107");
+            Assert.NotNull(p.game.Find("AILosePanel/BackBtn"));
+            Assert.Equal(4, GameManager.savedata.account.rank);
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
