@@ -70,7 +70,8 @@ public class ControlUITVG : MonoBehaviour
             b.myControlUITV = this;
         }
         startIndex = Math.Max(0, Math.Min(y * this.columns + x, this.count - 1));
-        if (this.count > 0 && !buttons[startIndex].CanChoose())
+        // The panel names the first focus; a hidden one is honoured (BoxPanel closes by its hidden box button).
+        if (this.count > 0 && !buttons[startIndex].canchoose)
         {
             int first = buttons.FindIndex(b => b.CanChoose());
             if (first >= 0) startIndex = first;

@@ -35,11 +35,10 @@ public class TVBtnG : MonoBehaviour
     /// <summary>Effects shown while the button has the focus (UIManager.AddBtnChooseFx).</summary>
     public List<GObject> chooseFx = new List<GObject>();
 
-    /// <summary>Whether the focus may land here. A hidden button keeps its place (panels clear canchoose
-    /// to skip one; BoxPanel focuses its hidden box button to close).</summary>
+    /// <summary>Whether the arrows may move the focus here: choosable and shown.</summary>
     public bool CanChoose()
     {
-        return canchoose;
+        return canchoose && gameObject.activeInHierarchy;
     }
 
     /// <summary>Shows or hides the focus on this button; with act runs tvonchoose or tvchoosefalse.</summary>

@@ -59,11 +59,10 @@ public class FrameworkTests
         Key(KeyCode.DownArrow);
         Assert.Same(b[4], control.nowBtn);
         Assert.Equal(5, b[4].btnIndex);
-        // a hidden button keeps its place (BoxPanel closes by its hidden box button); unchoosable ones are passed over
+        // hidden and unchoosable buttons are passed over
         b[3].gobj.visible = false;
         Key(KeyCode.LeftArrow);
-        Assert.Same(b[3], control.nowBtn);
-        Key(KeyCode.RightArrow);
+        Assert.Same(b[4], control.nowBtn);
         b[2].canchoose = false;
         Key(KeyCode.UpArrow);
         Key(KeyCode.RightArrow);
