@@ -35,7 +35,7 @@ public class TVBtnG : MonoBehaviour
     /// <summary>Effects shown while the button has the focus (UIManager.AddBtnChooseFx).</summary>
     public List<GObject> chooseFx = new List<GObject>();
 
-    /// <summary>Whether the focus may land here: choosable and shown.</summary>
+    /// <summary>Whether the arrows may move the focus here: choosable and shown.</summary>
     public bool CanChoose()
     {
         return canchoose && gameObject.activeInHierarchy;
