@@ -157,6 +157,20 @@ public class StartTests
             Assert.Equal(0, GameManager.savedata.account.diamond);
             Assert.Empty(PlayerLoop.errors);
         }
+        // Only a paid answer, which the test itself sets on the SDK, grants the goods and opens saving.
+        GSDKUnityLib.GSDK.TestSetPayResult(GSDKUnityLib.Pay.EPayResultStatus.OK);
+        try
+        {
+            using (var p = Start(Returning()))
+            {
+                p.Do("click MainMenu/btnList/ShopBtn", "click ShopPanel/list/ShopItem", "click NoticePanel/notice/YesBtn", "wait 0.5");
+                Assert.Equal(50, GameManager.savedata.account.diamond);
+                Assert.NotEqual("0", GameManager.savedata.GetAction("pay"));
+                Assert.Equal(1, GameManager.savedata.account.saveUnlock);
+                Assert.Empty(PlayerLoop.errors);
+            }
+        }
+        finally { GSDKUnityLib.GSDK.TestSetPayResult(GSDKUnityLib.Pay.EPayResultStatus.PAY_FAILED); }
     }
 
     [Fact]
