@@ -55,6 +55,8 @@ public class ChooseLevelPanel : GPanelBase
             mapPageList.Add(page);
         }
         control.onPanelBack = () => ChangePage(pageindex);
+        // The first battle's guide goes on over the map.
+        openAct = delegate { if (!Guide02.GetInstance().guideOver) GameManager.GetInstance().CheckGuide(); };
     }
 
     /// <summary>Opens the map at the chapter of the level, its button chosen.</summary>

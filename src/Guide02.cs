@@ -274,7 +274,7 @@ public class Guide02 : GuideBase
     {
 
         // Targets the second level on the second map page; both lists need at least two entries.
-        GObject targetbtn = ChooseLevelPanel.GetInstance().mapPageList[1].levelitemlist[1].gcom;
+        GObject targetbtn = ChooseLevelPanel.GetInstance().mapPageList[0].levelitemlist[1].gcom;
         Vector2 pos = targetbtn.TransformPoint(new Vector2(targetbtn.width / 2, targetbtn.height / 2), gcom);
 
         ShowNext(true);
@@ -283,7 +283,7 @@ public class Guide02 : GuideBase
             pageindex++;
             Show(false);
 
-            ChooseLevelPanel.GetInstance().mapPageList[1].levelitemlist[1].OnClick();
+            ChooseLevelPanel.GetInstance().mapPageList[0].levelitemlist[1].OnClick();
         };
 
         current.DigHole(pos, () =>
