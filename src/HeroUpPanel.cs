@@ -75,6 +75,11 @@ public class HeroUpPanel : GPanelBase
                 overAct = null;
                 a();
             }
+            // The training guide goes on once the quick finish's rise is seen.
+            else if (!Guide03.GetInstance().guideOver)
+            {
+                GameManager.GetInstance().CheckGuide();
+            }
         }
     }
 }
