@@ -42,6 +42,7 @@ public class SpecialHeroPanel : GPanelBase
             btns.Add(UIManager.GetInstance().AddTvBtnG(item.gcom));
         }
         control.refreshButtonsTable(btns, btns.Count, btns.Count, 1, 0, 0);
+        openAct = delegate { if (!GuideSpecial.GetInstance().guideOver) GameManager.GetInstance().CheckGuide(); };
     }
 
     public void Open()
@@ -183,5 +184,10 @@ public class SpecialHeroItem
         GameManager.savedata.specialherolist.Add(save);
         GameManager.savedata.Save();
         SpecialHeroPanel.GetInstance().RefreshAll(true);
+        // The special hero guide goes on once the hero is won.
+        if (!GuideSpecial.GetInstance().guideOver)
+        {
+            GameManager.GetInstance().CheckGuide();
+        }
     }
 }
