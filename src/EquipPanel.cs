@@ -91,6 +91,11 @@ public class EquipPanel : GPanelBase
                 HeroPanel.GetInstance().EquipChangedRefresh();
                 HeroPanel.GetInstance().ShowAttributeChange(old, GameManager.GetInstance().GetHeroAttribute(host));
             }
+            // The treasure guide's last page follows its level-up step (which hides the guide after this click).
+            if (!GuideTreasure.GetInstance().guideOver)
+            {
+                GTween.DelayedCall(0).OnComplete(() => GuideTreasure.GetInstance().Show(true));
+            }
         }
     }
 

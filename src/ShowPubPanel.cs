@@ -28,8 +28,8 @@ public class ShowPubPanel : GPanelBase
         ok.onClick.Add(Close);
         control.backBtn = UIManager.GetInstance().AddTvBtnG(ok);
         control.refreshButtonsTable(new List<TVBtnG> { control.backBtn }, 1, 1);
-        // The pub guide goes on over the free draw's result, as it does over the pub.
-        openAct = delegate { if (!Guide02.GetInstance().guideOver) GameManager.GetInstance().CheckGuide(); };
+        // The pub and treasure guides go on over their free draw's result.
+        openAct = delegate { if (!Guide02.GetInstance().guideOver || !GuideTreasure.GetInstance().guideOver) GameManager.GetInstance().CheckGuide(); };
     }
 
     public void Refresh(List<Reward> rewards, ShowRewardType type = ShowRewardType.Normal)

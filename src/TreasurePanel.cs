@@ -47,6 +47,7 @@ public class TreasurePanel : GPanelBase
         btns.Add(UIManager.GetInstance().AddTvBtnG(diamondBtn));
         btns.Add(UIManager.GetInstance().AddTvBtnG(diamondBigBtn));
         control.refreshButtonsTable(btns, btns.Count, btns.Count, 1, 0, 0);
+        openAct = delegate { if (!GuideTreasure.GetInstance().guideOver) GameManager.GetInstance().CheckGuide(); };
     }
 
     /// <summary>Prices on the buttons; c2 page 1 marks a draw whose weapons are all owned.</summary>
