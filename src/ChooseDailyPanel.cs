@@ -105,6 +105,7 @@ public class ChooseDailyPanel : GPanelBase
         if (b)
         {
             UIControlG.GetInstance().addUI(transform.gameObject);
+            if (GameManager.savedata.account.guide[7] == 0) GuideDaily.GetInstance().Show(true);
         }
     }
 }

@@ -1455,6 +1455,7 @@ public class CountryFightPanel : GPanelBase
 			lastLoginTime=DateTime.MinValue;
 			CountryPanel.GetInstance().gcom.visible = false;
 			UIControlG.GetInstance ().addUI (this.transform.gameObject);
+			if (GameManager.savedata.account.guide [9] == 0) GuideCountryFight.GetInstance ().Show (true);
 		}
 		else
 		{
