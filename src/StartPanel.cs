@@ -44,7 +44,9 @@ public class StartPanel : GPanelBase {
         }
         Show(false);
         AccountSave a = GameManager.savedata.account;
-        if (a.guide[0] == 0 && a.guidestep[0] == 0) {
+        // A new player, or one who left the tutorial battle (Guide01 needs it), gets the story and the battle.
+        if (a.guide[0] < 2) {
+            a.guidestep[0] = 0;
             // The story's five narrations are typed into the book's text fields; the battle follows it.
             StoryPanel story = StoryPanel.GetInstance();
             story.Show(true);

@@ -192,21 +192,54 @@ public class CountryJobTests
         }
     }
 
-    [Fact]
-    public void CountryGuideStartsAtItsStageLeadsItsStepsAndSavesItsEnd()
+    /// <summary>Leads the guide of slot from the screen it starts on (pre) with OK (right where its page asks) to its saved end.</summary>
+    static Play Lead(SaveData s, int slot, int end, params string[] pre)
     {
-        using (var p = Start(Save(0)))
+        var p = Start(s);
+        p.Do(pre);
+        p.Do("wait 2");
+        Assert.True(UIControlG.IsOnGuideControl, "guide of slot " + slot + " starts");
+        for (int i = 0; i < 60 && (GameManager.savedata.account.guide[slot] < end || UIControlG.IsOnGuideControl); i++)
         {
-            p.Do("click MainMenu/CountryBtn", "wait 2");
-            Assert.NotNull(p.game.Find("guideCountry"));
-            for (int i = 0; i < 40 && GameManager.savedata.account.guide[8] < 2; i++) p.Do("key Return", "wait 1");
-            for (int i = 0; i < 40 && GameManager.savedata.account.guide[8] < 3; i++)
-            {
-                foreach (var m in GameManager.savedata.countrymissionsaves) if (m.state == 1) m.beginTime = m.beginTime.AddHours(-1);
-                p.Do("key Return", "wait 1");
-            }
-            Assert.Equal(3, GameManager.savedata.account.guide[8]);
-            Assert.False(UIControlG.IsOnGuideControl);
+            foreach (var m in GameManager.savedata.countrymissionsaves) if (m.state == 1) m.beginTime = m.beginTime.AddHours(-1);
+            p.Do(p.Show().Contains("右键") ? "key RightArrow" : "key Return", "wait 1");
+        }
+        Assert.Equal(end, GameManager.savedata.account.guide[slot]);
+        Assert.False(UIControlG.IsOnGuideControl);
+        Assert.Empty(UnityEngine.PlayerLoop.errors);
+        return p;
+    }
+
+    static SaveData Stage(int slot, int stage, int level = 1)
+    {
+        SaveData s = Save();
+        s.account.guide[slot] = stage;
+        s.NewLevelID = level;
+        return s;
+    }
+
+    [Fact]
+    public void GuidesStartAtTheirStageLeadTheirStepsAndSaveTheirEnd()
+    {
+        using (var p = Lead(Stage(0, 2, 2), 0, 3)) Assert.NotNull(p.game.Find("BattlePanel"));
+        Lead(Stage(0, 3, 3), 0, 4).Dispose();
+        Lead(Stage(1, 1, 5), 1, 2).Dispose();
+        SaveData t = Stage(2, 1, 7);
+        t.herolist.Add(new HeroSave(108, 5, 1));
+        t.materialsaves.Add(new MaterialSave { id = 1, count = 1 });
+        Lead(t, 2, 3).Dispose();
+        Lead(Stage(6, 0), 6, 1, "click MainMenu/ArenaBtn").Dispose();
+        Lead(Stage(7, 0), 7, 1, "click MainMenu/DailyBtn").Dispose();
+        Lead(Stage(9, 0), 9, 1, "click MainMenu/CountryBtn", "wait 1", "click CountryPanel/FightBtn").Dispose();
+        // A player who left the tutorial battle gets the story and that battle again.
+        using (var p = Start(Stage(0, 1)))
+        {
+            Assert.NotNull(StoryPanel.GetInstance().gcom);
+            Assert.True(StoryPanel.GetInstance().gcom.visible);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
+        }
+        using (var p = Lead(Save(0), 8, 3, "click MainMenu/CountryBtn"))
+        {
             // A new day (the main menu checks each minute) resets the daily state.
             GameManager.savedata.dailytaskprogress.activecount = 50;
             GameManager.savedata.account.logindate = DateTime.Now.AddDays(-1).ToString();
