@@ -273,7 +273,7 @@ public class Guide02 : GuideBase
     IEnumerator LevelHoleText()
     {
 
-        // Targets the second level on the second map page; both lists need at least two entries.
+        // Targets the second level on the first map page (level 2, the next after the tutorial).
         GObject targetbtn = ChooseLevelPanel.GetInstance().mapPageList[0].levelitemlist[1].gcom;
         Vector2 pos = targetbtn.TransformPoint(new Vector2(targetbtn.width / 2, targetbtn.height / 2), gcom);
 
