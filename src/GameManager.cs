@@ -1,13 +1,14 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using FairyGUI;
 
 /// <summary>
 /// The game's start class: the host adds it to the scene object "Main Camera". It holds the config
-/// tables (localdata), the player's save (savedata) and the rules computed on them; its members
-/// that need parts of the game not compiling yet are in GameManagerUI.cs.
+/// tables (localdata), the player's save (savedata) and the rules computed on them, and starts the
+/// game and its guides.
 /// </summary>
-public partial class GameManager : MonoBehaviour {
+public class GameManager : MonoBehaviour {
     private static GameManager _instance;
 
     public static SaveData savedata;
@@ -456,4 +457,50 @@ public partial class GameManager : MonoBehaviour {
         return list;
     }
     #endregion
+
+    public GameType gameType = GameType.Normal;
+
+    // The start: the shared packages, the payment SDK, then the test gate in front of StartPanel.
+    void Start()
+    {
+        UIPackage.AddPackage("ui/Lib");
+        UIPackage.AddPackage("ui/start");
+        GSDKpay.GetInstance().Init();
+        TestLoginPanel.GetInstance().Show(true);
+    }
+
+    /// <summary>Owned heroes to choose from for type, of country (All for any), in that list's order.</summary>
+    public List<HeroSave> GetMyHeroList(ChooseHeroType type, Country country)
+    {
+        List<HeroSave> list = savedata.herolist.FindAll(h => country == Country.All || h.GetInfo().country == country);
+        switch (type)
+        {
+            case ChooseHeroType.TEAM: list.Sort(new HeroComparerTeam()); break;
+            case ChooseHeroType.TEAMAlreadyHave: list.Sort(new HeroComparerTeamAlreadyHave()); break;
+            case ChooseHeroType.TRAIN: list.Sort(new HeroComparerTrain()); break;
+            case ChooseHeroType.MissionSend: list.Sort(new HeroComparerMissionSend(country)); break;
+        }
+        return list;
+    }
+
+    /// <summary>
+    /// Starts the guide that is due at the main menu; false when none is.
+    /// </summary>
+    public bool CheckGuide()
+    {
+        int[] g = savedata.account.guide;
+        if (g[0] < 2)
+            Guide01.GetInstance().Show(true);
+        else if (g[0] == 2)
+            Guide02.GetInstance().Show(true);
+        else if (g[0] == 3)
+            Guide03.GetInstance().Show(true);
+        else if (g[1] == 1)
+            GuideSpecial.GetInstance().Show(true);
+        else if (g[2] == 1 || g[2] == 2)
+            GuideTreasure.GetInstance().Show(true);
+        else
+            return false;
+        return true;
+    }
 }
