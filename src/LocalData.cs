@@ -114,10 +114,10 @@ public class LocalData {
     }
 
     /// <summary>
-    /// Levels that may drop the material.
+    /// Campaign levels that may drop the material (the daily trials have their own screen).
     /// </summary>
     public List<LevelInfo> GetLevelInfoListByMaterial(int materialID) {
-        return Copies(levellist, x => x.rewardChanceList.Exists(r => r.reward.type == RewardType.Material && r.reward.id == materialID));
+        return Copies(levellist, x => !x.isDaily && x.rewardChanceList.Exists(r => r.reward.type == RewardType.Material && r.reward.id == materialID));
     }
 
     /// <summary>

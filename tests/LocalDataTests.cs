@@ -21,6 +21,7 @@ public class LocalDataTests
     [Fact]
     public void NextLevelSkipsDailyLevelsAndStopsAtTheLast()
     {
+        Assert.Equal(new[] { 2, 8, 14 }, data.GetLevelInfoListByMaterial(2).ConvertAll(l => l.id));
         Assert.Equal(new[] { 2, 1 }, data.GetNextLevel(1));
         Assert.Equal(6, data.GetNextLevel(5)[0]);
         int last = data.levellist.FindLast(l => !l.isDaily).id;
