@@ -68,6 +68,8 @@ namespace FairyGUI
         public GComponent owner { get; internal set; }
         public bool invalidateBatchingEveryFrame;
         public bool playing { get; private set; }
+        /// <summary>A child the transition shows (its Visible keyframe, layout attribute show=).</summary>
+        internal string show;
 
         public Transition(string name, float duration)
         {
@@ -97,12 +99,20 @@ namespace FairyGUI
             playing = false;
             var cb = onComplete;
             onComplete = null;
+            if (setToComplete) Show();
             if (processCallback && cb != null) cb();
+        }
+
+        void Show()
+        {
+            GObject o = show == null ? null : owner.GetChild(show);
+            if (o != null) o.visible = true;
         }
 
         void Complete()
         {
             playing = false;
+            Show();
             var cb = onComplete;
             onComplete = null;
             if (cb != null) cb();

@@ -161,7 +161,7 @@ namespace FairyGUI
                 if (n.kind == "controller")
                     com.AddController(new Controller(n.name, n.args.Count > 0 ? n.args[0].Split(',') : new string[0]));
                 else if (n.kind == "transition")
-                    com._transitions.Add(new Transition(n.name, n.args.Count > 0 ? float.Parse(n.args[0], CultureInfo.InvariantCulture) : 0) { owner = com });
+                    com._transitions.Add(new Transition(n.name, n.args.Count > 0 ? float.Parse(n.args[0], CultureInfo.InvariantCulture) : 0) { owner = com, show = n.Attr("show") });
                 else
                     com.AddChild(CreateChild(n));
             }
