@@ -189,13 +189,14 @@ namespace FairyGUI
             return Build(item, n.kind, n);
         }
 
-        /// <summary>Sets what a line gives: position, size, visibility, text, icon, list item and layout.</summary>
+        /// <summary>Sets what a line gives: position, size, visibility, fill, text, icon, list item and layout.</summary>
         void Place(GObject obj, LayoutNode n)
         {
             obj.SetPosition(n.Num("x", obj.x), n.Num("y", obj.y), 0);
             obj.SetSize(n.Num("w", obj.width), n.Num("h", obj.height));
             var v = n.Attr("visible");
             if (v != null) obj.visible = v != "false" && v != "0";
+            if (obj is GImage img) img.fillAmount = n.Num("fill", img.fillAmount);
             if (n.Attr("icon") != null) obj.icon = n.Attr("icon");
             if (n.text != null) obj.text = n.text;
             if (obj is GList list)
