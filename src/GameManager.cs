@@ -484,14 +484,18 @@ public class GameManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Starts the guide that is due at the main menu; false when none is.
+    /// Starts the guide that is due at the main menu. True when it takes the screen over (the tutorial
+    /// battle's guide), so the menu closes; the other guides lead over the menu's own buttons.
     /// </summary>
     public bool CheckGuide()
     {
         int[] g = savedata.account.guide;
         if (g[0] < 2)
+        {
             Guide01.GetInstance().Show(true);
-        else if (g[0] == 2)
+            return true;
+        }
+        if (g[0] == 2)
             Guide02.GetInstance().Show(true);
         else if (g[0] == 3)
             Guide03.GetInstance().Show(true);
@@ -499,8 +503,6 @@ public class GameManager : MonoBehaviour {
             GuideSpecial.GetInstance().Show(true);
         else if (g[2] == 1 || g[2] == 2)
             GuideTreasure.GetInstance().Show(true);
-        else
-            return false;
-        return true;
+        return false;
     }
 }
