@@ -57,7 +57,7 @@ public class StartPanel : GPanelBase {
             }
         } else {
             MainMenu.GetInstance().Show(true);
-            if (a.nickname == string.Empty && MainMenu.GetInstance().transform != null) {
+            if (a.nickname == string.Empty && !UIControlG.IsOnGuideControl) {
                 NamePanel.GetInstance().Show(true);
             }
         }
