@@ -36,6 +36,8 @@ public sealed class Play : System.IDisposable
         UIControlG.CanResponseKeyControlUITV = true;
         UIControlG.IsOnGuideControl = false;
         CountryPanel.isFirstOpen = true;
+        // One seed for every game, so a test's battles and draws come out the same on each run.
+        UnityEngine.Random.InitState(1);
     }
 
     /// <summary>Passes the test gate with its code, as the player does.</summary>
