@@ -341,7 +341,13 @@ public class BattleManager : MonoBehaviour
     /// <summary>Skipping the tutorial battle wins it at once.</summary>
     public void TrueGuideOver()
     {
-        if (battletype == BattleType.GUIDE) End(true);
+        if (battletype != BattleType.GUIDE) return;
+        // The skill guide, if it is up, goes with the battle; the win screen brings the guide's last page.
+        Guide01 g = Guide01.GetInstance();
+        g.skillOver = true;
+        if (g.gcom != null && g.transform != null) g.Show(false);
+        UIControlG.IsOnGuideControl = false;
+        End(true);
     }
 
     /// <summary>The player gave up (PausePanel has already set LOSE): the fight stops with no stars.</summary>

@@ -115,6 +115,24 @@ public class BattleTests
     }
 
     [Fact]
+    public void HoldingBackSkipsTheTutorialBattleToItsWinAndTheNextGuide()
+    {
+        using (Play p = new Play())
+        {
+            p.Login();
+            for (int i = 0; i < 10 && p.game.Find("BattlePanel") == null; i++) p.Do("key Return", "wait 8");
+            for (int i = 0; i < 60; i++) { Input.Press(KeyCode.Escape); PlayerLoop.Step(Host.Game.Frame); }
+            p.Do("wait 8");
+            Assert.Equal(BattleProgress.WIN, BattleManager.GetInstance().battleprogress);
+            Assert.NotNull(p.game.Find("guide01/page2/ContinueBtn"));
+            p.Do("key Return", "wait 3");
+            Assert.NotNull(p.game.Find("guide02"));
+            Assert.Equal(2, GameManager.savedata.account.guide[0]);
+            Assert.Empty(PlayerLoop.errors);
+        }
+    }
+
+    [Fact]
     public void DamageDeathSkillsTimeAndStars()
     {
         using (Play p = new Play(Save(1)))
