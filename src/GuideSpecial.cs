@@ -143,10 +143,10 @@ public class GuideSpecial : GuideBase
          {
              Show(false);
              UIControlG.IsOnGuideControl = false;
+             SpecialHeroPanel.GetInstance().specialHeroList[1].Unlock();
              pageindex++;
              // The step is saved here because the guide closes before UpdateGuide runs.
              GameManager.savedata.SetGuideStep(1, pageindex);
-             SpecialHeroPanel.GetInstance().specialHeroList[1].Unlock();
          };
         current.DigHole(pos, delegate
         {

@@ -184,10 +184,10 @@ public class SpecialHeroItem
         GameManager.savedata.specialherolist.Add(save);
         GameManager.savedata.Save();
         SpecialHeroPanel.GetInstance().RefreshAll(true);
-        // The special hero guide goes on once the hero is won.
+        // The special hero guide goes on once the hero is won, a frame later, when the guide has saved its step.
         if (!GuideSpecial.GetInstance().guideOver)
         {
-            GameManager.GetInstance().CheckGuide();
+            GTween.DelayedCall(0).OnComplete(() => GameManager.GetInstance().CheckGuide());
         }
     }
 }
