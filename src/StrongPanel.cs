@@ -53,7 +53,10 @@ public class StrongPanel : GPanelBase
         Close();
         UIManager.GetInstance().RefreshAccount();
         if (TeamPanel.GetInstance().transform != null)
+        {
             TeamPanel.GetInstance().RefreshAll();
+            TeamPanel.GetInstance().heropaneldetail.Refresh(info.newHero.id, false);
+        }
     }
 
     public override void Show(bool b)

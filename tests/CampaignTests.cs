@@ -265,8 +265,11 @@ public class CampaignTests
             Assert.Equal("Lv25", p.game.Find("StrongPanel/newlv").text);
             Assert.Equal("20", p.game.Find("StrongPanel/price").text);
             p.Do("click StrongPanel/SureBtn");
-            Assert.Contains("元宝不足", p.Show());
+            Told(p, "元宝不足");
             Assert.Equal(20, GameManager.savedata.GetHeroSave(604).lv);
+            GameManager.savedata.account.diamond = 20;
+            p.Do("click StrongPanel/SureBtn");
+            Assert.Equal("LV.25", p.game.Find("TeamPanel/detailsui/lv").text);
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
