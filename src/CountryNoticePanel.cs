@@ -44,7 +44,7 @@ public class CountryNoticePanel : GPanelBase
         for (int i = 0; i < waitShow.Count; i++)
         {
             CountryFightRecordSave r = waitShow[i];
-            text += (i > 0 ? "\n" : "") + r.GetAiInfo().name + "掠夺了您的主公府，抢走铜钱" + r.robbedCoin + "，体力" + r.robbedPower;
+            text += (i > 0 ? "\n" : "") + r.GetAiInfo().name + "掠夺了您的主公府，抢走铜钱" + r.robbedCoin + "，包子" + r.robbedPower;
         }
         waitShow = null;
         Show(true);
