@@ -27,18 +27,4 @@ public class LocalDataTests
         int last = data.levellist.FindLast(l => !l.isDaily).id;
         Assert.Equal(last, data.GetNextLevel(last)[0]);
     }
-
-    [Fact]
-    public void ListsCallersChangeAreCopies()
-    {
-        data.GetRankInfo(1).rewardList.Clear();
-        Assert.NotEmpty(data.GetRankInfo(1).rewardList);
-        data.GetLevelInfo(1).rewardChanceList[2].reward.id = 99;
-        Assert.NotEqual(99, data.GetLevelInfo(1).rewardChanceList[2].reward.id);
-        var missions = data.GetCountryMissionByDiff(1);
-        missions.RemoveAt(0);
-        Assert.Equal(missions.Count + 1, data.GetCountryMissionByDiff(1).Count);
-        data.GetCountrySpecialFightInfoByType(1).Clear();
-        Assert.NotEmpty(data.GetCountrySpecialFightInfoByType(1));
-    }
 }

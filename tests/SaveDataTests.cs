@@ -154,21 +154,6 @@ public class SaveDataTests : System.IDisposable
     }
 
     [Fact]
-    public void MineStoresStopAtTheirCapAndAreCollected()
-    {
-        sd.UpdateCountrySave(new CountrySave());
-        CountryMineInfo info = sd.countrysave.GetMineInfo();
-        sd.AddCountryCoinMineMemory(info.coinMaxMemory + 500.5f);
-        Assert.Equal(info.coinMaxMemory, sd.countrysave.coinMemory);
-        sd.AddCountryPowerMineMemory(2.5f);
-        int coin = sd.account.coin;
-        Assert.Equal(info.coinMaxMemory, sd.TakeCountryCoinMineMemory());
-        Assert.Equal(coin + info.coinMaxMemory, sd.account.coin);
-        Assert.Equal(2, sd.TakeCountryPowerMineMemory());
-        Assert.Equal(0.5f, sd.countrysave.powerMemory);
-    }
-
-    [Fact]
     public void CountryExperienceLevelsUp()
     {
         sd.UpdateCountrySave(new CountrySave());

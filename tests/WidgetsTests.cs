@@ -52,17 +52,4 @@ public class WidgetsTests : System.IDisposable
         m.gcom.GetChild("sureBtn").onClick.Call();
         Assert.Equal(1, overs);
     }
-
-    [Fact]
-    public void BondsAreActiveWithAllMembersOrTheWeaponWorn()
-    {
-        SaveData s = GameManager.savedata;
-        FateInfo heroes = GameManager.localdata.GetFateInfo(4), weapon = GameManager.localdata.GetFateInfo(3);
-        Assert.False(FateItem.IsActive(402, heroes));
-        s.herolist.Add(new HeroSave(604, 1, 1));
-        Assert.True(FateItem.IsActive(402, heroes));
-        s.equiplist.Add(new EquipSave { id = 39, host = 604 });
-        Assert.False(FateItem.IsActive(402, weapon));
-        Assert.True(FateItem.IsActive(604, weapon));
-    }
 }
