@@ -66,6 +66,9 @@ public class BattlePreviewPanel : GPanelBase
             return;
         LevelInfo info = levelinfo;
         levelinfo = null;
+        // The battle takes the stamina its level detail shows, but none in the guide's first battles.
+        if (GameManager.savedata.account.guide[0] > 3)
+            GameManager.savedata.UsePower(int.Parse(LevelDetailPanel.GetInstance().details.GetChild("poweruse").text));
         Close();
         if (LevelDetailPanel.GetInstance().transform != null)
             LevelDetailPanel.GetInstance().Close();

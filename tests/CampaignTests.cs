@@ -73,6 +73,7 @@ public class CampaignTests
             OpenLevel(p, 3, 11);
             p.Do("click " + Detail + "BattleBtn", "wait 1");
             Assert.NotNull(p.game.Find("BattlePreviewPanel/enemy1"));
+            int power = 60 - int.Parse(p.game.Find(Detail + "poweruse").text);
             p.Do("click BattlePreviewPanel/FightBtn", "wait 1");
             Assert.Null(p.game.Find("BattlePreviewPanel"));
             Assert.Null(p.game.Find("LevelDetailPanel"));
@@ -82,6 +83,7 @@ public class CampaignTests
             p.Do("wait 90");
             Assert.True(GameManager.savedata.GetLevelSave(11).star > 0);
             Assert.Equal(12, GameManager.savedata.NewLevelID);
+            Assert.Equal(power, GameManager.savedata.account.power);
             p.Do("click BattleWinPanel/NextBtn", "wait 5");
             Assert.Equal(0, p.game.Find("ChooseLevelPanel/maplist/map3/levels/level12").asCom.GetController("lock").selectedIndex);
             Assert.Empty(UnityEngine.PlayerLoop.errors);
