@@ -12,8 +12,6 @@ using UnityEngine;
 public class SaveData
 {
     private const string FileName = "savedata.json";
-    // Free mop-ups each day; only a player who has not paid uses them.
-    private const int FreeMopUpPerDay = 3;
 
     public AccountSave account = new AccountSave();
     public List<HeroSave> herolist = new List<HeroSave>();
@@ -155,7 +153,7 @@ public class SaveData
 
     /// <summary>
     /// Called at start and every minute. On the first call of a new day it resets what is daily
-    /// (tries, free mop-ups, daily tasks and activity, lucky draws, offers, the diamond mission
+    /// (tries, daily tasks and activity, lucky draws, offers, the diamond mission
     /// flag), counts one more day without payment, and returns true.
     /// </summary>
     public bool Login()
@@ -166,7 +164,6 @@ public class SaveData
             return false;
         }
         account.logindate = DateTime.Now.ToString();
-        account.freemopupcount = FreeMopUpPerDay;
         SetAction("nopayday", int.Parse(GetAction("nopayday")) + 1);
         SetAction("sendherotoday", 0);
         for (int i = 0; i < levelsaves.Count; i++)

@@ -117,47 +117,39 @@ public class CampaignTests
     }
 
     [Fact]
-    public void MopUpNeedsPaymentOrAFreeOneThreeStarsTriesAndStamina()
+    public void MopUpNeedsPaymentThreeStarsTriesAndStamina()
     {
-        using (var p = Start(Seed()))
+        // a new day grants no free mop-up
+        using (var p = Start(Seed(s => { s.account.logindate = string.Empty; })))
         {
             OpenLevel(p, 1, 5);
             p.Do("click " + Detail + "MopUpBtn");
             Told(p, "充值任意金额开启扫荡功能");
-            Assert.Equal(3, GameManager.savedata.GetLevelSave(5).star);
             Assert.Equal(0, GameManager.savedata.GetLevelSave(5).challengeTimes);
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
-        using (var p = Start(Seed(s => { s.account.freemopupcount = 1; s.account.power = 15; s.levelsaves[9].star = 2; })))
+        // Only a paid answer, which the test itself sets on the SDK, opens mop-up.
+        GSDKUnityLib.GSDK.TestSetPayResult(GSDKUnityLib.Pay.EPayResultStatus.OK);
+        try
         {
-            OpenLevel(p, 2, 10);
-            p.Do("click " + Detail + "MopUpBtn");
-            Told(p, "未达成三星");
-            p.Do("click LevelDetailPanel/CloseBtn", "click ChooseLevelPanel/PrevBtn", "click ChooseLevelPanel/maplist/map1/levels/level5", "wait 1");
-            p.Do("click " + Detail + "MopUpBtn", "wait 1");
-            Assert.NotNull(p.game.Find("MopUpPanel/rewardList"));
-            Assert.Equal(0, GameManager.savedata.account.freemopupcount);
-            Assert.Equal(5, GameManager.savedata.account.power);
-            Assert.Equal(1, GameManager.savedata.GetLevelSave(5).challengeTimes);
-            p.Do("click MopUpPanel/SureBtn", "click " + Detail + "MopUpBtn");
-            Told(p, "充值任意金额开启扫荡功能");
-            Assert.Empty(UnityEngine.PlayerLoop.errors);
+            using (var p = Start(Seed(s => { s.account.power = 15; s.levelsaves[9].star = 2; s.levelsaves[3].challengeTimes = 3; })))
+            {
+                p.Do("click MainMenu/btnList/ShopBtn", "click ShopPanel/list/ShopItem", "click NoticePanel/notice/YesBtn", "wait 0.5", "click ShopPanel/CloseBtn");
+                OpenLevel(p, 2, 10);
+                p.Do("click " + Detail + "MopUpBtn");
+                Told(p, "未达成三星");
+                p.Do("click LevelDetailPanel/CloseBtn", "click ChooseLevelPanel/PrevBtn", "click ChooseLevelPanel/maplist/map1/levels/level4", "wait 1", "click " + Detail + "MopUpBtn");
+                Told(p, "今日关卡挑战次数用完");
+                p.Do("click LevelDetailPanel/CloseBtn", "click ChooseLevelPanel/maplist/map1/levels/level5", "wait 1", "click " + Detail + "MopUpBtn", "wait 1");
+                Assert.NotNull(p.game.Find("MopUpPanel/rewardList"));
+                Assert.Equal(5, GameManager.savedata.account.power);
+                Assert.Equal(1, GameManager.savedata.GetLevelSave(5).challengeTimes);
+                p.Do("click MopUpPanel/SureBtn", "click " + Detail + "MopUpBtn");
+                Assert.NotNull(p.game.Find("PowerQuickGetPanel/scaler/shopBtn"));
+                Assert.Empty(UnityEngine.PlayerLoop.errors);
+            }
         }
-        using (var p = Start(Seed(s => { s.account.freemopupcount = 2; s.account.power = 5; })))
-        {
-            OpenLevel(p, 1, 5);
-            p.Do("click " + Detail + "MopUpBtn");
-            Assert.NotNull(p.game.Find("PowerQuickGetPanel/scaler/shopBtn"));
-            Assert.Equal(2, GameManager.savedata.account.freemopupcount);
-            Assert.Empty(UnityEngine.PlayerLoop.errors);
-        }
-        using (var p = Start(Seed(s => { s.account.freemopupcount = 2; s.levelsaves[4].challengeTimes = 3; })))
-        {
-            OpenLevel(p, 1, 5);
-            p.Do("click " + Detail + "MopUpBtn");
-            Told(p, "今日关卡挑战次数用完");
-            Assert.Empty(UnityEngine.PlayerLoop.errors);
-        }
+        finally { GSDKUnityLib.GSDK.TestSetPayResult(GSDKUnityLib.Pay.EPayResultStatus.PAY_FAILED); }
     }
 
     [Fact]

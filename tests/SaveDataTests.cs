@@ -118,7 +118,6 @@ public class SaveDataTests : System.IDisposable
         sd.dailytaskprogress.activecount = 30;
         sd.SaveLuckDraw(new LuckDrawSave { id = 1, infoid = 1 });
         sd.AddSendHeroCount(108);
-        sd.SetFreeMopUpCount(0);
         int nopay = int.Parse(sd.GetAction("nopayday"));
 
         sd.account.logindate = System.DateTime.Now.AddDays(-1).ToString();
@@ -129,7 +128,6 @@ public class SaveDataTests : System.IDisposable
         Assert.Equal(0, sd.dailytaskprogress.activecount);
         Assert.Empty(sd.luckdrawsaves);
         Assert.Equal("0", sd.GetAction("sendherotoday"));
-        Assert.True(sd.account.freemopupcount > 0);
         Assert.Equal(nopay + 1, int.Parse(sd.GetAction("nopayday")));
         sd.AddPayCount(6);
         Assert.Equal("0", sd.GetAction("nopayday"));
