@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -99,10 +100,13 @@ public class StartTests
             Assert.Contains("后开启", p.Show());
             Assert.Empty(PlayerLoop.errors);
         }
-        string save = AllOpen();
+        string save = AllOpen(), announce = Path.GetTempFileName();
+        File.WriteAllText(announce, "新服开启，欢迎主公！\n");
+        Environment.SetEnvironmentVariable("GAME_ANNOUNCE_FILE", announce);
         using (var p = new Play(save))
         {
-            p.game.server.announcements.Add("新服开启，欢迎主公！");
+            Environment.SetEnvironmentVariable("GAME_ANNOUNCE_FILE", null);
+            File.Delete(announce);
             p.Login();
             // The server answers in real time while game time runs ahead.
             for (int i = 0; i < 100 && GameManager.GetInstance().AnnounceList.Count == 0; i++) System.Threading.Thread.Sleep(20);

@@ -12,14 +12,17 @@ namespace GameServer
     {
         readonly HttpListener listener = new HttpListener();
         readonly Dictionary<string, List<Dictionary<string, string>>> tables = new Dictionary<string, List<Dictionary<string, string>>>();
-        public readonly List<string> announcements = new List<string>();
+        readonly List<string> announcements = new List<string>();
         int nextAccountId = 10001;
 
         public string Url { get; private set; }
 
-        /// <summary>Listens on 127.0.0.1 at a free port; Url is the base address the game's setting points at.</summary>
+        /// <summary>Listens on 127.0.0.1 at a free port; Url is the base address the game's setting points at.
+        /// The announcements are the lines of the file GAME_ANNOUNCE_FILE names, if set.</summary>
         public Server()
         {
+            string file = Environment.GetEnvironmentVariable("GAME_ANNOUNCE_FILE");
+            if (!string.IsNullOrEmpty(file)) announcements.AddRange(System.IO.File.ReadAllLines(file));
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
