@@ -94,6 +94,7 @@ public class StartTests
     {
         using (var p = Start(Returning()))
         {
+            Assert.Null(p.game.Find("MainMenu/FlashSaleBtn"));
             p.Do("click MainMenu/ArenaBtn");
             Assert.Contains("通关第", p.Show());
             p.Do("click NoticePanel/notice/YesBtn", "click MainMenu/TreasureBtn");

@@ -14,11 +14,20 @@ namespace FairyGUI
         public string name;
         public GComponent parent { get; internal set; }
         public readonly List<string> pageNames = new List<string>();
+        /// <summary>FairyGUI's display and text gears: a child shown only on some pages, or given a text per page.</summary>
+        internal readonly List<(GObject obj, string[] pages, string[] texts)> gears = new List<(GObject, string[], string[])>();
 
         public Controller(string name, IEnumerable<string> pages)
         {
             this.name = name;
             pageNames.AddRange(pages);
+        }
+
+        internal void ApplyGears()
+        {
+            foreach (var g in gears)
+                if (g.pages != null) g.obj.visible = Array.IndexOf(g.pages, pageNames[_selectedIndex]) >= 0;
+                else g.obj.text = g.texts[_selectedIndex];
         }
 
         public EventListener onChanged { get { return _onChanged ?? (_onChanged = new EventListener(this, "onChanged")); } }
@@ -43,6 +52,7 @@ namespace FairyGUI
             if (_selectedIndex == value) return;
             _previousIndex = _selectedIndex;
             _selectedIndex = value;
+            ApplyGears();
         }
 
         public string selectedPage

@@ -172,6 +172,15 @@ namespace FairyGUI
                 var child = com.GetChild(n.name);
                 child.group = com.GetChild(g) as GGroup ?? throw Error(n, "no group " + g);
             }
+            // Gears: display=CTRL:PAGE,PAGE shows the child only on those pages; texts=CTRL gives it text= split at '|', one a page.
+            foreach (var n in node.children)
+            {
+                var gear = (n.Attr("display") ?? n.Attr("texts"))?.Split(':');
+                if (gear == null) continue;
+                var c = com.GetController(gear[0]) ?? throw Error(n, "no controller " + gear[0]);
+                c.gears.Add((com.GetChild(n.name), gear.Length > 1 ? gear[1].Split(',') : null, gear.Length > 1 ? null : n.text.Split('|')));
+                c.ApplyGears();
+            }
         }
 
         GObject CreateChild(LayoutNode n)
