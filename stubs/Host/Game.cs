@@ -14,6 +14,16 @@ namespace Host
         /// <summary>Set when the game quits itself (Application.Quit).</summary>
         public bool quit;
 
+        /// <summary>The weapon prefabs (sgry/weapon/arrow, magic) carry the game's Weapon with their kind.</summary>
+        static Game()
+        {
+            Resources.placeholderBuilder += (go, path) =>
+            {
+                if (path.StartsWith("sgry/weapon/"))
+                    go.AddComponent<Weapon>().type = path.EndsWith("magic") ? WeaponType.MAGIC : WeaponType.ARROW;
+            };
+        }
+
         /// <summary>A new scene: the game server, then "Main Camera" with the game's start class.</summary>
         public void Start()
         {
