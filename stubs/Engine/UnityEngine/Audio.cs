@@ -21,11 +21,8 @@ namespace UnityEngine
     {
         public float startSize = 1;
         public float time { get; private set; }
-        public bool isPlaying { get; private set; } = true;
 
         /// <summary>Moves the effect's time on by t seconds (from 0 if restart).</summary>
         public void Simulate(float t, bool withChildren, bool restart) { time = (restart ? 0 : time) + t; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; time = 0; }
     }
 }

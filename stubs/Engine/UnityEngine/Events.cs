@@ -1,6 +1,5 @@
-// Stand-in for UnityEngine.Events: the UnityAction delegates.
+// Stand-in for UnityEngine.Events: the UnityAction delegate.
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 }

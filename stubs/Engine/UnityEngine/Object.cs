@@ -30,8 +30,6 @@ namespace UnityEngine
             else if (obj is Component c) c.gameObject.RemoveComponent(c);
             else obj.destroyed = true;
         }
-        public static void Destroy(Object obj, float t) { Destroy(obj); }
-        public static void DestroyImmediate(Object obj) { Destroy(obj); }
 
         public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, (Transform)null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object
@@ -59,7 +57,6 @@ namespace UnityEngine
         internal static bool buildingAsset;
         internal readonly bool asset = buildingAsset;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -70,14 +67,11 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return (Transform)components[0]; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelfValue; } }
         public bool activeInHierarchy
         {
             get { return !asset && activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
         }
-        public string tag { get; set; }
-        public int layer { get; set; }
 
         public void SetActive(bool value)
         {
@@ -110,11 +104,6 @@ namespace UnityEngine
             foreach (var c in components) if (c is T t && !c.destroyed) return t;
             return null;
         }
-        public Component GetComponent(Type type)
-        {
-            foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-            return null;
-        }
         public T GetComponentInChildren<T>() where T : class
         {
             var t = GetComponent<T>();
@@ -125,17 +114,6 @@ namespace UnityEngine
                 if (t != null) return t;
             }
             return null;
-        }
-        public T[] GetComponentsInChildren<T>() where T : class
-        {
-            var list = new List<T>();
-            Collect(list);
-            return list.ToArray();
-        }
-        void Collect<T>(List<T> list) where T : class
-        {
-            foreach (var c in components) if (c is T t && !c.destroyed) list.Add(t);
-            foreach (var child in transform.children) child.gameObject.Collect(list);
         }
 
         /// <summary>An active scene object by name, searching the whole tree.</summary>
@@ -222,10 +200,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
-        public T GetComponentInChildren<T>() where T : class { return gameObject.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>() where T : class { return gameObject.GetComponentsInChildren<T>(); }
         /// <summary>Copies what a clone keeps, as Unity does its serialized fields: the public fields other than
         /// delegates. Placeholders override it where they hold more.</summary>
         protected internal virtual void CopyTo(Component copy)
@@ -238,6 +213,5 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isActiveAndEnabled { get { return enabled && gameObject.activeInHierarchy; } }
     }
 }

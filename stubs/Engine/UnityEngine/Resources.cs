@@ -83,7 +83,6 @@ namespace UnityEngine
         public bool isDone { get { return true; } }
         public byte[] bytes { get; private set; }
         public string error { get; private set; }
-        public string text { get { return new StreamReader(new MemoryStream(bytes), Encoding.UTF8).ReadToEnd(); } }
 
         public WWW(string url)
         {
@@ -96,10 +95,7 @@ namespace UnityEngine
         }
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject, new() { return new T(); }
-    }
+    public class ScriptableObject : Object { }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class HeaderAttribute : Attribute

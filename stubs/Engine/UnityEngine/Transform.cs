@@ -14,7 +14,6 @@ namespace UnityEngine
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
         public Vector3 localEulerAngles { get; set; }
-        public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
 
         public Vector3 position
         {
@@ -23,8 +22,6 @@ namespace UnityEngine
         }
 
         public Transform parent { get { return parentValue; } set { SetParent(value); } }
-        public int childCount { get { return children.Count; } }
-        public Transform root { get { return parentValue == null ? this : parentValue.root; } }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
@@ -35,8 +32,6 @@ namespace UnityEngine
             if (p != null) p.children.Add(this);
             else if (!gameObject.destroyed && !gameObject.asset) GameObject.roots.Add(gameObject);
         }
-
-        public Transform GetChild(int index) { return children[index]; }
 
         /// <summary>A child by name, or by a path of names separated by '/'.</summary>
         public Transform Find(string path)
@@ -58,13 +53,6 @@ namespace UnityEngine
             for (var t = this; t != null; t = t.parentValue) if (t == p) return true;
             return false;
         }
-        public void SetAsLastSibling()
-        {
-            if (parentValue == null) return;
-            parentValue.children.Remove(this);
-            parentValue.children.Add(this);
-        }
-        public void Translate(Vector3 v) { localPosition += v; }
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
     }
