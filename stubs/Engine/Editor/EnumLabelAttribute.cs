@@ -3,6 +3,5 @@ using System;
 
 public class EnumLabelAttribute : Attribute
 {
-    public readonly string label;
-    public EnumLabelAttribute(string label) { this.label = label; }
+    public EnumLabelAttribute(string label) { }
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.AudioSource, AudioClip and ParticleSystem: silent, invisible placeholders
-// that keep their settings and play state.
+// that keep their settings.
 namespace UnityEngine
 {
     public class AudioClip : Object { }
@@ -9,12 +9,11 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1;
         public bool loop, playOnAwake = true;
-        public bool isPlaying { get; private set; }
 
-        /// <summary>Plays the clip silently: playing until stopped or paused.</summary>
-        public void Play() { isPlaying = clip != null; }
-        public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
+        /// <summary>Silent: playing, stopping and pausing change nothing.</summary>
+        public void Play() { }
+        public void Stop() { }
+        public void Pause() { }
     }
 
     public class ParticleSystem : Component

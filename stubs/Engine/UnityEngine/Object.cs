@@ -176,8 +176,6 @@ namespace UnityEngine
             go.activeSelfValue = activeSelfValue;
             go.transform.localPosition = transform.localPosition;
             go.transform.localScale = transform.localScale;
-            go.transform.localRotation = transform.localRotation;
-            go.transform.localEulerAngles = transform.localEulerAngles;
             if (parent != null) go.transform.SetParent(parent);
             foreach (var c in components)
             {

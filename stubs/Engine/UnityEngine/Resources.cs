@@ -82,7 +82,6 @@ namespace UnityEngine
     {
         public bool isDone { get { return true; } }
         public byte[] bytes { get; private set; }
-        public string error { get; private set; }
 
         public WWW(string url)
         {
@@ -91,7 +90,7 @@ namespace UnityEngine
             {
                 bytes = File.ReadAllBytes(url.StartsWith("file:") ? new Uri(url).LocalPath : url);
             }
-            catch (Exception e) { error = e.Message; }
+            catch (Exception) { }
         }
     }
 
@@ -100,7 +99,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 }
