@@ -23,8 +23,6 @@ namespace FairyGUI
 
         public EventListener onChanged { get { return _onChanged ?? (_onChanged = new EventListener(this, "onChanged")); } }
         public int pageCount { get { return pageNames.Count; } }
-        public int previsousIndex { get { return _previousIndex; } }
-        public string previousPage { get { return _previousIndex < 0 || _previousIndex >= pageCount ? null : pageNames[_previousIndex]; } }
 
         public int selectedIndex
         {
@@ -44,15 +42,6 @@ namespace FairyGUI
             _previousIndex = _selectedIndex;
             _selectedIndex = value;
         }
-
-        public string selectedPage
-        {
-            get { return _selectedIndex < 0 || _selectedIndex >= pageCount ? null : pageNames[_selectedIndex]; }
-            set { int i = pageNames.IndexOf(value); selectedIndex = i < 0 ? 0 : i; }
-        }
-        public void SetSelectedPage(string value) { int i = pageNames.IndexOf(value); SetSelectedIndex(i < 0 ? 0 : i); }
-        public string GetPageName(int index) { return pageNames[index]; }
-        public bool HasPage(string aName) { return pageNames.Contains(aName); }
     }
 
     public delegate void PlayCompleteCallback();

@@ -9,9 +9,7 @@ namespace FairyGUI
     {
         public GameObject gameObject { get; protected set; }
         public Transform cachedTransform { get { return gameObject.transform; } }
-        public GObject gOwner { get; internal set; }
         public string name { get { return gameObject.name; } set { gameObject.name = value; } }
-        public bool isDisposed { get { return gameObject == null; } }
 
         public DisplayObject(string name) { gameObject = new GameObject(name); }
 
@@ -30,26 +28,14 @@ namespace FairyGUI
     /// <summary>Holds a scene object (a skeleton or effect) inside the UI tree.</summary>
     public class GoWrapper : DisplayObject
     {
-        public GameObject wrapTarget { get; private set; }
-
-        public GoWrapper() : base("GoWrapper") { }
-        public GoWrapper(GameObject go) : base("GoWrapper") { SetWrapTarget(go, false); }
-
-        public void SetWrapTarget(GameObject target, bool cloneMaterial)
-        {
-            wrapTarget = target;
-            if (target != null) target.transform.SetParent(cachedTransform, false);
-        }
+        public GoWrapper(GameObject go) : base("GoWrapper") { if (go != null) go.transform.SetParent(cachedTransform, false); }
     }
 
-    /// <summary>The drawing of a graph: its size and what was last drawn.</summary>
+    /// <summary>The drawing of a graph: its size.</summary>
     public class Shape
     {
         public float width, height;
-        public string drawn;
-        public bool isEmpty { get { return drawn == null; } }
-        public void DrawEllipse(Color fillColor) { drawn = "ellipse"; }
-        public void Clear() { drawn = null; }
+        public void DrawEllipse(Color fillColor) { }
     }
 
     public interface ITickable

@@ -1,6 +1,5 @@
 // Stand-in for FairyGUI's page-turn sample components FairyBook and BookPage: pages turn over EffectDuration
 // seconds, each turn renders the shown pages and fires onTurnComplete; nothing is drawn.
-using System;
 
 namespace FairyGUI
 {
@@ -8,13 +7,12 @@ namespace FairyGUI
 
     public class FairyBook : GComponent
     {
-        public enum CoverType { Front, Back }
+        public enum CoverType { Front }
 
         public static float EffectDuration = 0.5f;
         public PageRenderer pageRenderer;
         public int pageCount;
         public int currentPage;
-        public string softShadowResource;
         public CoverType? coverShown;
         public bool isTurning { get; private set; }
         EventListener _onTurnComplete;
@@ -22,12 +20,12 @@ namespace FairyGUI
 
         public EventListener onTurnComplete { get { return _onTurnComplete ?? (_onTurnComplete = new EventListener(this, "onTurnComplete")); } }
 
-        public void SetSoftShadowResource(string url) { softShadowResource = url; }
+        public void SetSoftShadowResource(string url) { }
 
         public void ShowCover(CoverType cover, bool ani)
         {
             coverShown = cover;
-            currentPage = cover == CoverType.Front ? 0 : Math.Max(0, pageCount - 1);
+            currentPage = 0;
         }
 
         /// <summary>Opens the front cover or turns to the next pair of pages.</summary>
@@ -67,12 +65,9 @@ namespace FairyGUI
 
     public class BookPage : GComponent
     {
-        public int pageIndex = -1;
-
         /// <summary>Shows page pageIndex: its number goes to a "pn" child when the page has one.</summary>
         public void render(int pageIndex)
         {
-            this.pageIndex = pageIndex;
             var pn = GetChild("pn");
             if (pn != null) pn.text = (pageIndex + 1).ToString();
         }

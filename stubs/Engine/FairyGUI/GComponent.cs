@@ -15,7 +15,6 @@ namespace FairyGUI
 
         public bool fairyBatching;
         public List<Controller> Controllers { get { return _controllers; } }
-        public List<Transition> Transitions { get { return _transitions; } }
         public int numChildren { get { return _children.Count; } }
         public virtual ScrollPane scrollPane { get { return _scrollPane ?? (_scrollPane = new ScrollPane(this)); } }
         /// <summary>Called once the layout has built the children, as FairyGUI's ConstructFromXML.</summary>
@@ -48,7 +47,6 @@ namespace FairyGUI
             if (i >= 0) RemoveChildAt(i, dispose);
             return child;
         }
-        public GObject RemoveChildAt(int index) { return RemoveChildAt(index, false); }
         public virtual GObject RemoveChildAt(int index, bool dispose)
         {
             var child = _children[index];
@@ -106,7 +104,6 @@ namespace FairyGUI
             foreach (var c in _controllers) if (c.name == name) return c;
             return null;
         }
-        public Controller GetControllerAt(int index) { return _controllers[index]; }
         public void AddController(Controller c)
         {
             c.parent = this;
@@ -134,9 +131,6 @@ namespace FairyGUI
     {
         string _title, _icon;
         bool _selected;
-
-        public bool changeStateOnClick = true;
-        public Controller relatedController;
 
         public string title
         {
@@ -184,19 +178,17 @@ namespace FairyGUI
 
     public class GProgressBar : GComponent
     {
-        double _value, _max = 100, _min;
+        double _value, _max = 100;
 
         public double value { get { return _value; } set { _value = value; Update(); } }
         public double max { get { return _max; } set { _max = value; Update(); } }
-        public double min { get { return _min; } set { _min = value; Update(); } }
 
         /// <summary>The "title" child shows the percentage, as the default title type does.</summary>
         void Update()
         {
             var t = GetChild("title");
             if (t == null) return;
-            double range = _max - _min;
-            double p = range == 0 ? 0 : Math.Min(Math.Max((_value - _min) / range, 0), 1);
+            double p = _max == 0 ? 0 : Math.Min(Math.Max(_value / _max, 0), 1);
             t.text = Math.Floor(p * 100) + "%";
         }
     }
@@ -246,20 +238,12 @@ namespace FairyGUI
             return m;
         }
 
-        public float posX { get { return _posX; } set { SetPosX(value, false); } }
         public float posY { get { return _posY; } set { SetPosY(value, false); } }
         public float percX
         {
             get { float o = _overlapSize.x; return o == 0 ? 0 : _posX / o; }
             set { SetPosX(value * _overlapSize.x, false); }
         }
-        public float percY
-        {
-            get { float o = _overlapSize.y; return o == 0 ? 0 : _posY / o; }
-            set { SetPosY(value * _overlapSize.y, false); }
-        }
-        public void SetPercX(float value, bool ani) { SetPosX(value * _overlapSize.x, ani); }
-        public void SetPercY(float value, bool ani) { SetPosY(value * _overlapSize.y, ani); }
 
         /// <summary>Scrolling is instant: the view shows nothing, so an animated scroll ends at once.</summary>
         public void SetPosX(float value, bool ani) { _posX = Mathf.Clamp(value, 0, _overlapSize.x); }

@@ -56,7 +56,7 @@ namespace FairyGUI
             if (item.parent != this) return;
             selectedIndex = GetChildIndex(item);
             if (scrollItemToViewOnClick) scrollPane.ScrollToView(item, true, false);
-            onClickItem.Call(item);
+            onClickItem.Call();
         }
 
         public GObject GetFromPool(string url)
@@ -83,11 +83,6 @@ namespace FairyGUI
         {
             var o = GetFromPool(url);
             return o == null ? null : AddChild(o);
-        }
-        public void RemoveChildToPool(GObject child)
-        {
-            RemoveChild(child);
-            ReturnToPool(child);
         }
         public void RemoveChildrenToPool()
         {
@@ -119,7 +114,6 @@ namespace FairyGUI
                 for (int i = 0; i < _children.Count; i++) if (_children[i] is GButton b) b.selected = i == value;
             }
         }
-        public void ClearSelection() { selectedIndex = -1; }
 
         public void ScrollToView(int index) { ScrollToView(index, false, false); }
         public void ScrollToView(int index, bool ani) { ScrollToView(index, ani, false); }

@@ -19,8 +19,7 @@ namespace FairyGUI
             get { return _name; }
             set { _name = value ?? ""; if (node.gameObject != null) node.name = _name; }
         }
-        public object data;
-        public bool grayed, touchable = true, enabled = true;
+        public bool grayed, touchable = true;
         public GComponent parent { get; internal set; }
         /// <summary>The object's place in the scene tree; displayObject is it, except for a graph showing a native object.</summary>
         internal readonly DisplayObject node;
@@ -32,7 +31,6 @@ namespace FairyGUI
         public GObject()
         {
             node = new DisplayObject(GetType().Name);
-            node.gOwner = this;
         }
 
         public EventListener onClick { get { return _onClick ?? (_onClick = new EventListener(this, "onClick")); } }
@@ -43,7 +41,6 @@ namespace FairyGUI
         public float x { get { return _x; } set { SetPosition(value, _y, 0); } }
         public float y { get { return _y; } set { SetPosition(_x, value, 0); } }
         public Vector3 position { get { return new Vector3(_x, _y, 0); } set { SetPosition(value.x, value.y, value.z); } }
-        public Vector2 xy { get { return new Vector2(_x, _y); } set { SetPosition(value.x, value.y, 0); } }
         public void SetXY(float xv, float yv) { SetPosition(xv, yv, 0); }
         public void SetPosition(float xv, float yv, float zv)
         {
@@ -150,17 +147,14 @@ namespace FairyGUI
 
         public GComponent asCom { get { return this as GComponent; } }
         public GButton asButton { get { return this as GButton; } }
-        public GLabel asLabel { get { return this as GLabel; } }
         public GProgressBar asProgress { get { return this as GProgressBar; } }
         public GList asList { get { return this as GList; } }
         public GImage asImage { get { return this as GImage; } }
         public GGraph asGraph { get { return this as GGraph; } }
         public GGroup asGroup { get { return this as GGroup; } }
         public GTextField asTextField { get { return this as GTextField; } }
-        public GRichTextField asRichTextField { get { return this as GRichTextField; } }
         public GTextInput asTextInput { get { return this as GTextInput; } }
         public GLoader asLoader { get { return this as GLoader; } }
-        public GMovieClip asMovieClip { get { return this as GMovieClip; } }
 
         /// <summary>A point of this object in the coordinates of its parent.</summary>
         Vector2 ToParent(Vector2 pt)
@@ -186,8 +180,6 @@ namespace FairyGUI
             for (int i = chain.Count - 1; i >= 0; i--) pt = chain[i].FromParent(pt);
             return pt;
         }
-        public Vector2 LocalToGlobal(Vector2 pt) { return LocalToRoot(pt, null); }
-        public Vector2 GlobalToLocal(Vector2 pt) { return RootToLocal(pt, null); }
 
         /// <summary>A point of this object in the coordinates of targetSpace (the root when null).</summary>
         public Vector2 TransformPoint(Vector2 pt, GObject targetSpace)
@@ -203,10 +195,6 @@ namespace FairyGUI
         public GTweener TweenMoveY(float endValue, float duration)
         {
             return GTween.To(_y, endValue, duration).SetTarget(this, TweenPropType.Y);
-        }
-        public GTweener TweenFade(float endValue, float duration)
-        {
-            return GTween.To(_alpha, endValue, duration).SetTarget(this, TweenPropType.Alpha);
         }
 
         public void RemoveFromParent()
@@ -251,12 +239,6 @@ namespace FairyGUI
             nativeObject = obj;
             if (obj != null) obj.SetParent(node);
         }
-        public override void SetSize(float wv, float hv, bool ignorePivot)
-        {
-            base.SetSize(wv, hv, ignorePivot);
-            shape.width = wv;
-            shape.height = hv;
-        }
     }
 
     public class GTextField : GObject
@@ -270,15 +252,12 @@ namespace FairyGUI
     public class GTextInput : GTextField
     {
         static GTextInput focused;
-        EventListener _onFocusIn, _onFocusOut, _onChanged;
+        EventListener _onFocusIn, _onFocusOut;
 
-        public string promptText;
-        public bool editable = true;
         public int maxLength;
 
         public EventListener onFocusIn { get { return _onFocusIn ?? (_onFocusIn = new EventListener(this, "onFocusIn")); } }
         public EventListener onFocusOut { get { return _onFocusOut ?? (_onFocusOut = new EventListener(this, "onFocusOut")); } }
-        public EventListener onChanged { get { return _onChanged ?? (_onChanged = new EventListener(this, "onChanged")); } }
 
         public override string text
         {
@@ -299,14 +278,6 @@ namespace FairyGUI
             focused = this;
             if (old != null && !old.isDisposed) old.onFocusOut.Call();
             onFocusIn.Call();
-        }
-
-        /// <summary>Gives up the focus, as a click elsewhere does.</summary>
-        public void ReleaseFocus()
-        {
-            if (focused != this) return;
-            focused = null;
-            onFocusOut.Call();
         }
 
         public override void Dispose()
@@ -332,9 +303,5 @@ namespace FairyGUI
         }
     }
 
-    public class GMovieClip : GObject
-    {
-        public bool playing = true;
-        public int frame;
-    }
+    public class GMovieClip : GObject { }
 }

@@ -9,9 +9,9 @@ namespace FairyGUI
     public delegate void GTweenCallback();
     public delegate void GTweenCallback1(GTweener tweener);
 
-    public enum EaseType { Linear, QuadIn, QuadOut, QuadInOut, CubicIn, CubicOut, CubicInOut }
+    public enum EaseType { Linear, QuadOut }
 
-    public enum TweenPropType { None, X, Y, Position, Width, Height, Size, ScaleX, ScaleY, Scale, Alpha }
+    public enum TweenPropType { None, X, Y }
 
     public static class GTween
     {
@@ -25,8 +25,6 @@ namespace FairyGUI
             return t;
         }
         public static GTweener DelayedCall(float delay) { return To(0, 0, 0).SetDelay(delay); }
-        public static bool IsTweening(object target) { return TweenManager.IsTweening(target, TweenPropType.None); }
-        public static void Kill(object target) { TweenManager.KillTweens(target, TweenPropType.None, false); }
     }
 
     public class TweenValue
@@ -41,15 +39,13 @@ namespace FairyGUI
         float delay, elapsed;
         bool ignoreTimeScale, killed;
         EaseType ease = EaseType.QuadOut;
-        GTweenCallback onComplete, onUpdate;
-        GTweenCallback1 onComplete1, onUpdate1;
+        GTweenCallback onComplete;
+        GTweenCallback1 onUpdate1;
 
         public object target { get; private set; }
         public TweenPropType propType { get; private set; }
         public TweenValue value { get; } = new TweenValue();
-        public float normalizedTime { get; private set; }
         public bool completed { get; private set; }
-        public object userData { get; private set; }
 
         internal GTweener(float start, float end, float duration)
         {
@@ -64,10 +60,7 @@ namespace FairyGUI
         public GTweener SetIgnoreEngineTimeScale(bool v) { ignoreTimeScale = v; return this; }
         public GTweener SetTarget(object v) { target = v; return this; }
         public GTweener SetTarget(object v, TweenPropType p) { target = v; propType = p; return this; }
-        public GTweener SetUserData(object v) { userData = v; return this; }
         public GTweener OnComplete(GTweenCallback callback) { onComplete = callback; return this; }
-        public GTweener OnComplete(GTweenCallback1 callback) { onComplete1 = callback; return this; }
-        public GTweener OnUpdate(GTweenCallback callback) { onUpdate = callback; return this; }
         public GTweener OnUpdate(GTweenCallback1 callback) { onUpdate1 = callback; return this; }
 
         /// <summary>Stops the tween; with complete it first jumps to the end and calls OnComplete.</summary>
@@ -82,10 +75,8 @@ namespace FairyGUI
         void Finish()
         {
             completed = true;
-            normalizedTime = 1;
             Apply(end);
             onComplete?.Invoke();
-            onComplete1?.Invoke(this);
         }
 
         void Apply(float v)
@@ -97,30 +88,12 @@ namespace FairyGUI
                 {
                     case TweenPropType.X: g.x = v; break;
                     case TweenPropType.Y: g.y = v; break;
-                    case TweenPropType.Width: g.width = v; break;
-                    case TweenPropType.Height: g.height = v; break;
-                    case TweenPropType.ScaleX: g.scaleX = v; break;
-                    case TweenPropType.ScaleY: g.scaleY = v; break;
-                    case TweenPropType.Alpha: g.alpha = v; break;
                 }
             }
-            onUpdate?.Invoke();
             onUpdate1?.Invoke(this);
         }
 
-        float Ease(float t)
-        {
-            switch (ease)
-            {
-                case EaseType.Linear: return t;
-                case EaseType.QuadIn: return t * t;
-                case EaseType.QuadInOut: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
-                case EaseType.CubicIn: return t * t * t;
-                case EaseType.CubicOut: return 1 - (1 - t) * (1 - t) * (1 - t);
-                case EaseType.CubicInOut: return t < 0.5f ? 4 * t * t * t : 1 - 4 * (1 - t) * (1 - t) * (1 - t);
-                default: return 1 - (1 - t) * (1 - t);
-            }
-        }
+        float Ease(float t) { return ease == EaseType.Linear ? t : 1 - (1 - t) * (1 - t); }
 
         bool ITickable.Tick()
         {
@@ -136,7 +109,6 @@ namespace FairyGUI
                 Finish();
                 return false;
             }
-            normalizedTime = t;
             Apply(start + (end - start) * Ease(t));
             return true;
         }
@@ -155,12 +127,6 @@ namespace FairyGUI
                     any = true;
                 }
             return any;
-        }
-        public static bool IsTweening(object target, TweenPropType propType)
-        {
-            foreach (var t in GTween.active)
-                if (t.target == target && (propType == TweenPropType.None || t.propType == propType)) return true;
-            return false;
         }
     }
 

@@ -79,13 +79,6 @@ namespace FairyGUI
             return pkg == null ? null : pkg.GetItemByName(url.Substring(slash + 1));
         }
 
-        public static string GetItemURL(string pkgName, string resName)
-        {
-            var pkg = GetByName(pkgName);
-            var item = pkg == null ? null : pkg.GetItemByName(resName);
-            return item == null ? null : item.url;
-        }
-
         public static GObject CreateObject(string pkgName, string resName)
         {
             var pkg = GetByName(pkgName);
