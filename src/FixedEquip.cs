@@ -5,7 +5,6 @@ using System.Collections.Generic;
 /// advancing from a step takes materialCount[step - 1] of materialID[step - 1].
 /// </summary>
 public class FixedEquip {
-    public int id;
     public List<string> name = new List<string>();
     public List<string> icon = new List<string>();
     public List<int> materialID = new List<int>();

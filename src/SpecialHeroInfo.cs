@@ -4,7 +4,6 @@ using System.Collections.Generic;
 /// A special hero; stepping up from step s takes materialNum[s - 1] of materialID[s - 1].
 /// </summary>
 public class SpecialHeroInfo {
-    public int id;
     public string name;
     public List<int> materialID = new List<int>();
     public List<int> materialNum = new List<int>();
