@@ -8,11 +8,10 @@ namespace FairyGUI
 {
     public class Controller
     {
-        int _selectedIndex, _previousIndex;
+        int _selectedIndex;
         EventListener _onChanged;
 
         public string name;
-        public GComponent parent { get; internal set; }
         public readonly List<string> pageNames = new List<string>();
         /// <summary>FairyGUI's display and text gears: a child shown only on some pages, or given a text per page.</summary>
         internal readonly List<(GObject obj, string[] pages, string[] texts)> gears = new List<(GObject, string[], string[])>();
@@ -32,8 +31,6 @@ namespace FairyGUI
 
         public EventListener onChanged { get { return _onChanged ?? (_onChanged = new EventListener(this, "onChanged")); } }
         public int pageCount { get { return pageNames.Count; } }
-        public int previsousIndex { get { return _previousIndex; } }
-        public string previousPage { get { return _previousIndex < 0 || _previousIndex >= pageCount ? null : pageNames[_previousIndex]; } }
 
         public int selectedIndex
         {
@@ -50,19 +47,9 @@ namespace FairyGUI
         {
             if (value < -1 || value >= pageCount) throw new IndexOutOfRangeException("controller " + name + ": page " + value);
             if (_selectedIndex == value) return;
-            _previousIndex = _selectedIndex;
             _selectedIndex = value;
             ApplyGears();
         }
-
-        public string selectedPage
-        {
-            get { return _selectedIndex < 0 || _selectedIndex >= pageCount ? null : pageNames[_selectedIndex]; }
-            set { int i = pageNames.IndexOf(value); selectedIndex = i < 0 ? 0 : i; }
-        }
-        public void SetSelectedPage(string value) { int i = pageNames.IndexOf(value); SetSelectedIndex(i < 0 ? 0 : i); }
-        public string GetPageName(int index) { return pageNames[index]; }
-        public bool HasPage(string aName) { return pageNames.Contains(aName); }
     }
 
     public delegate void PlayCompleteCallback();

@@ -82,8 +82,6 @@ namespace UnityEngine
     {
         public bool isDone { get { return true; } }
         public byte[] bytes { get; private set; }
-        public string error { get; private set; }
-        public string text { get { return new StreamReader(new MemoryStream(bytes), Encoding.UTF8).ReadToEnd(); } }
 
         public WWW(string url)
         {
@@ -92,19 +90,15 @@ namespace UnityEngine
             {
                 bytes = File.ReadAllBytes(url.StartsWith("file:") ? new Uri(url).LocalPath : url);
             }
-            catch (Exception e) { error = e.Message; }
+            catch (Exception) { }
         }
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject, new() { return new T(); }
-    }
+    public class ScriptableObject : Object { }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 }
