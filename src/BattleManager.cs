@@ -103,6 +103,13 @@ public class BattleManager : MonoBehaviour
     {
         ClearField();
         battletype = type;
+        if (type == BattleType.PLAYER || type == BattleType.Daily)
+        {
+            // Daily tasks count each arena battle and daily challenge fought, won or lost.
+            if (type == BattleType.PLAYER) GameManager.savedata.dailytaskprogress.arenafighttimes++;
+            else GameManager.savedata.dailytaskprogress.challengedifftimes++;
+            GameManager.savedata.SaveDailyTaskProgress();
+        }
         battleprogress = BattleProgress.READY;
         battletime = 0;
         star = 0;
@@ -291,6 +298,11 @@ public class BattleManager : MonoBehaviour
         {
             CountryWin();
         }
+        else if (win)
+        {
+            GameManager.savedata.dailytaskprogress.arenavictorytimes++;
+            GameManager.savedata.SaveDailyTaskProgress();
+        }
         OnEnd(win);
     }
 
@@ -302,6 +314,8 @@ public class BattleManager : MonoBehaviour
     private void CountryWin()
     {
         SaveData sd = GameManager.savedata;
+        sd.dailytaskprogress.countryvictorytimes++;
+        sd.SaveDailyTaskProgress();
         if (battletype == BattleType.AICOUNTRYSPECIAL)
         {
             CountrySpecialFightSave s = sd.countryspecialfightsaves.Find(x => x.id == aiid);

@@ -23,6 +23,8 @@ public class MysteryDetailPanel : GPanelBase {
         GObject buyBtn = gcom.GetChild("BuyBtn");
         buyBtn.onClick.Set(delegate {
             ShopPanel.Pay(propID, delegate {
+                GameManager.savedata.dailytaskprogress.mysterybuytimes++;
+                GameManager.savedata.SaveDailyTaskProgress();
                 GameManager.GetInstance().ToGetReward(new List<Reward> { new Reward(RewardType.Hero, hero.id, 1) }, true);
                 GameManager.savedata.Save();
                 Close();

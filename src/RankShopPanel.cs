@@ -61,6 +61,8 @@ public class RankShopPanel : GPanelBase
     {
         if (!GameManager.GetInstance().IsMoneyEnough(2, GetPrice(index), true))
             return;
+        GameManager.savedata.dailytaskprogress.rankshopbuytimes++;
+        GameManager.savedata.SaveDailyTaskProgress();
         GameManager.GetInstance().ToGetReward(new List<Reward> { new Reward(goods[index].type, goods[index].id, goods[index].count) }, true);
         UIManager.GetInstance().RefreshAccount();
         UIManager.GetInstance().Notice("购买成功！");

@@ -156,9 +156,12 @@ public class CountryJobTests
     public void DailyTasksProgressFromPlayAndAreClaimedOnce()
     {
         SaveData s = DailySave(25);
+        s.dailytasksaves.Add(new DailyTaskSave { id = 1 });
         for (int i = 1; i <= 3; i++) s.countrymissionsaves.Add(new CountryMissionSave { id = 1, index = i });
         using (var p = Start(s))
         {
+            // An arena battle, here lost, counts for the arena task, the first in the list, claimed below.
+            p.Do("click MainMenu/ArenaBtn", "wait 1", "click ArenaPanel/BattleBtn", "wait 30", "click AILosePanel/BackBtn", "wait 3");
             p.Do("click MainMenu/CountryBtn", "wait 1", "click CountryPanel/SendBtn", "wait 1", "click MissionPanel/scaler/list/MissionIcon", "wait 1",
                 "click MissionDetailPanel/scaler/heroicon1", "wait 1", "click ChooseHeroPanel/herolist/herochoose", "wait 1", "click NoticePanel/notice/YesBtn", "wait 1",
                 "click MissionDetailPanel/scaler/SureBtn", "wait 1", "click MissionPanel/CloseBtn", "wait 1", "click CountryPanel/CloseBtn", "wait 1", "click MainMenu/btnList/TaskBtn", "wait 1");
@@ -167,7 +170,7 @@ public class CountryJobTests
             p.Do("click DailyTaskPanel/ActivBtn1");
             Sees(p, "活跃度达到30开启");
             int coin = GameManager.savedata.account.coin;
-            p.Do("click NoticePanel/notice/YesBtn", "key RightArrow", "key Return", "wait 1");
+            p.Do("click NoticePanel/notice/YesBtn", "key Return", "wait 1");
             Assert.Equal(coin + 200, GameManager.savedata.account.coin);
             Assert.Equal(35, GameManager.savedata.dailytaskprogress.activecount);
             p.Do("wait 5", "key Return", "wait 1");
