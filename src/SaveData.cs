@@ -177,14 +177,11 @@ public class SaveData
         {
             mapscenesaves[i].challengeTimes = 0;
         }
-        dailytaskprogress = new DailyTaskProgress();
-        dailytasksaves.Clear();
-        luckdrawsaves.Clear();
-        if (countrysave != null)
-        {
-            countrysave.hasDiamondMission = 0;
-        }
         Save();
+        // The screens' own next-day code resets the tasks, the draws and the missions.
+        DailyTaskPanel.GetInstance().onNextDay();
+        LuckDrawPanel.GetInstance().onNextDay();
+        MissionPanel.GetInstance().onNextDay();
         return true;
     }
     #endregion

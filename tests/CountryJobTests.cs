@@ -243,12 +243,12 @@ public class CountryJobTests
         }
         using (var p = Lead(Save(0), 8, 3, "click MainMenu/CountryBtn"))
         {
-            // A new day (the main menu checks each minute) resets the daily state.
+            // A new day (the main menu checks each minute) resets the daily state: the open task screen is refreshed.
             GameManager.savedata.dailytaskprogress.activecount = 50;
             GameManager.savedata.account.logindate = DateTime.Now.AddDays(-1).ToString();
-            p.Do("click MissionOverPanel/CloseBtn", "wait 3", "click MissionPanel/CloseBtn", "wait 1", "click CountryPanel/CloseBtn", "wait 61");
+            p.Do("click MissionOverPanel/CloseBtn", "wait 3", "click MissionPanel/CloseBtn", "wait 1", "click CountryPanel/CloseBtn", "wait 1", "click MainMenu/btnList/TaskBtn", "wait 61");
             Assert.NotNull(p.game.Find("MainMenu/CountryBtn"));
-            Assert.Equal(0, GameManager.savedata.dailytaskprogress.activecount);
+            Assert.Equal("0", p.game.Find("DailyTaskPanel/activ").text);
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
