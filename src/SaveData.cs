@@ -177,11 +177,23 @@ public class SaveData
         {
             mapscenesaves[i].challengeTimes = 0;
         }
+        // The plunder chests start again and beaten special events go (the rest keep ids 1..n,
+        // which new events follow). The screens' own code then resets the tasks, draws and
+        // missions and replaces the plundered bases, whichever caller meets the new day first.
+        if (countrysave != null)
+        {
+            countrysave.boxIndex = 0;
+        }
+        countryspecialfightsaves.RemoveAll(s => s.bad == 1);
+        for (int i = 0; i < countryspecialfightsaves.Count; i++)
+        {
+            countryspecialfightsaves[i].id = i + 1;
+        }
         Save();
-        // The screens' own next-day code resets the tasks, the draws and the missions.
         DailyTaskPanel.GetInstance().onNextDay();
         LuckDrawPanel.GetInstance().onNextDay();
         MissionPanel.GetInstance().onNextDay();
+        CountryFightPanel.GetInstance().RefreshData();
         return true;
     }
     #endregion

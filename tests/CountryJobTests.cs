@@ -243,12 +243,20 @@ public class CountryJobTests
         }
         using (var p = Lead(Save(0), 8, 3, "click MainMenu/CountryBtn"))
         {
-            // A new day (the main menu checks each minute) resets the daily state: the open task screen is refreshed.
+            // A new day (the main menu checks each minute) resets the daily state: the open task screen
+            // is refreshed, the plunder chests start again and a beaten special event makes room for a new one.
             GameManager.savedata.dailytaskprogress.activecount = 50;
+            GameManager.savedata.countrysave.boxIndex = 1;
+            GameManager.savedata.countryspecialfightsaves.Add(new CountrySpecialFightSave { id = 1, specialid = 1, specialcityPositionID = 1, bad = 1 });
             GameManager.savedata.account.logindate = DateTime.Now.AddDays(-1).ToString();
             p.Do("click MissionOverPanel/CloseBtn", "wait 3", "click MissionPanel/CloseBtn", "wait 1", "click CountryPanel/CloseBtn", "wait 1", "click MainMenu/btnList/TaskBtn", "wait 61");
             Assert.NotNull(p.game.Find("MainMenu/CountryBtn"));
             Assert.Equal("0", p.game.Find("DailyTaskPanel/activ").text);
+            p.Do("click DailyTaskPanel/CloseBtn", "wait 1", "click MainMenu/CountryBtn", "wait 1", "click CountryPanel/FightBtn", "wait 2");
+            Assert.Equal(0, p.game.Find("CountryFightPanel/box1").asCom.GetController("c1").selectedIndex);
+            // Each opening of the map rolls an even chance of a new event.
+            for (int i = 0; i < 5 && GameManager.savedata.countryspecialfightsaves.Count == 0; i++) p.Do("key Escape", "wait 1", "click CountryPanel/FightBtn", "wait 2");
+            Assert.NotNull(p.game.Find("CountryFightPanel/Map/specialcity" + GameManager.savedata.countryspecialfightsaves[0].specialcityPositionID));
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
