@@ -173,7 +173,9 @@ public class CountryJobTests
             p.Do("click NoticePanel/notice/YesBtn", "key Return", "wait 1");
             Assert.Equal(coin + 200, GameManager.savedata.account.coin);
             Assert.Equal(35, GameManager.savedata.dailytaskprogress.activecount);
-            p.Do("wait 5", "key Return", "wait 1");
+            // OK closes the reward; OK again on the claimed task does nothing (the closed box's notice was shown before).
+            p.Do("wait 5", "key Return", "wait 1", "key Return", "wait 1");
+            Assert.NotNull(p.game.Find("DailyTaskPanel/list"));
             Assert.Equal(coin + 200, GameManager.savedata.account.coin);
             Assert.Equal(35, GameManager.savedata.dailytaskprogress.activecount);
             Assert.Empty(UnityEngine.PlayerLoop.errors);
