@@ -174,14 +174,23 @@ public class SaveData
         {
             mapscenesaves[i].challengeTimes = 0;
         }
-        dailytaskprogress = new DailyTaskProgress();
-        dailytasksaves.Clear();
-        luckdrawsaves.Clear();
+        // The plunder chests start again and beaten special events go (the rest keep ids 1..n,
+        // which new events follow). The screens' own code then resets the tasks, draws and
+        // missions and replaces the plundered bases, whichever caller meets the new day first.
         if (countrysave != null)
         {
-            countrysave.hasDiamondMission = 0;
+            countrysave.boxIndex = 0;
+        }
+        countryspecialfightsaves.RemoveAll(s => s.bad == 1);
+        for (int i = 0; i < countryspecialfightsaves.Count; i++)
+        {
+            countryspecialfightsaves[i].id = i + 1;
         }
         Save();
+        DailyTaskPanel.GetInstance().onNextDay();
+        LuckDrawPanel.GetInstance().onNextDay();
+        MissionPanel.GetInstance().onNextDay();
+        CountryFightPanel.GetInstance().RefreshData();
         return true;
     }
     #endregion

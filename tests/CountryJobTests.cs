@@ -156,9 +156,12 @@ public class CountryJobTests
     public void DailyTasksProgressFromPlayAndAreClaimedOnce()
     {
         SaveData s = DailySave(25);
+        s.dailytasksaves.Add(new DailyTaskSave { id = 1 });
         for (int i = 1; i <= 3; i++) s.countrymissionsaves.Add(new CountryMissionSave { id = 1, index = i });
         using (var p = Start(s))
         {
+            // An arena battle, here lost, counts for the arena task, the first in the list, claimed below.
+            p.Do("click MainMenu/ArenaBtn", "wait 1", "click ArenaPanel/BattleBtn", "wait 30", "click AILosePanel/BackBtn", "wait 3");
             p.Do("click MainMenu/CountryBtn", "wait 1", "click CountryPanel/SendBtn", "wait 1", "click MissionPanel/scaler/list/MissionIcon", "wait 1",
                 "click MissionDetailPanel/scaler/heroicon1", "wait 1", "click ChooseHeroPanel/herolist/herochoose", "wait 1", "click NoticePanel/notice/YesBtn", "wait 1",
                 "click MissionDetailPanel/scaler/SureBtn", "wait 1", "click MissionPanel/CloseBtn", "wait 1", "click CountryPanel/CloseBtn", "wait 1", "click MainMenu/btnList/TaskBtn", "wait 1");
@@ -167,10 +170,12 @@ public class CountryJobTests
             p.Do("click DailyTaskPanel/ActivBtn1");
             Sees(p, "活跃度达到30开启");
             int coin = GameManager.savedata.account.coin;
-            p.Do("click NoticePanel/notice/YesBtn", "key RightArrow", "key Return", "wait 1");
+            p.Do("click NoticePanel/notice/YesBtn", "key Return", "wait 1");
             Assert.Equal(coin + 200, GameManager.savedata.account.coin);
             Assert.Equal(35, GameManager.savedata.dailytaskprogress.activecount);
-            p.Do("wait 5", "key Return", "wait 1");
+            // OK closes the reward; OK again on the claimed task does nothing (the closed box's notice was shown before).
+            p.Do("wait 5", "key Return", "wait 1", "key Return", "wait 1");
+            Assert.NotNull(p.game.Find("DailyTaskPanel/list"));
             Assert.Equal(coin + 200, GameManager.savedata.account.coin);
             Assert.Equal(35, GameManager.savedata.dailytaskprogress.activecount);
             Assert.Empty(UnityEngine.PlayerLoop.errors);
@@ -240,12 +245,20 @@ public class CountryJobTests
         }
         using (var p = Lead(Save(0), 8, 3, "click MainMenu/CountryBtn"))
         {
-            // A new day (the main menu checks each minute) resets the daily state.
+            // A new day (the main menu checks each minute) resets the daily state: the open task screen
+            // is refreshed, the plunder chests start again and a beaten special event makes room for a new one.
             GameManager.savedata.dailytaskprogress.activecount = 50;
+            GameManager.savedata.countrysave.boxIndex = 1;
+            GameManager.savedata.countryspecialfightsaves.Add(new CountrySpecialFightSave { id = 1, specialid = 1, specialcityPositionID = 1, bad = 1 });
             GameManager.savedata.account.logindate = DateTime.Now.AddDays(-1).ToString();
-            p.Do("click MissionOverPanel/CloseBtn", "wait 3", "click MissionPanel/CloseBtn", "wait 1", "click CountryPanel/CloseBtn", "wait 61");
+            p.Do("click MissionOverPanel/CloseBtn", "wait 3", "click MissionPanel/CloseBtn", "wait 1", "click CountryPanel/CloseBtn", "wait 1", "click MainMenu/btnList/TaskBtn", "wait 61");
             Assert.NotNull(p.game.Find("MainMenu/CountryBtn"));
-            Assert.Equal(0, GameManager.savedata.dailytaskprogress.activecount);
+            Assert.Equal("0", p.game.Find("DailyTaskPanel/activ").text);
+            p.Do("click DailyTaskPanel/CloseBtn", "wait 1", "click MainMenu/CountryBtn", "wait 1", "click CountryPanel/FightBtn", "wait 2");
+            Assert.Equal(0, p.game.Find("CountryFightPanel/box1").asCom.GetController("c1").selectedIndex);
+            // Each opening of the map rolls an even chance of a new event.
+            for (int i = 0; i < 5 && GameManager.savedata.countryspecialfightsaves.Count == 0; i++) p.Do("key Escape", "wait 1", "click CountryPanel/FightBtn", "wait 2");
+            Assert.NotNull(p.game.Find("CountryFightPanel/Map/specialcity" + GameManager.savedata.countryspecialfightsaves[0].specialcityPositionID));
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
