@@ -153,8 +153,9 @@ public class SaveData
 
     /// <summary>
     /// Called at start and every minute. On the first call of a new day it resets what is daily
-    /// (tries, daily tasks and activity, lucky draws, offers, the diamond mission
-    /// flag), counts one more day without payment, and returns true.
+    /// (tries, offers, plunder chests, beaten special events), counts one more day without
+    /// payment, runs the task, lucky draw and mission screens' next-day code, replaces the
+    /// plundered bases, and returns true.
     /// </summary>
     public bool Login()
     {
@@ -174,14 +175,12 @@ public class SaveData
         {
             mapscenesaves[i].challengeTimes = 0;
         }
-        // The plunder chests start again and beaten special events go (the rest keep ids 1..n,
-        // which new events follow). The screens' own code then resets the tasks, draws and
-        // missions and replaces the plundered bases, whichever caller meets the new day first.
         if (countrysave != null)
         {
             countrysave.boxIndex = 0;
         }
         countryspecialfightsaves.RemoveAll(s => s.bad == 1);
+        // The special events left keep ids 1..n, which new events follow.
         for (int i = 0; i < countryspecialfightsaves.Count; i++)
         {
             countryspecialfightsaves[i].id = i + 1;
