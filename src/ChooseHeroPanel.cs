@@ -102,8 +102,9 @@ public class ChooseHeroPanel : GPanelBase
 		}
 
 		// With a team in place, one or fewer candidates means the only one is the hero already in
-		// the slot, so the player is offered recruiting instead.
+		// the slot, so the picker closes and the player is offered recruiting instead.
 		if (tmplist.Count <= 1 && GameManager.savedata.GetTeamCount () > 0) {//没有其他可以上阵的武将
+			Show (false);
 			NoticePanel.GetInstance().Refresh ("没有其他武将可以上阵,是否前往招募?", true, delegate() {
 				PubPanel.GetInstance().Show(true);
 			});

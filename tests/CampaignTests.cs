@@ -248,6 +248,15 @@ public class CampaignTests
             Assert.Equal(0, GameManager.savedata.IsOnBattle(108));
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
+        // with no other hero to place, the picker closes and the team screen stays under the recruit notice
+        using (var p = Start(Seed(s => s.herolist.RemoveAt(1))))
+        {
+            p.Do("click MainMenu/btnList/TeamBtn", "wait 1", "click TeamPanel/slot6", "wait 1");
+            Assert.Contains("是否前往招募", p.Show());
+            Assert.Null(p.game.Find("ChooseHeroPanel"));
+            Assert.NotNull(p.game.Find("TeamPanel/slot6"));
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
+        }
         using (var p = Start(Seed(s => { s.herolist[0].lv = 30; s.herolist.RemoveAt(1); s.herolist.Add(new HeroSave(604, 20, 1)); })))
         {
             p.Do("click MainMenu/btnList/TeamBtn", "wait 1", "click TeamPanel/slot6", "wait 1");
