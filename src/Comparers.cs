@@ -317,6 +317,6 @@ public class HeroComparerRecoverHp : IComparer<Hero>
                 return -1;
             }
         }
-        return -1;
+        return 0;
     }
 }
