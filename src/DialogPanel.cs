@@ -76,7 +76,7 @@ public class DialogPanel : GPanelBase
         // scale is 0.
         while (Time.realtimeSinceStartup - timer < 10)//等待10秒
         {
-            yield return new UnityEngine.WaitForSeconds(1);
+            yield return null;
         }
         Continue();
     }
@@ -150,7 +150,7 @@ public class DialogPanel : GPanelBase
                             // side.
                             skeleton.transform.localScale = new Vector3(-100, 100, 100);
                             skeleton.state.SetAnimation(0, "idle", true);
-                            if (skeleton.skeleton.data.FindSkin("1") != null)
+                            if (skeleton.skeleton.data.FindSkin("2") != null)
                             {
                                 skeleton.initialSkinName = "2";
                             }
