@@ -264,9 +264,9 @@ public class DicPanel :GPanelBase {
         // Copies the bar's built-in title into a gradient-coloured label.
         sliderHero.GetChild("titleShow").text = "[color=#FFFFFF,#FFD500]" + sliderHero.GetChild("title").text+"[/color]";
 
-        // Clears the grid, while PagIndex keeps the last tab, so that tab is not rebuilt until
-        // another one is chosen.
+        // Clears the grid and forgets the last tab, so the tab chosen next builds it again.
         itemlist.RemoveChildren();
+        PagIndex = 0;
 
         Show(true);
 
