@@ -44,10 +44,6 @@ public class FatePanel :GPanelBase{
 
 	public void Refresh(FateInfo info,bool isActive){
 		Show (true);
-		// info is used here before the null check below, so a null info throws at this line.
-		gcom.GetChild ("title").text = info.name;
-		gcom.GetChild ("desDetail").text = info.des;
-		gcom.GetChild ("add").text = info.GetAddText ();
 		for (int i = 0; i < objList.Count; i++) {
 			objList [i].Dispose ();
 		}
@@ -56,6 +52,8 @@ public class FatePanel :GPanelBase{
 		if (info != null) {
 			gcom.visible = true;
 			gcom.GetChild ("title").text = info.name;
+			gcom.GetChild ("desDetail").text = info.des;
+			gcom.GetChild ("add").text = info.GetAddText ();
 			// A nonzero equip means the bond depends on equipment rather than hero members.
 			if (info.equip != 0) {
 				if (!isActive) {
