@@ -76,8 +76,8 @@ public class GuideBase : GPanelBase {
     {
         this.guideOver = false;
         this.pageindex = index;
-        UpdateGuide(false);
         UIControlG.IsOnGuideControl = true;
+        UpdateGuide(false);
     }
 
 
