@@ -82,12 +82,11 @@ public class GuideSpecial : GuideBase
         // Focus moves to team slot 3 before highlighting it, so remote selection matches the hole.
         TeamPanel.GetInstance().control.ChangeChooseBtn(TeamPanel.GetInstance().btnlist[3].transform.GetComponent<TVBtnG>());
         GObject targetbtn = TeamPanel.GetInstance().btnlist[3].gcom.GetChild("guideMask");
-        var pos = targetbtn.TransformPoint(new Vector2(targetbtn.width / 2, targetbtn.height / 2), gcom);
         ShowNext(false);
         current.overDispose = false;
-        // The hole is dug only after Wait, once the team panel has laid out, so the position
-        // measured above is still taken before it.
+        // The hole is measured and dug only after Wait, once the team panel has laid out.
         yield return mono.StartCoroutine(Wait());
+        var pos = targetbtn.TransformPoint(new Vector2(targetbtn.width / 2, targetbtn.height / 2), gcom);
         current.DigHole(pos, delegate
         {
             canDo = true;

@@ -232,11 +232,11 @@ public class GuideTreasure : GuideBase
 
 	IEnumerator MaterialHole(){
 		FairyGUI.GObject targetbtn = EquipPanel.GetInstance().gcom.GetChild("n40");
-		Vector2 pos = targetbtn.TransformPoint(new Vector2(targetbtn.width/2,targetbtn.height/2),gcom);
 		ShowNext(false);
-		// The one-second wait lets the material area settle first; the step then advances by
-		// itself once the hole is dug, without a tap.
+		// The one-second wait lets the material area settle before the hole is measured; the step
+		// then advances by itself once the hole is dug, without a tap.
 		yield return new WaitForSeconds(1);
+		Vector2 pos = targetbtn.TransformPoint(new Vector2(targetbtn.width/2,targetbtn.height/2),gcom);
 		current.overDispose = false;
 		current.DigHole (pos, delegate {
 			canDo = true;
