@@ -25,9 +25,9 @@ public class GuideArena : GuideBase
     {
         guideIndex = 6;
         base.Init(c);
-        // Steps are only built once; the singleton keeps myGuide across reopenings, and pageindex
-        // selects which entry runs next.
-        if (myGuide.Count == 0)
+        // Steps are built again on each Init, as a step already run cannot run again, and
+        // pageindex selects which entry runs next.
+        myGuide.Clear();
         {
             //点击并打字
             myGuide.Add(TypingText(0));
