@@ -287,8 +287,8 @@ public class GuideCountry : GuideBase
         guideClickBtn(targetbtn, 3, () =>
         {
             current.gcom.visible = false;
-            // Progress 1 is saved before the upgrade, so a restart does not replay the coin mine
-            // click.
+            // Progress 1 is saved before the upgrade, so a restart that replays the guide from its
+            // saved page finds the coin mine topped up to 1, not filled again.
             GameManager.savedata.SetGuide(8, 1);
             BuildingPanel.GetInstance().CoinMine(true, () =>
             {
