@@ -83,12 +83,11 @@ public class LuckBox:GPanelBase {
 		for (int i = 0; i < 25; i++) {
 			yield return new WaitForFixedUpdate ();
 		}
-		// This overwrites the bomb field, so later calls to LeiAni on this card target the
-		// explosion object.
-		bomb = GameObject.Instantiate (Resources.Load<GameObject> ("sgry/fx/ui/2D_AirExplode_01"));
-		bomb.transform.localScale = new Vector3 (145, 145, 145);
-		bomb.transform.position = Vector3.zero;
-		GoWrapper wrapper = new GoWrapper (bomb);
+		// The explosion is its own object, so the bomb stays for the card's next LeiAni.
+		GameObject explode = GameObject.Instantiate (Resources.Load<GameObject> ("sgry/fx/ui/2D_AirExplode_01"));
+		explode.transform.localScale = new Vector3 (145, 145, 145);
+		explode.transform.position = Vector3.zero;
+		GoWrapper wrapper = new GoWrapper (explode);
 		fx.asGraph.SetNativeObject (wrapper);
 		fx.visible = true;
 		for (int i = 0; i < 25; i++) {
