@@ -84,7 +84,7 @@ public class SkillBtn : GPanelBase
     public void SetHero(int id,int btnIndex)
     {
         this.btnIndex = btnIndex;
-        // May yield null; then labels stay unset, Update skips, and OnClick would throw on hero.
+        // May yield null; then labels stay unset, and Update and OnClick skip the button.
         hero = BattleManager.GetInstance().GetHeroByID(id);
 
         if(hero != null)
@@ -103,7 +103,7 @@ public class SkillBtn : GPanelBase
         {
             if(BattleManager.GetInstance().battleprogress == BattleProgress.FIGHTING )
             {
-                if(hero.attribute.GetSpPercent() >= 100 && hero.attribute.GetHpPercent() > 0)
+                if(hero && hero.attribute.GetSpPercent() >= 100 && hero.attribute.GetHpPercent() > 0)
                 {
                     if(hero.UseSkill())
                     {
