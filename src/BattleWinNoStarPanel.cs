@@ -167,7 +167,9 @@ public class BattleWinNoStarPanel : GPanelBase
             }
             else
             {
-                // Must be read before UpdateLevelSave, which may advance NewLevelID.
+                // Must be read before UpdateLevelSave, which may advance NewLevelID; reset first, so an
+                // earlier win leaves no mark.
+                newest = false;
                 if(li.id == GameManager.savedata.NewLevelID)
                 {
                     newest = true;

@@ -165,7 +165,8 @@ public class BattleWinPanel : GPanelBase
             else
             {
                 // Checked before UpdateLevelSave, which can move NewLevelID on; reading it
-                // afterwards would miss the first clear.
+                // afterwards would miss the first clear. Reset first, so an earlier win leaves no mark.
+                newest = false;
                 if (info.id == GameManager.savedata.NewLevelID)
                 {
                     newest = true;
