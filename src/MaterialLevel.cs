@@ -73,7 +73,7 @@ public class MaterialLevel : GPanelBase
         {
             NoticePanel.GetInstance().Refresh("关卡未解锁！", false);
         }
-        else if (GameManager.GetInstance().MaxLevelChallengeTimes == levelSave.challengeTimes)
+        else if (GameManager.GetInstance().MaxLevelChallengeTimes <= levelSave.challengeTimes)
         {
             NoticePanel.GetInstance().Refresh("今日挑战次数已用完！", false);
         }
