@@ -248,7 +248,7 @@ public class TrainRole
         WaitDispose wd= talkObj.displayObject.gameObject.AddComponent<WaitDispose>();
         wd.StartDispose(talkObj,sec);
         talkCom = talkObj.asCom;
-        talkCom.position = UIControlG.GetInstance().UIToUIPoint(skeleton.transform.FindChild("hp").position, MainMenu.GetInstance().gcom);
+        talkCom.position = UIControlG.GetInstance().UIToUIPoint(skeleton.transform.FindChild("hp").position, TrainDetailPanel.GetInstance().gcom);
     }
     public float getAnimationLength(string n)
     {
