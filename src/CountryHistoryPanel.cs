@@ -490,14 +490,16 @@ public class CountryHistoryPanel : GPanelBase {
 			int robsize = robnum;
 			List<CountryFightRecordSave> robrecordlist = new List<CountryFightRecordSave>();
 			// robsize shrinks inside this loop, so it runs about robsize/3 + 1 times. For robsize
-			// 6 it runs 3 times and leaves 3.
-			for (int i = 0; i <= robsize / 2; i++)
+			// 6 it runs 3 times and leaves 3, for 0 not at all; it stops early when the stronger
+			// list runs out, and the normal list makes up the rest.
+			for (int i = 0; robsize > 0 && i <= robsize / 2 && strongerlist.Count > 0; i++)
 			{
 				int randomindex = UnityEngine.Random.Range(0, strongerlist.Count);
 				AiInfo ai = strongerlist[randomindex];
 				robAiList.Add(ai);
 				robsize--;
 				strongerlist.RemoveAt(randomindex);
+				normallist.Remove(ai);
 			}
 			if (robsize > 0)
 			{
@@ -513,7 +515,7 @@ public class CountryHistoryPanel : GPanelBase {
 					List<AiInfo> normallist2 = new List<AiInfo>();
 					for (int i2 = 0; i2 < GameManager.localdata.ais.Count; i2++)
 					{
-						if (GameManager.localdata.ais[i2].countryLv == abovelv)
+						if (GameManager.localdata.ais[i2].countryLv == abovelv && !robAiList.Contains(GameManager.localdata.ais[i2]))
 						{
 							normallist2.Add(GameManager.localdata.ais[i2]);
 						}

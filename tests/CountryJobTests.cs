@@ -142,6 +142,30 @@ public class CountryJobTests
         }
     }
 
+    [Fact]
+    public void RaidsTakeWhatTheFoodStoreAllows()
+    {
+        foreach (int power in new[] { 10, 50 })
+        {
+            SaveData s = Save();
+            s.herolist.Clear();
+            int[] ids = { 402, 108, 203, 204, 303, 102 };
+            for (int i = 0; i < 6; i++) { s.herolist.Add(new HeroSave(ids[i], 60, 5)); s.account.teamlist[i] = ids[i]; }
+            string now = DateTime.Now.ToString();
+            s.countrysave = new CountrySave { dataInitTime = DateTime.Now.AddDays(-11), coinMemory = 1000, powerMemory = power, coinMineGetTime = now, powerMineGetTime = now };
+            s.countryfightrecordsaves.Add(new CountryFightRecordSave { id = 1, aiid = 2, recordType = 1, fightTime = DateTime.Now.AddHours(-1), isNew = true });
+            using (var p = Start(s))
+            {
+                p.Do("click MainMenu/CountryBtn", "wait 1");
+                var raids = GameManager.savedata.countryfightrecordsaves;
+                // Too little food to take is no raid, and the last one stays new; a full store ten days on is raided by several lords.
+                Assert.Equal(power == 10, raids[0].isNew);
+                Assert.Equal(power == 10, raids.Count == 1);
+                Assert.Empty(UnityEngine.PlayerLoop.errors);
+            }
+        }
+    }
+
     static SaveData DailySave(int activity)
     {
         SaveData s = Save();
