@@ -435,21 +435,25 @@ public class DailyTaskPanel : GPanelBase
 				};
 				break;
 			case DailyTaskType.BattleMopUpTimes:
-				// For these types the navigation runs immediately when the action is built, before
-				// the panels are closed, and the returned action only closes panels.
-				MainMenu.GetInstance().control.ChangeChooseBtn(MainMenu.GetInstance().battlebtn.displayObject.gameObject.GetComponent<TVBtnG>());
-				MainMenu.GetInstance().battlebtn.onClick.Call();
+				fritem = delegate {
+					MainMenu.GetInstance().control.ChangeChooseBtn(MainMenu.GetInstance().battlebtn.displayObject.gameObject.GetComponent<TVBtnG>());
+					MainMenu.GetInstance().battlebtn.onClick.Call();
+				};
 				break;
 			case DailyTaskType.RankShopBuyTimes:
-				MainMenu.GetInstance().control.ChangeChooseBtn(MainMenu.GetInstance().arenabtn.displayObject.gameObject.GetComponent<TVBtnG>());
-				MainMenu.GetInstance().arenabtn.onClick.Call();
-				if(!UIControlG.IsOnGuideControl && ArenaPanel.GetInstance().transform != null){
-					ArenaPanel.GetInstance().transform.GetComponent<ControlUITVG>().ChangeChooseBtn(ArenaPanel.GetInstance().RankShopBtn.displayObject.gameObject.GetComponent<TVBtnG>());
-				}
+				fritem = delegate {
+					MainMenu.GetInstance().control.ChangeChooseBtn(MainMenu.GetInstance().arenabtn.displayObject.gameObject.GetComponent<TVBtnG>());
+					MainMenu.GetInstance().arenabtn.onClick.Call();
+					if(!UIControlG.IsOnGuideControl && ArenaPanel.GetInstance().transform != null){
+						ArenaPanel.GetInstance().transform.GetComponent<ControlUITVG>().ChangeChooseBtn(ArenaPanel.GetInstance().RankShopBtn.displayObject.gameObject.GetComponent<TVBtnG>());
+					}
+				};
 				break;
 			case DailyTaskType.ChallengeDiffOnce:
-				MainMenu.GetInstance().control.ChangeChooseBtn(MainMenu.GetInstance().dailybtn.displayObject.gameObject.GetComponent<TVBtnG>());
-				MainMenu.GetInstance().dailybtn.onClick.Call();
+				fritem = delegate {
+					MainMenu.GetInstance().control.ChangeChooseBtn(MainMenu.GetInstance().dailybtn.displayObject.gameObject.GetComponent<TVBtnG>());
+					MainMenu.GetInstance().dailybtn.onClick.Call();
+				};
 				break;
 			case DailyTaskType.GodEquipUpLvTimes:
 				// Focus moves now, while the click on the target button is deferred until the

@@ -207,6 +207,20 @@ public class CountryJobTests
     }
 
     [Fact]
+    public void AnUnfinishedTaskOpensWhereItIsDone()
+    {
+        SaveData s = DailySave(0);
+        s.dailytasksaves.Clear();
+        s.dailytasksaves.Add(new DailyTaskSave { id = 13 });
+        using (var p = Start(s))
+        {
+            p.Do("click MainMenu/btnList/TaskBtn", "wait 1", "click DailyTaskPanel/list/TaskItem", "wait 1");
+            Assert.NotNull(p.game.Find("ChooseDailyPanel"));
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
+        }
+    }
+
+    [Fact]
     public void LuckyDrawFlipsCardsUntilABadOne()
     {
         using (var p = Start(DailySave(30)))
