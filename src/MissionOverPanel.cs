@@ -356,24 +356,24 @@ public class MissionOverPanel : GPanelBase
         CountryMissionInfo info = missioninfo;
         List<Reward> rewardList = new List<Reward>();
 
-        for (int i = 1; i < rewardList.Count; i++)
+        for (int i = 1; i < info.rewardList.Count; i++)
         {
-            if (rewardList[i].type == RewardType.Chest)
+            if (info.rewardList[i].type == RewardType.Chest)
             {
-                ChestInfo chestinfo = GameManager.localdata.GetChestById(rewardList[i].id);
+                ChestInfo chestinfo = GameManager.localdata.GetChestById(info.rewardList[i].id);
                 if (chestinfo.chestType == ChestType.EquipPiece && GameManager.savedata.HasAllEquipByQuality(chestinfo.quality))
                 {
                     Debug.Log("全满了 换成铜钱宝箱");
                     switch (chestinfo.quality)
                     {
                         case Quality.Blue:
-                            rewardList[i].id = 1;
+                            info.rewardList[i].id = 1;
                             break;
                         case Quality.Purple:
-                            rewardList[i].id = 2;
+                            info.rewardList[i].id = 2;
                             break;
                         case Quality.Orange:
-                            rewardList[i].id = 3;
+                            info.rewardList[i].id = 3;
                             break;
                     }
                 }

@@ -51,7 +51,8 @@ public class CountryJobTests
     {
         SaveData s = Save();
         s.herolist.Add(new HeroSave(101, 1, 1));
-        s.herolist.Add(new HeroSave(201, 1, 1));
+        s.herolist.Add(new HeroSave(201, 60, 5));
+        foreach (int e in new[] { 31, 32, 39 }) s.equiplist.Add(new EquipSave { id = e });
         s.countrymissionsaves.Add(new CountryMissionSave { id = 11, index = 1 });
         s.countrymissionsaves.Add(new CountryMissionSave { id = 1, index = 2, state = 1, beginTime = DateTime.Now, heroIdList = { 101 } });
         s.countrymissionsaves.Add(new CountryMissionSave { id = 1, index = 3, state = 1, beginTime = DateTime.Now.AddHours(-2), heroIdList = { 201 } });
@@ -71,7 +72,9 @@ public class CountryJobTests
             Sees(p, "任务还未完成.");
             p.Do("click NoticePanel/notice/YesBtn", "key DownArrow", "key DownArrow", "key Return", "wait 1");
             Assert.NotNull(p.game.Find("MissionOverPanel/heroList"));
-            Assert.Contains(GameManager.savedata.countrysave.exp, new[] { 5, 20 });
+            // The strong hero wins; with all blue equipment owned, the blue pieces chest comes as a copper chest.
+            Assert.Equal(20, GameManager.savedata.countrysave.exp);
+            Assert.Equal(1, Assert.Single(GameManager.savedata.chestsaves).id);
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
