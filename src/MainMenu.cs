@@ -91,6 +91,8 @@ public class MainMenu : GPanelBase
 
 	private GTweener announceTween;
 
+	private Coroutine announceCoroutine;
+
 	public bool nowDecorate;
 
 	private System.Collections.Generic.List<TVBtnG> btns;
@@ -595,7 +597,7 @@ public class MainMenu : GPanelBase
 			else if (this.checkAnnounceTime < 0f && this.checkAnnounceTime > -10f)
 			{
 				this.checkAnnounceTime = -20f;
-				GameManager.GetInstance().StartCoroutine(this.ShowAnnounce());
+				this.announceCoroutine = GameManager.GetInstance().StartCoroutine(this.ShowAnnounce());
 			}
 		}
 	}
@@ -1473,15 +1475,24 @@ public class MainMenu : GPanelBase
 		}
 		else
 		{
-			// Hiding kills the announcement tween and its coroutines, then unloads the UI package
-			// and disposes this panel; Show(true) later rebuilds it through Init.
+			// Hiding kills the announcement tween and its coroutines (the next announcement then
+			// comes 60 seconds after the menu is back), then unloads the UI package and disposes
+			// this panel; Show(true) later rebuilds it through Init.
 			if (this.announceTween != null)
 			{
 				this.announceTween.Kill(true);
 				this.announceTween = null;
 			}
 			this.mono.StopAllCoroutines();
-			GameManager.GetInstance().StopCoroutine(this.ShowAnnounce());
+			if (this.announceCoroutine != null)
+			{
+				GameManager.GetInstance().StopCoroutine(this.announceCoroutine);
+				this.announceCoroutine = null;
+			}
+			if (this.checkAnnounceTime < 0f)
+			{
+				this.checkAnnounceTime = (float)this.checkAnnounceTimeConst;
+			}
 			UIPackage.RemovePackage("ui/main");
 			this.Dispose();
 		}

@@ -118,6 +118,12 @@ public class StartTests
             Assert.Contains("[c2=1]", menu);
             Assert.Contains("00:29:", p.game.Find("MainMenu/FlashSaleBtn/timeLeft").text);
             Assert.Contains("背包\" [redpoint=1]", menu);
+            // Hidden a while as an announcement waits to scroll, the menu shows the next one a minute after it is back.
+            MainMenu.GetInstance().Show(false);
+            p.Do("wait 3");
+            MainMenu.GetInstance().Show(true);
+            p.Do("wait 61");
+            Assert.Contains("[announce=1]", p.Show());
             Assert.Empty(PlayerLoop.errors);
         }
         var screens = new[] { "SettingBtn 充值任意金额", "CountryBtn CountryPanel", "DailyBtn ChooseDailyPanel", "ArenaBtn ArenaPanel",
