@@ -87,7 +87,10 @@ public class testHttp
             HttpGetStringQueueInfo info = new HttpGetStringQueueInfo();
             info.html = "Error";
             info.action = action;
-            httpgetstringqueue.Enqueue(info);
+            lock (httpgetstringqueue)
+            {
+                httpgetstringqueue.Enqueue(info);
+            }
 
             Debug.Log("PostToHttp try fail:" + ex);
             return false;
@@ -102,7 +105,11 @@ public class testHttp
     {
         while (httpgetstringqueue.Count > 0)
         {
-            HttpGetStringQueueInfo info = httpgetstringqueue.Dequeue();
+            HttpGetStringQueueInfo info;
+            lock (httpgetstringqueue)
+            {
+                info = httpgetstringqueue.Dequeue();
+            }
             if (httpgetstringqueue.Count == 0 && HttpLoadingPanel.GetInstance().transform != null)
             {
                 HttpLoadingPanel.GetInstance().Show(false);
@@ -126,13 +133,19 @@ public class testHttp
 
             info.html = html;
 
-            httpgetstringqueue.Enqueue(info);
+            lock (httpgetstringqueue)
+            {
+                httpgetstringqueue.Enqueue(info);
+            }
 
         }
         catch (Exception ex)
         {
             info.html = "Error";
-            httpgetstringqueue.Enqueue(info);
+            lock (httpgetstringqueue)
+            {
+                httpgetstringqueue.Enqueue(info);
+            }
             Debug.LogError("GetResponseCallback " + ex.Message);
         }
 
