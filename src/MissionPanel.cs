@@ -154,7 +154,7 @@ public class MissionPanel : GPanelBase
             }
 
             //刷新
-            icon.save = randomMission(icon.save.index);
+            icon.save = randomMission(icon.save.index) ?? icon.save;
             GameManager.savedata.saveCountryMission(icon.save);
             icon.Refresh(icon.save);
             CountryPanel.GetInstance().RefreshMissionredpoint();//刷新小红点
@@ -163,7 +163,7 @@ public class MissionPanel : GPanelBase
         {
             Debug.Log("任务已完成，奖励已被领取");
             Debug.Log("刷新这个任务");
-            icon.save = randomMission(icon.save.index);
+            icon.save = randomMission(icon.save.index) ?? icon.save;
             GameManager.savedata.saveCountryMission(icon.save);
             icon.Refresh(icon.save);
         }
@@ -326,9 +326,9 @@ public class MissionPanel : GPanelBase
             int r = UnityEngine.Random.Range(0, ramdomList.Count);
             int missionId = ramdomList[r].id;
 
-            // Picking a mission with a diamond reward sets the flag. This blocks further diamond
-            // missions until onNextDay clears it.
-            if (GameManager.savedata.countrysave.hasDiamondMission == 0)
+            // Picking a mission with a diamond reward sets the flag, outside the guide. This blocks
+            // further diamond missions until onNextDay clears it.
+            if (!isGuide && GameManager.savedata.countrysave.hasDiamondMission == 0)
             {
                 CountryMissionInfo mInfo = GameManager.localdata.GetCountryMissionInfo(missionId);
                 for (int k = 0; k < mInfo.rewardList.Count; k++)
@@ -343,8 +343,7 @@ public class MissionPanel : GPanelBase
             }
 
 
-            // The guide overrides the pick with id 1. The diamond flag may already have been set
-            // by the random pick.
+            // The guide overrides the pick with id 1.
             if (isGuide)
             {
                 missionId = 1;
@@ -404,11 +403,11 @@ public class MissionPanel : GPanelBase
 
                 if (i == 0 && GameManager.savedata.account.guide[8] < 3)
                 {
-                    missionsave = randomMission(i + 1, true);
+                    missionsave = randomMission(i + 1, true) ?? missionsave;
                 }
                 else
                 {
-                    missionsave = randomMission(i + 1);
+                    missionsave = randomMission(i + 1) ?? missionsave;
                 }
 
                 GameManager.savedata.saveCountryMission(missionsave);
