@@ -481,8 +481,8 @@ public class CountryPanel : GPanelBase
                 var info = GameManager.savedata.countrysave.GetMineInfo();
 
                 // Projects only the yield not yet credited by Update since lastGetTime, so the dot
-                // can show full before the next tick writes it.
-                TimeSpan ts = DateTime.Now - lastGetTime;
+                // can show full before the next tick writes it; none before the first Update stamps it.
+                TimeSpan ts = lastGetTime == DateTime.MinValue ? TimeSpan.Zero : DateTime.Now - lastGetTime;
 
                 int lastminute = (int)ts.TotalSeconds / onlineRefreshTime;//单位分 当次的计算值 1秒*1秒  ts.TotalSeconds;//秒数  
                 float getcount = (float)onlineRefreshTime*lastminute / 3600f * info.coinSpeed;
@@ -595,10 +595,13 @@ public class CountryPanel : GPanelBase
             if (lasttime != string.Empty && lasttime != "0")
             {
                 DateTime _lasttime;
-                DateTime.TryParse(lasttime, out _lasttime);
+                if (!DateTime.TryParse(lasttime, out _lasttime))
+                {
+                    _lasttime = DateTime.Now;
+                }
                 LastOnlieTime = _lasttime;
-                // Whole minutes since the saved collect time; a clock set back or under one minute
-                // offline still pays one minute.
+                // Whole minutes since the saved collect time; a clock set back, a time that can't be
+                // read or under one minute offline still pays one minute.
                 int minute = (int)(DateTime.Now - _lasttime).TotalMinutes;
                 if (minute <= 0)
                 {
@@ -631,7 +634,10 @@ public class CountryPanel : GPanelBase
             if (lasttime1 != string.Empty && lasttime1 != "0")
             {
                 DateTime _lasttime1;
-                DateTime.TryParse(lasttime1, out _lasttime1);
+                if (!DateTime.TryParse(lasttime1, out _lasttime1))
+                {
+                    _lasttime1 = DateTime.Now;
+                }
                 int minute = (int)(DateTime.Now - _lasttime1).TotalMinutes;
                 if (minute <= 0)
                 {
