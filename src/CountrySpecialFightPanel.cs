@@ -110,9 +110,8 @@ public class CountrySpecialFightPanel: GPanelBase{
 							rewards[r].id=3;
 							break;
 						default:
-							// Other qualities skip the Refresh call, so that cell keeps whatever
-							// it showed before.
-							continue;
+							// Other qualities have no coin chest and keep theirs.
+							break;
 						}
 					}
 				}
