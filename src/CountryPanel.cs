@@ -445,15 +445,17 @@ public class CountryPanel : GPanelBase
             {
                 var info = GameManager.savedata.countrysave.GetMineInfo();
                 // Unlike RefreshMineRedPoint, this projects yield from the saved collect times, so
-                // it can be called while the panel's own Update is not running.
-                TimeSpan ts = DateTime.Now - DateTime.Parse(minesave.coinMineGetTime);
+                // it can be called while the panel's own Update is not running. A time that can't
+                // be read counts as now.
+                DateTime getTime;
+                TimeSpan ts = DateTime.Now - (DateTime.TryParse(minesave.coinMineGetTime, out getTime) ? getTime : DateTime.Now);
                 // Same whole-tick rounding as Update: 179 s since the last collect counts as 2
                 // ticks with onlineRefreshTime 60.
                 int lastminute = (int)ts.TotalSeconds / onlineRefreshTime;//单位分 当次的计算值 1秒*1秒  ts.TotalSeconds;//秒数  
                      float getcount = (float)onlineRefreshTime * lastminute / 3600f * info.coinSpeed;
                 float tempcoin = minesave.coinMemory + getcount;
   
-                ts = DateTime.Now - DateTime.Parse(minesave.powerMineGetTime);
+                ts = DateTime.Now - (DateTime.TryParse(minesave.powerMineGetTime, out getTime) ? getTime : DateTime.Now);
                 lastminute = (int)ts.TotalSeconds / onlineRefreshTime;
                 float getcount1 = (float)onlineRefreshTime * lastminute / 3600f * info.powerSpeed;
                 float temppower = minesave.powerMemory + getcount1;
@@ -679,7 +681,7 @@ public class CountryPanel : GPanelBase
             info.exp = 0;
 
             // Collect times are stored as local DateTime strings and are parsed back with
-            // DateTime.Parse, so they use the same culture format.
+            // DateTime.TryParse, so they use the same culture format.
             info.coinMineGetTime = DateTime.Now.ToString();
             info.coinMemory = 0;
             info.powerMineGetTime = DateTime.Now.ToString();
