@@ -51,7 +51,8 @@ public class CountryJobTests
     {
         SaveData s = Save();
         s.herolist.Add(new HeroSave(101, 1, 1));
-        s.herolist.Add(new HeroSave(201, 1, 1));
+        s.herolist.Add(new HeroSave(201, 60, 5));
+        foreach (int e in new[] { 31, 32, 39 }) s.equiplist.Add(new EquipSave { id = e });
         s.countrymissionsaves.Add(new CountryMissionSave { id = 11, index = 1 });
         s.countrymissionsaves.Add(new CountryMissionSave { id = 1, index = 2, state = 1, beginTime = DateTime.Now, heroIdList = { 101 } });
         s.countrymissionsaves.Add(new CountryMissionSave { id = 1, index = 3, state = 1, beginTime = DateTime.Now.AddHours(-2), heroIdList = { 201 } });
@@ -71,7 +72,9 @@ public class CountryJobTests
             Sees(p, "任务还未完成.");
             p.Do("click NoticePanel/notice/YesBtn", "key DownArrow", "key DownArrow", "key Return", "wait 1");
             Assert.NotNull(p.game.Find("MissionOverPanel/heroList"));
-            Assert.Contains(GameManager.savedata.countrysave.exp, new[] { 5, 20 });
+            // The strong hero wins; with all blue equipment owned, the blue pieces chest comes as a copper chest.
+            Assert.Equal(20, GameManager.savedata.countrysave.exp);
+            Assert.Equal(1, Assert.Single(GameManager.savedata.chestsaves).id);
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
@@ -142,6 +145,30 @@ public class CountryJobTests
         }
     }
 
+    [Fact]
+    public void RaidsTakeWhatTheFoodStoreAllows()
+    {
+        foreach (int power in new[] { 10, 50 })
+        {
+            SaveData s = Save();
+            s.herolist.Clear();
+            int[] ids = { 402, 108, 203, 204, 303, 102 };
+            for (int i = 0; i < 6; i++) { s.herolist.Add(new HeroSave(ids[i], 60, 5)); s.account.teamlist[i] = ids[i]; }
+            string now = DateTime.Now.ToString();
+            s.countrysave = new CountrySave { dataInitTime = DateTime.Now.AddDays(-11), coinMemory = 1000, powerMemory = power, coinMineGetTime = now, powerMineGetTime = now };
+            s.countryfightrecordsaves.Add(new CountryFightRecordSave { id = 1, aiid = 2, recordType = 1, fightTime = DateTime.Now.AddHours(-1), isNew = true });
+            using (var p = Start(s))
+            {
+                p.Do("click MainMenu/CountryBtn", "wait 1");
+                var raids = GameManager.savedata.countryfightrecordsaves;
+                // Too little food to take is no raid, and the last one stays new; a full store ten days on is raided by several lords.
+                Assert.Equal(power == 10, raids[0].isNew);
+                Assert.Equal(power == 10, raids.Count == 1);
+                Assert.Empty(UnityEngine.PlayerLoop.errors);
+            }
+        }
+    }
+
     static SaveData DailySave(int activity)
     {
         SaveData s = Save();
@@ -178,6 +205,20 @@ public class CountryJobTests
             Assert.NotNull(p.game.Find("DailyTaskPanel/list"));
             Assert.Equal(coin + 200, GameManager.savedata.account.coin);
             Assert.Equal(35, GameManager.savedata.dailytaskprogress.activecount);
+            Assert.Empty(UnityEngine.PlayerLoop.errors);
+        }
+    }
+
+    [Fact]
+    public void AnUnfinishedTaskOpensWhereItIsDone()
+    {
+        SaveData s = DailySave(0);
+        s.dailytasksaves.Clear();
+        s.dailytasksaves.Add(new DailyTaskSave { id = 13 });
+        using (var p = Start(s))
+        {
+            p.Do("click MainMenu/btnList/TaskBtn", "wait 1", "click DailyTaskPanel/list/TaskItem", "wait 1");
+            Assert.NotNull(p.game.Find("ChooseDailyPanel"));
             Assert.Empty(UnityEngine.PlayerLoop.errors);
         }
     }
